@@ -85,7 +85,7 @@ namespace TRACEEVENTLib
     /// expects.
     /// </summary>
     [ComImport, TypeLibType(TypeLibTypeFlags.FCanCreate), ComSourceInterfaces("TRACEEVENTLib._ITraceControllerEvents\0\0"), ClassInterface(ClassInterfaceType.None), Guid("A0334D0A-685A-4F06-A01A-2EDC51E04298")]
-    public class TraceControllerClass : ITraceController, TraceController, _ITraceControllerEvents_Event
+    public partial class TraceControllerClass : ITraceController, TraceController, _ITraceControllerEvents_Event
     {
         /// <summary>
         /// Each extern member here must keep the same DispId and signature as its ITraceController

@@ -77,7 +77,7 @@ namespace TRACEEVENTLib {
 
         // IDisposable
         public void Dispose() {
-            this.Finalize();
+            Cleanup();
             GC.SuppressFinalize(this);
         }
 	}
