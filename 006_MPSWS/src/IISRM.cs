@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Web;
 using System.Web.Services;
 using System.Xml;
-using XmlSupport;
 
 namespace MPSWS
 {
