@@ -117,7 +117,8 @@ namespace TraceView
 		{
 			string display = GetInfoDisplay(info);
 			node.Text = display;
-			node.ForeColor = m_color;
+			if (m_color.ToArgb() != 0)
+				node.ForeColor = m_color;
 			// A parent's parent is null only when the new node sits directly under the root. Only
 			// top-level frames get the " - processing" suffix. The node must already be attached
 			// to the tree, or this dereference fails.
@@ -143,7 +144,8 @@ namespace TraceView
 				node.Text += display;
 			else
 				node.Text = display;
-			node.ForeColor = m_color;
+			if (m_color.ToArgb() != 0)
+				node.ForeColor = m_color;
 		}
 
 
@@ -996,6 +998,9 @@ namespace TraceView
 		protected override void OnCreateControl()
 		{
 			base.OnCreateControl ();
+			// Off Windows there is no user32 edit window to subclass; the combo box raises KeyPress for Enter itself.
+			if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+				return;
 			
 			// GW_CHILD returns the combo box's child edit window, which is where the keys arrive.
 			int hWndEdit = GetWindow ((int)Handle, GW_CHILD);
