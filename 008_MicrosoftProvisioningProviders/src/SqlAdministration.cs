@@ -1603,7 +1603,7 @@ namespace Microsoft.Provisioning.Providers
             spParameterArray[0] = new SqlParameter("@loginame", SqlDbType.NVarChar, 128);
             spParameterArray[1] = new SqlParameter("@name_in_db", SqlDbType.NVarChar, 128);
             spParameterArray[0].Value = userName.Trim();
-            spParameterArray[0].Value = userName.Trim();
+            spParameterArray[1].Value = userName.Trim();
 
             int rowsAffected = 0;
             int returnValue = RunProcedure("sp_GrantDBAccess", spParameterArray, out rowsAffected);
