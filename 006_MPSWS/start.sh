@@ -7,7 +7,7 @@ set -e
 here="$(cd "$(dirname "$0")" && pwd)"
 if [ "$1" = stop ]; then
   run=/tmp/mpsws-${2:-8060}
-  for p in nginx fastcgi; do [ -f $run/$p.pid ] && kill "$(cat $run/$p.pid)" 2>/dev/null; rm -f $run/$p.pid; done
+  for p in nginx fastcgi; do kill "$(cat $run/$p.pid 2>/dev/null)" 2>/dev/null || true; done; rm -f $run/fastcgi.pid
   exit 0
 fi
 port=${1:-8060}; site="$(cd "${2:-$here/web}" && pwd)"; run=/tmp/mpsws-$port
