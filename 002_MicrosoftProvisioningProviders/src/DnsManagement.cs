@@ -1499,8 +1499,8 @@ namespace Microsoft.Provisioning.Providers
             {
                 // A failure to open the trace file is ignored, so the operation runs without a
                 // file listener.
-                TextWriterTraceListener myListener = new DnsManagementTrace(TraceFileName);
-                Trace.Listeners.Add(myListener);
+                myTextListener = new DnsManagementTrace(TraceFileName);
+                Trace.Listeners.Add(myTextListener);
             } 
             catch 
             {}

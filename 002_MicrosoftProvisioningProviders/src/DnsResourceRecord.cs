@@ -565,20 +565,19 @@ namespace Microsoft.Provisioning.Providers
 					PropertyValue = PRecordData.Value.ToString();
                     if (isValueArray)
                     {
-                        // String-array properties keep an empty text value; their items are added
-                        // separately below.
+                        // String-array properties keep no text value; their items are added
+                        // below as one <value> element each.
                         PropertyValue = string.Empty;
                         
                     }
  				}
-                _DnsPropertyTree.Add(PRecordData.Name,PropertyValue) ;
                 if (isValueArray)
                 {
-                    ArrayList valueAlist = new ArrayList((string[])PRecordData.Value);
-                    foreach (string item in valueAlist)
-                    {
-                        _DnsPropertyTree.Add(PRecordData.Name, "Item", item);
-                    }
+                    _DnsPropertyTree.Add(PRecordData.Name, (string[])PRecordData.Value);
+                }
+                else
+                {
+                    _DnsPropertyTree.Add(PRecordData.Name,PropertyValue) ;
                 }
 			}
 			strPropertyTreeXML = _DnsPropertyTree.ToString() ;
