@@ -154,7 +154,7 @@ namespace Microsoft.Provisioning.Providers.SharePoint
             data.Read(executeData);
 
             Admin svr = new Admin(target);
-            svr.RefreshConfigCache(new Guid(data.GUID.Value), Convert.ToBoolean(data.adminGroupChanged));
+            svr.RefreshConfigCache(new Guid(data.GUID.Value), Convert.ToBoolean(data.adminGroupChanged.Value));
         }
 
         /// <summary>

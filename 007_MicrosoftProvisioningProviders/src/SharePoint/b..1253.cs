@@ -6,7 +6,6 @@ using System.Xml.Schema;
 using System;
 using System.Diagnostics;
 using MSXML2;
-using Microsoft.Provisioning.SharePoint;
 using System.Runtime.InteropServices;
 using Microsoft.Provisioning.Providers;
 using System.Web.Services.Protocols;

@@ -5,7 +5,6 @@ using System.Xml.Serialization;
 using System.Xml.Schema;
 using System;
 using MSXML2;
-using Microsoft.Provisioning.SharePoint;
 using Microsoft.Provisioning.Providers;
 using System.Web.Services.Protocols;
 using MPFProviderLib;

@@ -1,0 +1,58 @@
+namespace Microsoft.Provisioning.Providers.SharePoint.WebRefs {
+    using System.Xml;
+    using System.Web.Services.Protocols;
+    using System.Web.Services.Description;
+
+    /// <remarks/>
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Web.Services.WebServiceBindingAttribute(Name="PermissionsSoap", Namespace=Admin.NS)]
+    public class Permissions : System.Web.Services.Protocols.SoapHttpClientProtocol {
+        private const string NS = Admin.NS;
+
+        public Permissions(string target) {
+            this.Url = target + "/_vti_bin/Permissions.asmx";
+            PrepareSoap.Prepare(this);
+        }
+
+        #region Custom methods
+        // Removes one member's permission from a list; a member that has none is not an error.
+        public void TryRemoveGroupPermission(string listName, string group) {
+            TryRemovePermission(listName, group, "group");
+        }
+
+        public void TryRemoveRolePermission(string listName, string role) {
+            TryRemovePermission(listName, role, "role");
+        }
+
+        public void TryRemoveUserPermission(string listName, string user) {
+            TryRemovePermission(listName, user, "user");
+        }
+
+        private void TryRemovePermission(string listName, string name, string type) {
+            try {
+                this.RemovePermission(listName, "List", name, type);
+            } catch (SoapException) {
+            }
+        }
+        #endregion
+
+        [SoapDocumentMethod(NS + "GetPermissionCollection", RequestNamespace=NS, ResponseNamespace=NS, Use=SoapBindingUse.Literal, ParameterStyle=SoapParameterStyle.Wrapped)]
+        public XmlNode GetPermissionCollection(string objectName, string objectType) {
+            object[] results = this.Invoke("GetPermissionCollection", new object[] {
+                        objectName, objectType});
+            return ((XmlNode)(results[0]));
+        }
+
+        [SoapDocumentMethod(NS + "AddPermissionCollection", RequestNamespace=NS, ResponseNamespace=NS, Use=SoapBindingUse.Literal, ParameterStyle=SoapParameterStyle.Wrapped)]
+        public void AddPermissionCollection(string objectName, string objectType, XmlNode permissionsInfoXml) {
+            this.Invoke("AddPermissionCollection", new object[] {
+                        objectName, objectType, permissionsInfoXml});
+        }
+
+        [SoapDocumentMethod(NS + "RemovePermission", RequestNamespace=NS, ResponseNamespace=NS, Use=SoapBindingUse.Literal, ParameterStyle=SoapParameterStyle.Wrapped)]
+        public void RemovePermission(string objectName, string objectType, string permissionIdentifier, string permissionType) {
+            this.Invoke("RemovePermission", new object[] {
+                        objectName, objectType, permissionIdentifier, permissionType});
+        }
+    }
+}
