@@ -311,6 +311,7 @@ namespace Microsoft.Provisioning.Providers
 				// The parameter definition comes from the class, but Modify is invoked on the
 				// found instance.
 				ManagementBaseObject outParams = DNSRRComputerManagementObject.InvokeMethod("Modify",inParams, null);
+				PropertyTreeXML = GetPropertyTree(DNSRRComputerManagementObject);
 			}
 			catch(Exception Ex)
 			{

@@ -667,9 +667,7 @@ namespace Microsoft.Provisioning.Providers
                 // save data for rollback
                 Trace.WriteLine("Saving Data for rollback");
 
-                // The server is stored under "serverIdentifier", while PauseDNSZoneRollback reads
-                // "server", so the two names have to agree for the rollback to find the value.
-                ProviderHelper.SetRollbackData(@"serverIdentifier", serverIdentifier);
+                ProviderHelper.SetRollbackData(@"server", serverIdentifier);
                 Trace.WriteLine("serverIdentifier: " + serverIdentifier);
 
                 ProviderHelper.SetRollbackData(@"zoneName", zoneName);
@@ -722,8 +720,6 @@ namespace Microsoft.Provisioning.Providers
             string debugLevel;
 
             Trace.WriteLine("Get values that were saved for rollback");
-            // The key read here must match the one stored by PauseDNSZoneExecute, which uses
-            // "serverIdentifier".
             serverIdentifier = ProviderHelper.GetRollbackData(@"server").ToString();
             Trace.WriteLine("serverIdentifier: " + serverIdentifier);
 
@@ -854,9 +850,7 @@ namespace Microsoft.Provisioning.Providers
 
                 // save data for rollback
                 Trace.WriteLine("Save Data for rollback");
-                // ResumeDNSZoneRollback reads "server", while the value is stored under
-                // "serverIdentifier".
-                ProviderHelper.SetRollbackData(@"serverIdentifier", serverIdentifier);
+                ProviderHelper.SetRollbackData(@"server", serverIdentifier);
                 Trace.WriteLine("serverIdentifier: " + serverIdentifier);
 
                 ProviderHelper.SetRollbackData(@"zoneName", zoneName);
@@ -1164,9 +1158,7 @@ namespace Microsoft.Provisioning.Providers
             debugLevel = GetOptionalElementValue(executeDataNode, @"debugLevel/@logging");
             Trace.WriteLine("debugLevel: " + debugLevel);
             
-            // rrName is taken from a property inside <properties>. The modify, delete and get
-            // handlers read it from a direct <rrName> child instead.
-            rrName = GetOptionalElementValue(executeDataNode, @"properties/property[@name='rrName']");
+            rrName = GetOptionalElementValue(executeDataNode, @"rrName");
             Trace.WriteLine("rrName: " + rrName);
 
             Trace.WriteLine("Get the Property Tree");
@@ -1956,6 +1948,8 @@ namespace Microsoft.Provisioning.Providers
             // An empty userName selects the process's default credentials. Any non-empty userName
             // sends username and password through the channel sink properties, even when password
             // is empty.
+            try
+            {
             if (userName.Length > 0)
             {
                 Trace.WriteLine("Adding Credentials");
@@ -1971,6 +1965,12 @@ namespace Microsoft.Provisioning.Providers
                 IDictionary channelProperties = ChannelServices.GetChannelSinkProperties(dnsManager);
                 channelProperties["credentials"] = CredentialCache.DefaultCredentials;
                 Trace.WriteLine("Using Default Credentials");
+            }
+            }
+            catch (NotSupportedException e)
+            {
+                // A channel that takes no credentials (Mono's) refuses the property; the call goes on without it.
+                Trace.WriteLine("Channel refuses credentials, calling without them: " + e.Message);
             }
             Trace.WriteLine("Returning dnsManager");
             Trace.WriteLine("Exiting CreateRemoteDnsObject method");

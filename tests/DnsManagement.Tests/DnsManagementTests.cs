@@ -189,6 +189,7 @@ namespace DnsManagement.Tests
             string xml = "<properties><recordCurrent><property name=\"IPAddress\">10.0.0.1</property></recordCurrent>"
                 + "<recordUpdate><property name=\"IPAddress\">10.0.0.2</property><property name=\"TTL\">600</property></recordUpdate></properties>";
             D.ModifyResourceRecord(S, "", "", "modify.test", "MicrosoftDNS_AType", "www", "commit", "high", xml, out st, out tree);
+            Assert.Equal("10.0.0.2", new DnsPropertyTree(tree).GetValue("IPAddress"));
             DnsPropertyTree r = GetRecord("modify.test", "A", "www");
             Assert.Equal("10.0.0.2", r.GetValue("IPAddress"));
             Assert.Equal("600", r.GetValue("TTL"));
