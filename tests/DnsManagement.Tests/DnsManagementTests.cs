@@ -174,11 +174,15 @@ namespace DnsManagement.Tests
             Assert.Equal(owner, r.GetValue("OwnerName"));
         }
 
-        [Fact]
-        public void CreateResourceRecordOutsideAnyZoneFails()
+        [Theory]
+        [InlineData("no.test", "IPAddress", "10.0.0.1", "The zone no.test does not exist")]
+        [InlineData("colour.test", "Colour", "red", "Not found: Colour")]
+        [InlineData("badip.test", "IPAddress", "10.0.0.300", "Invalid parameter: IPAddress")]
+        public void CreateResourceRecordFailsAsTheServerDoes(string zone, string property, string value, string message)
         {
-            Assert.Contains("Error in CreateResourceRecord method for zone no.test", Assert.ThrowsAny<Exception>(
-                () => Record("no.test", "A", "www.no.test", "IPAddress", "10.0.0.1")).Message);
+            if (zone != "no.test") Zone(zone);
+            string e = Assert.ThrowsAny<Exception>(() => Record(zone, "A", "www." + zone, property, value)).Message;
+            Assert.Equal("Error in CreateResourceRecord method for zone " + zone + ": " + message, e);
         }
 
         [Fact]
