@@ -45,7 +45,7 @@ namespace Microsoft.Provisioning.DeploymentTool
 
 		protected override void OnMouseMove(MouseEventArgs e)
 		{
-			if (((e.Button & MouseButtons.Left) == MouseButtons.Left) && dragBox != Rectangle.Empty && !dragBox.Contains(e.X, e.Y))
+			if (((e.Button & MouseButtons.Left) == MouseButtons.Left) && dragBox != Rectangle.Empty && ndxDragItem >= 0 && !dragBox.Contains(e.X, e.Y))
 			{
 				screenOffset = SystemInformation.WorkingArea.Location;
 				DoDragDrop(new DragDropData(targetType, Items[ndxDragItem].ToString()), DragDropEffects.Copy);

@@ -64,9 +64,10 @@ namespace DeploymentTool.Tests
 			return (T)root.Controls.Find(name, true)[0];
 		}
 
+		// Posted, so that a dialog the click opens runs its own loop outside the timer's tick.
 		public static bool Click(Form f, string button)
 		{
-			Get<Button>(f, button).PerformClick();
+			f.BeginInvoke((MethodInvoker)delegate { Get<Button>(f, button).PerformClick(); });
 			return true;
 		}
 
