@@ -62,6 +62,7 @@ namespace Microsoft.Provisioning.DeploymentTool
 			}
 			if ( info.password == true )
 			{
+				edtAnswer.Multiline = false ;
 				edtAnswer.PasswordChar = '*' ;
 			}
 			this.info = info ;

@@ -66,6 +66,14 @@ namespace DeploymentTool.Tests
 			Assert.Equal(marks, servers.Select(s => Place(catalog, requirement, s).Action.ToString().Replace("None", "-")));
 		}
 
+		// A password box must show its mask, which a multiline box does not.
+		static bool Masked(Form f, out bool masked)
+		{
+			TextBox answer = Fixture.Get<TextBox>(f, "edtAnswer");
+			masked = answer.PasswordChar == '*' && !answer.Multiline;
+			return true;
+		}
+
 		[Fact]
 		public void AskUserWritesAnswerOrCancelBack()
 		{
@@ -73,13 +81,15 @@ namespace DeploymentTool.Tests
 			answered.answer = canceled.answer = "";
 			answered.password = true;
 			told.cancelEnabled = false;
-			using (Fixture.Drive(f => f is DlgAskUser && Fixture.Answer(f, "secret", "btnOK")))
+			bool masked = false;
+			using (Fixture.Drive(f => f is DlgAskUser && Masked(f, out masked) && Fixture.Answer(f, "secret", "btnOK")))
 				new DlgAskUser(answered).ShowDialog();
 			using (Fixture.Drive(f => f is DlgAskUser && Fixture.Answer(f, "x", "btnCancel")))
 				new DlgAskUser(canceled).ShowDialog();
 			using (Fixture.Drive(f => f is DlgAskUser && Fixture.Click(f, "btnOK")))
 				new DlgAskUser(told).ShowDialog();
 
+			Assert.True(masked);
 			Assert.Equal("secret", answered.answer);
 			Assert.False(answered.canceled);
 			Assert.True(canceled.canceled);
