@@ -1863,9 +1863,9 @@ namespace MpfDbView
         private void OnConnectTranServer(object sender, System.EventArgs e)
         {
             string strServerDatabase = (string)this.listBoxTranServer.SelectedItem;
-            // A reconnect happens only when the choice changes. The current result is then dropped
-            // and the lists are emptied.
-            if (strServerDatabase != Settings.options.CurrentTranServer)
+            // A reconnect happens only when the choice differs from the server connected to. The
+            // current result is then dropped and the lists are emptied.
+            if (strServerDatabase != this.textBoxBMCurrentTranServer.Text)
             {
                 Settings.options.CurrentTranServer = strServerDatabase;
                 this.textBoxBMCurrentTranServer.Text = strServerDatabase;
