@@ -118,6 +118,7 @@ namespace TraceView
 		{
 			Disconnect();
 			m_findMRU.SaveToRegistry(m_regkeyFindFull);
+			File.Delete(m_pageFile);
 			base.OnClosed(e);
 		}
 
