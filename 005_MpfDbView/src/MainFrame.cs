@@ -1330,6 +1330,13 @@ namespace MpfDbView
 			Application.Run(new MainFrame());
 		}
 
+		protected override void OnLoad(EventArgs e)
+		{
+			base.OnLoad(e);
+			// The frame was just scaled to its font (by AutoScaleBaseSize); the stored size stands.
+			this.Size = Settings.ui.FrameSize;
+		}
+
 		private void restoreSettings()
 		{
 			// State is restored before size. Only the normal-state size is ever saved, so this is

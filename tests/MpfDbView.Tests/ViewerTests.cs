@@ -30,7 +30,7 @@ namespace MpfDbView.Tests
 			frame = Start();
 			Assert.Equal("25", Field<TextBox>(frame, "textBoxBMPageSize").Text);
 			Assert.True(Field<CheckBox>(frame, "checkBoxBMAllBatches").Checked);
-			Assert.Equal(new Size(900, 700), Settings.ui.FrameSize);
+			Assert.Equal(new Size(900, 700), frame.Size);
 			frame.Close();
 		}
 
