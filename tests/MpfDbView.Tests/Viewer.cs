@@ -30,7 +30,9 @@ namespace MpfDbView.Tests
 			ready = true;
 			string home = Path.Combine(Path.GetTempPath(), "MpfDbView.Tests." + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(home);
-			AppDomain.CurrentDomain.ProcessExit += (s, e) => Directory.Delete(home, true);
+			EventHandler clean = (s, e) => { if (Directory.Exists(home)) Directory.Delete(home, true); };
+			AppDomain.CurrentDomain.DomainUnload += clean;
+			AppDomain.CurrentDomain.ProcessExit += clean;
 			Environment.SetEnvironmentVariable("HOME", home);
 			// Mono read HOME at its start: point its registry's user store at the new HOME too
 			typeof(Registry).Assembly.GetType("Microsoft.Win32.KeyHandler").GetField("user_store", BindingFlags.NonPublic | BindingFlags.Static)
