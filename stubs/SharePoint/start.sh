@@ -20,6 +20,7 @@ error_log $run/nginx.log;
 events { worker_connections 64; }
 http {
     access_log off;
+    keepalive_timeout 0;
     client_body_temp_path $run/tmp/body;
     fastcgi_temp_path $run/tmp/fastcgi;
     proxy_temp_path $run/tmp/proxy;

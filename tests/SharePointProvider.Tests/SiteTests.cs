@@ -26,9 +26,7 @@ namespace SharePointProvider.Tests
         [InlineData("WebUrlFromPageUrl", "<pageUrl>" + Team + "/projects/alpha/default.aspx</pageUrl>", "<siteUrl>" + Team + "/projects/alpha</siteUrl>")]
         public void ReadJobReturnsItsResult(string procedure, string data, string expected)
         {
-            Result r = Run(Request(procedure, data, procedure == "GetLanguages" || procedure == "RefreshConfigCache" ? Root : Team, "read"));
-            Assert.True(r.Exit == 0, r.Err);
-            Assert.Contains(expected, r.Out);
+            AssertRead(procedure, data, procedure == "GetLanguages" || procedure == "RefreshConfigCache" ? Root : Team, expected);
         }
 
         private static string NewSite(string name)
@@ -54,7 +52,7 @@ namespace SharePointProvider.Tests
         public void FailingStepDeletesTheCreatedSite()
         {
             Result r = Run(NewSite("doomed"), Request("DeleteSite", "<site>" + Root + "/sites/none</site>", Root));
-            Assert.Equal(1, r.Exit);
+            Assert.True(r.Exit == 1, r.Err);
             Assert.Contains("failed: There is no site at " + Root + "/sites/none.", r.Err);
             Assert.Contains("Rolled back:", r.Out);
             Assert.Null(Store().SelectSingleNode("//Site[@Url='/sites/doomed']"));

@@ -56,6 +56,14 @@ namespace SharePointProvider.Tests
             return Exec("mono", "MpfHost.exe SharePointProvider.dll Microsoft.Provisioning.Providers.SharePoint.SharePointProvider \"" + string.Join("\" \"", requests) + "\"");
         }
 
+        // A read step succeeds and its document holds expected.
+        public static void AssertRead(string procedure, string data, string target, string expected)
+        {
+            Result r = Run(Request(procedure, data, target, "read"));
+            Assert.True(r.Exit == 0, r.Err);
+            Assert.Contains(expected, r.Out);
+        }
+
         public static XmlDocument Store()
         {
             var d = new XmlDocument();
