@@ -92,8 +92,11 @@ namespace Microsoft.Provisioning.DeploymentTool.Engine
 			File.WriteAllLines( FileOf( server ), (string[])lines.ToArray( typeof(string) ) ) ;
 		}
 
+		// Each action takes the .config's ActionSeconds (none when unset), as a server's work takes a while,
+		// so that a run can be cancelled between actions.
 		private static void Log( string what, string server, string requirement )
 		{
+			System.Threading.Thread.Sleep( 1000 * int.Parse( ConfigurationManager.AppSettings["ActionSeconds"] ?? "0" ) ) ;
 			File.AppendAllText( Path.Combine( Folder, "actions.log" ), DateTime.Now.ToString( "s" ) + " " + what + " " + server.ToUpper() + " " + requirement + "\n" ) ;
 		}
 	}
