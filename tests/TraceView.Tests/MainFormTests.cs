@@ -34,6 +34,9 @@ public class MainFormTests : IDisposable
 	{
 		Directory.CreateDirectory(Home);
 		Environment.SetEnvironmentVariable("HOME", Home);
+		// Mono read HOME at its start: point its registry's user store at the new HOME too
+		typeof(Registry).Assembly.GetType("Microsoft.Win32.KeyHandler").GetField("user_store", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+			.SetValue(null, Path.Combine(Home, ".mono/registry"));
 	}
 
 	readonly string m_server = "S" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper();
