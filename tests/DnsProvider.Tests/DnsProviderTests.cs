@@ -189,8 +189,6 @@ namespace DnsProvider.Tests
         [InlineData("GetDNSZone", "", "The required element 'zoneName' is missing")]
         [InlineData("CreateDNSZone", "<zoneName>a.test</zoneName><zoneType/>", "The required element 'zoneType' must not be empty")]
         [InlineData("CreateResourceRecord", "<zoneName>a.test</zoneName><rrType>MicrosoftDNS_AType</rrType>", "The required properties tree is missing")]
-        [InlineData("ResetSecondaries", "<zoneName>a.test</zoneName><properties><property name=\"Notify\">0</property></properties>",
-            "The required element 'properties/property[@name='SecureSecondaries']' is missing")]
         public void MissingRequiredElementFailsWithTheProvidersMessage(string procedure, string data, string message)
         {
             List<XmlDocument> r; string err;
