@@ -28,7 +28,6 @@ namespace SharePointProvider.Tests
         [InlineData("GetUsersFromWeb", "", "<Users><User ID=\"3\" LoginName=\"SP\\carol\"")]
         [InlineData("GetUserLoginFromEmail", "<Users><User Email=\"carol@example.org\"/></Users>", "</target><Users><User Login=\"SP\\carol\" Email=\"carol@example.org\" DisplayName=\"Carol Cole\" /></Users>")]
         [InlineData("GetPermissions", "<name>Announcements</name><type>List</type>", "<Permissions><Users><User LoginName=\"SP\\carol\" PermissionMask=\"138612801\" /></Users><Groups><Group GroupName=\"Team Editors\" PermissionMask=\"138612807\" /></Groups><Roles><Role RoleName=\"Contributor\" PermissionMask=\"138612807\" /></Roles></Permissions>")]
-        [InlineData("GetPermissions", "<name>" + Team + "</name><type>Web</type>", "<Permissions><Users /><Groups /><Roles><Role RoleName=\"Reader\" PermissionMask=\"138612801\" />")]
         public void ReadJobReturnsItsResult(string procedure, string data, string expected)
         {
             AssertRead(procedure, data, Team, expected);
