@@ -8,7 +8,7 @@ port="${1:-8070}"
 run="/tmp/sharepoint-standin-$port"
 "$app/stop.sh" "$port" 2>/dev/null || true
 mkdir -p "$run/tmp"
-store="${2:-$run/store.xml}"
+store="$(realpath -m "${2:-$run/store.xml}")"
 [ -n "$2" ] || cp "$app/App_Data/store.xml" "$store"
 [ -e "$app/bin/SharePointStandIn.dll" ] || dotnet build "$app/SharePoint.csproj" -v q -nologo
 cat > "$run/nginx.conf" <<CONF
