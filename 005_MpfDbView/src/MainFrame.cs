@@ -1335,6 +1335,10 @@ namespace MpfDbView
 			base.OnLoad(e);
 			// The frame was just scaled to its font (by AutoScaleBaseSize); the stored size stands.
 			this.Size = Settings.ui.FrameSize;
+			// Mono lays out no header for a hidden list view whose columns were rebuilt (Apply or Load Defaults on the
+			// Settings tab): the headers are laid out again when the list is shown.
+			foreach (ListView listView in new ListView[] { this.listViewBMBatch, this.listViewBMAction })
+				listView.VisibleChanged += delegate(object o, EventArgs a) { if (((ListView) o).Visible) { ((ListView) o).BeginUpdate(); ((ListView) o).EndUpdate(); } };
 		}
 
 		private void restoreSettings()
