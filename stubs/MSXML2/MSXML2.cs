@@ -66,7 +66,7 @@ namespace MSXML2
     /// <summary>A DOM node over a System.Xml node.</summary>
     public class XMLDOMNode : IXMLDOMNode
     {
-        internal readonly XmlNode Node;
+        internal XmlNode Node;
 
         internal XMLDOMNode(XmlNode node) { Node = node; }
 
@@ -91,7 +91,14 @@ namespace MSXML2
         public IXMLDOMNodeList childNodes { get { return new XMLDOMNodeList(Node.ChildNodes); } }
         public IXMLDOMNamedNodeMap attributes { get { return Node.Attributes == null ? null : new XMLDOMNamedNodeMap(Node.Attributes); } }
 
-        public IXMLDOMNode appendChild(IXMLDOMNode newChild) { Node.AppendChild(Unwrap(newChild)); return newChild; }
+        public IXMLDOMNode appendChild(IXMLDOMNode newChild)
+        {
+            // An element made by a prefixed name (createElement("rs:data")) takes the namespace that its new parent declares for the prefix.
+            XmlElement e = Unwrap(newChild) as XmlElement;
+            string ns = e != null && e.Prefix != "" && e.NamespaceURI == "" && !e.HasAttributes && !e.HasChildNodes ? Node.GetNamespaceOfPrefix(e.Prefix) : "";
+            if (ns != "") ((XMLDOMNode)newChild).Node = e.OwnerDocument.CreateElement(e.Prefix, e.LocalName, ns);
+            Node.AppendChild(Unwrap(newChild)); return newChild;
+        }
         public IXMLDOMNode removeChild(IXMLDOMNode childNode) { Node.RemoveChild(Unwrap(childNode)); return childNode; }
         public IXMLDOMNode selectSingleNode(string queryString) { return Wrap(Node.SelectSingleNode(queryString)); }
         public IXMLDOMNodeList selectNodes(string queryString) { return new XMLDOMNodeList(Node.SelectNodes(queryString)); }

@@ -19,7 +19,7 @@ namespace SharePointProvider.Tests
         [InlineData("GetSite", "", "<Groups><Group ID=\"4\" Name=\"Team Editors\" Description=\"Edit the team's pages\" OwnerID=\"1\" OwnerIsUser=\"True\"><Users><User ID=\"1\" LoginName=\"SP\\alice\"")]
         [InlineData("GetSiteAndWeb", "", "<site>" + Team + "</site><web>" + Team + "</web>")]
         [InlineData("GetWeb", "", "<Role ID=\"6\" Name=\"Contributor\" Description=\"Can add content to existing document libraries and lists.\" Mask=\"138612807\"><Users><User ID=\"2\" LoginName=\"SP\\bob\"")]
-        [InlineData("QueryListItems", "<list>Announcements</list><rowLimit>5</rowLimit><Where><BeginsWith><FieldRef Name=\"Title\" /><Value Type=\"Text\">Wel</Value></BeginsWith></Where><ViewFields><FieldRef Name=\"Body\" /></ViewFields>", "data ItemCount=\"1\"><row ows_ID=\"1\" ows_Body=\"Welcome to the team site.\" /></")]
+        [InlineData("QueryListItems", "<list>Announcements</list><rowLimit>5</rowLimit><Where><BeginsWith><FieldRef Name=\"Title\" /><Value Type=\"Text\">Wel</Value></BeginsWith></Where><ViewFields><FieldRef Name=\"Body\" /></ViewFields>", "rs:data ItemCount=\"1\"><z:row ows_ID=\"1\" ows_Body=\"Welcome to the team site.\" /></rs:data>")]
         [InlineData("GetWebs", "", "<Webs><Web Url=\"" + Team + "/projects\" Title=\"Projects\" /></Webs>")]
         [InlineData("GetAllSubWebs", "", "<Web Url=\"" + Team + "/projects/alpha\" Title=\"Alpha\" /></Webs>")]
         [InlineData("GetListTemplates", "", "<ListTemplate Name=\"doclib\" DisplayName=\"Document Library\" Type=\"101\"")]
