@@ -165,11 +165,12 @@ namespace DnsManagement.Tests
         [InlineData("CNAME", "ftp", "PrimaryName", "www.rr.test")]
         public void CreateAndGetResourceRecord(string type, string name, string property, string value)
         {
-            if (type == "A") Zone("rr.test");
-            string owner = name == "" ? "rr.test" : name + ".rr.test";
-            if (type == "MX") Record("rr.test", type, owner, property, value, "Preference", "10");
-            else Record("rr.test", type, owner, property, value);
-            DnsPropertyTree r = GetRecord("rr.test", type, name);
+            string zone = type.ToLower() + ".rr.test";
+            Zone(zone);
+            string owner = name == "" ? zone : name + "." + zone;
+            if (type == "MX") Record(zone, type, owner, property, value, "Preference", "10");
+            else Record(zone, type, owner, property, value);
+            DnsPropertyTree r = GetRecord(zone, type, name);
             Assert.Equal(value, r.GetValue(property));
             Assert.Equal(owner, r.GetValue("OwnerName"));
         }
