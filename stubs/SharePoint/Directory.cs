@@ -66,9 +66,10 @@ namespace SharePointStandIn
         public static List<XmlElement> Of(XmlElement holder, string tag)
         {
             List<XmlElement> l = new List<XmlElement>();
+            XmlElement site = Site;
             foreach (XmlElement m in Store.All(holder, "Member"))
             {
-                XmlElement e = Store.Find(Site, tag, "ID", m.GetAttribute("ID"));
+                XmlElement e = Store.Find(site, tag, "ID", m.GetAttribute("ID"));
                 if (e != null) l.Add(e);
             }
             return l;

@@ -154,14 +154,10 @@ namespace SharePointStandIn
         }
 
         // Members of a role or group as <name><tag .../></name>, e.g. <Users><User ID=".." LoginName=".."/></Users>
-        internal static string Members(XmlElement site, XmlElement holder, string name, string tag)
+        private static string MemberList(XmlElement holder, string name, string tag)
         {
             XmlElement r = new XmlDocument().CreateElement(name);
-            foreach (XmlElement m in Store.All(holder, "Member"))
-            {
-                XmlElement e = Store.Find(site, tag, "ID", m.GetAttribute("ID"));
-                if (e != null) Store.Copy(r, e);
-            }
+            foreach (XmlElement e in Members.Of(holder, tag)) Store.Copy(r, e);
             return r.OuterXml;
         }
 
@@ -261,7 +257,7 @@ namespace SharePointStandIn
                 foreach (XmlElement e in Store.All(site, "Group"))
                 {
                     Store.Copy(groups, e);
-                    g.Add(Members(site, e, "Users", "User"));
+                    g.Add(MemberList(e, "Users", "User"));
                 }
                 strGroups = groups.OuterXml;
                 vGroups = g.ToArray();
@@ -287,7 +283,7 @@ namespace SharePointStandIn
         {
             lock (Store.Lock)
             {
-                XmlElement web = Store.Web, site = Store.SiteOf(web);
+                XmlElement web = Store.Web;
                 DateTime t = Store.Time(web);
                 sWebMetadata = new _sWebMetadata { LastModified = t, LastModifiedForceRecrawl = t, WebID = web.GetAttribute("WebID"), Title = web.GetAttribute("Title"), Description = web.GetAttribute("Description"), Author = web.GetAttribute("Author"), Language = uint.Parse(web.GetAttribute("Language")), InheritedSecurity = web.ParentNode.Name == "Web", ValidSecurityInfo = true, Permissions = Permissions(web) };
                 List<_sWebWithTime> w = new List<_sWebWithTime>();
@@ -302,8 +298,8 @@ namespace SharePointStandIn
                 foreach (XmlElement r in Store.All(web, "Role"))
                 {
                     Store.Copy(roles, r);
-                    ru.Add(Members(site, r, "Users", "User"));
-                    rg.Add(Members(site, r, "Groups", "Group"));
+                    ru.Add(MemberList(r, "Users", "User"));
+                    rg.Add(MemberList(r, "Groups", "Group"));
                 }
                 strRoles = roles.OuterXml;
                 vRolesUsers = ru.ToArray();
