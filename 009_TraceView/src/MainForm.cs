@@ -203,19 +203,13 @@ namespace TraceView
 			return (TraceController) Activator.CreateInstance(Type.GetType(type, true));
 		}
 
-		void ForEachController(string what)
+		void ForEachController(Action<TraceController> command)
 		{
 			foreach (TraceController controller in m_controllers)
 			{
 				try
 				{
-					switch (what)
-					{
-						case "Start": controller.Start(); break;
-						case "Stop": controller.Stop(); break;
-						case "Pause": controller.Pause(); break;
-						case "Resume": controller.Resume(); break;
-					}
+					command(controller);
 				}
 				catch (Exception e)
 				{
@@ -224,10 +218,10 @@ namespace TraceView
 			}
 		}
 
-		private void buttonStart_Click(object sender, EventArgs e) { ForEachController("Start"); }
-		private void buttonStop_Click(object sender, EventArgs e) { ForEachController("Stop"); }
-		private void buttonPause_Click(object sender, EventArgs e) { ForEachController("Pause"); }
-		private void buttonResume_Click(object sender, EventArgs e) { ForEachController("Resume"); }
+		private void buttonStart_Click(object sender, EventArgs e) { ForEachController(c => c.Start()); }
+		private void buttonStop_Click(object sender, EventArgs e) { ForEachController(c => c.Stop()); }
+		private void buttonPause_Click(object sender, EventArgs e) { ForEachController(c => c.Pause()); }
+		private void buttonResume_Click(object sender, EventArgs e) { ForEachController(c => c.Resume()); }
 
 		private void buttonOptions_Click(object sender, EventArgs e)
 		{
