@@ -5,6 +5,7 @@
 // ProcInfo.LoadFromStreamer reads them) is raised once through TraceEvent from a worker thread.
 // Pause holds the place until Resume; Stop and DetachFromServer stop following.
 using System;
+using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Text;
@@ -97,7 +98,7 @@ namespace TraceControllerStandIn
 		{
 			while (true)
 			{
-				string records = null;
+				List<string> records = null;
 				lock (m_lock)
 				{
 					if (!m_running)
@@ -106,7 +107,7 @@ namespace TraceControllerStandIn
 						records = ReadRecords((string)file);
 				}
 				if (records != null)
-					foreach (string record in records.Split(new char[] { '\0' }, StringSplitOptions.RemoveEmptyEntries))
+					foreach (string record in records)
 					{
 						_ITraceControllerEvents_TraceEventEventHandler handler = TraceEvent;
 						if (handler != null)
@@ -117,7 +118,7 @@ namespace TraceControllerStandIn
 			}
 		}
 
-		string ReadRecords(string file)
+		List<string> ReadRecords(string file)
 		{
 			using (FileStream fs = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
 			{
@@ -133,11 +134,21 @@ namespace TraceControllerStandIn
 				if (end == -1)
 					return null;
 				m_pos += end + 1;
+				List<string> records = new List<string>();
 				StringBuilder sb = new StringBuilder();
 				using (StringReader reader = new StringReader(Encoding.UTF8.GetString(data, 0, end + 1)))
 					for (string line; (line = reader.ReadLine()) != null; )
-						sb.Append(line).Append(line.IndexOf('\x04') != -1 ? "\0" : "\n");
-				return sb.ToString();
+					{
+						sb.Append(line);
+						if (line.IndexOf('\x04') == -1)
+							sb.Append('\n');
+						else
+						{
+							records.Add(sb.ToString());
+							sb.Length = 0;
+						}
+					}
+				return records;
 			}
 		}
 	}
