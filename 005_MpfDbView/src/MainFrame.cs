@@ -1338,7 +1338,7 @@ namespace MpfDbView
 			// Mono lays out no header for a hidden list view whose columns were rebuilt (Apply or Load Defaults on the
 			// Settings tab): the headers are laid out again when the list is shown.
 			foreach (ListView listView in new ListView[] { this.listViewBMBatch, this.listViewBMAction })
-				listView.VisibleChanged += delegate(object o, EventArgs a) { if (((ListView) o).Visible) { ((ListView) o).BeginUpdate(); ((ListView) o).EndUpdate(); } };
+				listView.VisibleChanged += delegate { if (listView.Visible) { listView.BeginUpdate(); listView.EndUpdate(); } };
 		}
 
 		private void restoreSettings()
