@@ -112,6 +112,9 @@ namespace System.Management
             return c;
         }
 
+        // The record type a MicrosoftDNS_<T>Type class stands for, e.g. "MX".
+        public string RecordType { get { return Name.Substring(13, Name.Length - 17); } }
+
         public bool Is(WmiClass other) { return this == other || (Parent != null && Parent.Is(other)); }
 
         public List<WmiMember> Method(string name)
@@ -294,7 +297,7 @@ namespace System.Management
             IPAddress ip;
             if (cls.Name == "MicrosoftDNS_AType" && !(IPAddress.TryParse((string)p("IPAddress"), out ip) && ip.AddressFamily == Net.Sockets.AddressFamily.InterNetwork))
                 throw new ManagementException("Invalid parameter: IPAddress");
-            WmiEntity r = NewRecord(server, cls.Name.Substring(13, cls.Name.Length - 17), zoneName, owner);
+            WmiEntity r = NewRecord(server, cls.RecordType, zoneName, owner);
             foreach (WmiMember m in cls.Method("CreateInstanceFromPropertyData"))
                 if (p(m.Name) != null) r[m.Name] = p(m.Name);
             Add(r);
@@ -313,7 +316,7 @@ namespace System.Management
         {
             if (!r.Class.Is(WmiClass.Record)) return;
             r["RecordData"] = string.Join(" ", r.Class.Own.Select(m => r.Text(m.Name)));
-            r["TextRepresentation"] = r.Text("OwnerName") + " IN " + r.Class.Name.Substring(13, r.Class.Name.Length - 17) + " " + r.Text("RecordData");
+            r["TextRepresentation"] = r.Text("OwnerName") + " IN " + r.Class.RecordType + " " + r.Text("RecordData");
         }
     }
 }
