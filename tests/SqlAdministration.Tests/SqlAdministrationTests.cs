@@ -178,6 +178,7 @@ namespace SqlAdministration.Tests
                 Request("GrantDBAccess", "<name>gina</name><database>Shop</database>"),
                 Request("AddUserToRole", "<name>gina</name><role>db_owner</role><database>Shop</database>"),
                 Request("GrantLogin", "<loginName>CORP\\hal</loginName>"),
+                Request("ListAllDatabases", ""), // no Rollback handler: nothing to undo
                 Request("DropLogin", "<name>nobody</name>"),
             };
             var args = new[] { typeof(Microsoft.Provisioning.Providers.SqlAdministration).Assembly.Location,
