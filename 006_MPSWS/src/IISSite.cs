@@ -72,6 +72,8 @@ namespace MPSWS {
 			tmpXml.LoadXml("<import>" + keyAndPropertiesXml  + "</import>");
 			newNode = requestXml.ImportNode(tmpXml.SelectSingleNode("/import/key"), true);
 			dataNode.AppendChild(newNode);
+			newNode = requestXml.ImportNode(tmpXml.SelectSingleNode("/import/properties"), true);
+			dataNode.AppendChild(newNode);
 
 			if (preferredDomainController.Length > 0)
 				util.AddNode(dataNode, "preferredDomainController", preferredDomainController);

@@ -305,9 +305,10 @@ namespace MPSWS.Tests
 		public void IISSite_CreateSiteImportsTheGivenFragments()
 		{
 			XmlElement r = Soap<IISSite>("IISSite.asmx", "CreateSite", "<contentDirXml>&lt;contentDir value=\"c\"/&gt;</contentDirXml><logDirXml>&lt;logDir value=\"l\"/&gt;</logDirXml>"
-				+ "<keyAndPropertiesXml>&lt;key&gt;&lt;path value=\"/\"/&gt;&lt;/key&gt;&lt;properties/&gt;</keyAndPropertiesXml><preferredDomainController>dc1</preferredDomainController>"
+				+ "<keyAndPropertiesXml>&lt;key&gt;&lt;path value=\"/\"/&gt;&lt;/key&gt;&lt;properties&gt;&lt;property name=\"AutoStart\" value=\"True\"/&gt;&lt;/properties&gt;</keyAndPropertiesXml><preferredDomainController>dc1</preferredDomainController>"
 				+ "<sendCredentials>false</sendCredentials>");
-			Assert.Equal("contentDir,logDir,key,preferredDomainController", Names(LastRequest().SelectSingleNode("request/data")));
+			Assert.Equal("contentDir,logDir,key,properties,preferredDomainController", Names(LastRequest().SelectSingleNode("request/data")));
+			Assert.Equal("AutoStart", ((XmlElement)LastRequest().SelectSingleNode("request/data/properties/property")).GetAttribute("name"));
 			Assert.Equal("/", ((XmlElement)r.SelectSingleNode("*/response/data/key/path")).GetAttribute("value"));
 		}
 	}
