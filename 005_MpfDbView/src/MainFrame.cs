@@ -1852,10 +1852,8 @@ namespace MpfDbView
 
 		private void OnGetTranServerList(object sender, System.EventArgs e)
 		{
-			// This reads the saved ConfigServer setting. saveSettings copies the text box into it
-			// only when the frame closes.
-			string strServer = this.extractServer(Settings.options.ConfigServer);
-			string strDatabase = this.extractDatabase(Settings.options.ConfigServer);
+			string strServer = this.extractServer(this.textBoxConfigServer.Text);
+			string strDatabase = this.extractDatabase(this.textBoxConfigServer.Text);
 			string strUser = "";
 			string strPassword = "";
 

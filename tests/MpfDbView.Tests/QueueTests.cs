@@ -15,6 +15,12 @@ namespace MpfDbView.Tests
 		public void GetTranServerListListsTheActiveServerAndConnectsToIt()
 		{
 			MainFrame frame = Fresh();
+			// the config server typed in the box, not the one saved at the last close
+			Field<TextBox>(frame, "textBoxConfigServer").Text = "(local).NoConfig";
+			Func<string> box = Answer("Load Transaction Server List", DialogResult.OK);
+			Click(frame, "OnGetTranServerList");
+			Assert.Contains("noconfig", box());
+			Field<TextBox>(frame, "textBoxConfigServer").Text = "(local).MPFConfig";
 			Click(frame, "OnGetTranServerList");
 			Assert.Equal(new[] { "localhost.MPFTranLogData" }, Texts(Field<ListBox>(frame, "listBoxTranServer").Items));
 			Assert.Equal("localhost.MPFTranLogData", Settings.options.CurrentTranServer);
