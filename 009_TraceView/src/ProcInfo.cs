@@ -89,8 +89,9 @@ foreach(ItemInfo kv in Items)
 {
 	ee = x.CreateElement("value");
 	ee.SetAttribute("name",kv.m_name);
-	// Values are inserted as markup, not text, so a value that is not well-formed XML throws here.
-	ee.InnerXml = kv.m_value;
+	// Values are inserted as markup; a value that is not well-formed XML is kept as text.
+	try { ee.InnerXml = kv.m_value; }
+	catch( XmlException ) { ee.InnerText = kv.m_value; }
 	e.AppendChild(ee);
 }
 return x.OuterXml;

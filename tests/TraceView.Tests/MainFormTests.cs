@@ -124,6 +124,16 @@ public class MainFormTests : IDisposable
 	}
 
 	[Fact]
+	public void AValueThatIsNotXmlIsShownAsTextAndLaterRecordsGoOn()
+	{
+		MainForm form = Open();
+		Append(m_server, Record("REQ", "user=bob", "Request begins"), Record("CALL", "query=select 1 where a<b", "enter outer"),
+			Record("CALL", "rows=0", "leave"), Record("REQ", "status=200", "Request ends"));
+		Assert.True(Pump(() => form.m_root.Nodes.Count == 1 && form.m_root.Nodes[0].Text == "Request - done"), Dump(form.m_root));
+		Assert.Equal("Call select 1 where a<b", form.m_root.Nodes[0].Nodes[0].Text);
+	}
+
+	[Fact]
 	public void SelectedNodesPageHoldsItsItems()
 	{
 		MainForm form = Open();
