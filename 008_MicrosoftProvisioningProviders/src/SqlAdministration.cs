@@ -188,6 +188,18 @@ namespace Microsoft.Provisioning.Providers
             // build the connection parameters
             BuildConnection(serverName, "", sqlUserName, sqlUserPass);
 
+            // read the file as it is before the change, for the rollback
+            ReadDatabaseFiles(executeData, databaseName);
+            MSXML2.IXMLDOMNode fileNode = executeData.selectSingleNode("dataFile");
+            if (String.Compare(GetOptionalElementValue(fileNode, "logicalName"), logicalName.Trim(), true, CultureInfo.InvariantCulture) != 0)
+            {
+                fileNode = executeData.selectSingleNode("logFile");
+            }
+            string oldLogicalName   = GetOptionalElementValue(fileNode, "logicalName");
+            string oldFilePath      = GetOptionalElementValue(fileNode, "filePath");
+            string oldFileMaxSize   = GetOptionalElementValue(fileNode, "fileMaxSize");
+            string oldFileGrowth    = GetOptionalElementValue(fileNode, "fileGrowth");
+
             // modify the database file
             ModifyDatabaseFile( executeData, 
                                 databaseName,
@@ -199,17 +211,19 @@ namespace Microsoft.Provisioning.Providers
                                 fileGrowth);
 
 
-            // set the rollback data
+            // set the rollback data: the file, by the name the change left it with, gets back its
+            // name (when renamed), path, max size and growth; a size cannot shrink, so it stays.
+            // sp_HelpDB reports sizes as "1024 KB", which the statement takes as 1024KB.
             ProviderHelper.SetRollbackData("name", databaseName);
             ProviderHelper.SetRollbackData("serverName", serverName);
             ProviderHelper.SetRollbackData("sqlUserName", sqlUserName);
             ProviderHelper.SetRollbackData("sqlUserPass", sqlUserPass);
-            ProviderHelper.SetRollbackData("logicalName", logicalName);
-            ProviderHelper.SetRollbackData("newLogicalName", newLogicalName);
-            ProviderHelper.SetRollbackData("filePath", filePath);
-            ProviderHelper.SetRollbackData("fileSize", fileSize);
-            ProviderHelper.SetRollbackData("fileMaxSize", fileMaxSize);
-            ProviderHelper.SetRollbackData("fileGrowth", fileGrowth);
+            ProviderHelper.SetRollbackData("logicalName", GetOptionalElementValue(fileNode, "logicalName"));
+            ProviderHelper.SetRollbackData("newLogicalName", newLogicalName.Length > 0 ? oldLogicalName : "");
+            ProviderHelper.SetRollbackData("filePath", oldFilePath);
+            ProviderHelper.SetRollbackData("fileSize", "");
+            ProviderHelper.SetRollbackData("fileMaxSize", oldFileMaxSize.Replace(" ", ""));
+            ProviderHelper.SetRollbackData("fileGrowth", oldFileGrowth.Replace(" ", ""));
         }
 
 
@@ -1396,6 +1410,16 @@ namespace Microsoft.Provisioning.Providers
 
             RunSQLCommandString(sb.ToString());
 
+            ReadDatabaseFiles(executeData, databaseName);
+        }
+
+
+
+        /// <summary>
+        ///  Writes the database's files, as sp_HelpDB lists them, into the dataFile and logFile of the request
+        /// </summary>
+        private void ReadDatabaseFiles(MSXML2.IXMLDOMNode executeData, string databaseName)
+        {
             // refresh the logical db names on the dbfile parameters -- bug 245538
 
             SqlParameter[] spParameterArray;

@@ -181,6 +181,15 @@ namespace SqlAdministration.Tests
                 Request("ListAllDatabases", ""), // no Rollback handler: nothing to undo
                 Request("DropLogin", "<name>nobody</name>"),
             };
+            Assert.Equal("Step " + Path.Combine(folder, "step6.xml") + " failed: 'nobody' is not a valid login or you do not have permission.", RunFailing(steps));
+            Assert.DoesNotContain("Shop", Databases());
+            Assert.Contains("Login failed", Fails("ListAllDatabases", As("gina", "pw")));
+            Run("GrantLogin", "<loginName>CORP\\hal</loginName>");
+        }
+
+        // Runs the steps as one request through MpfHost, whose last step fails; returns what it wrote to stderr.
+        private string RunFailing(params string[] steps)
+        {
             var args = new[] { typeof(Microsoft.Provisioning.Providers.SqlAdministration).Assembly.Location,
                 typeof(Microsoft.Provisioning.Providers.SqlAdministration).FullName }.ToList();
             for (int i = 0; i < steps.Length; i++)
@@ -203,10 +212,23 @@ namespace SqlAdministration.Tests
                 Console.SetError(error);
             }
             Assert.Equal(1, result);
-            Assert.Equal("Step " + args.Last() + " failed: 'nobody' is not a valid login or you do not have permission.", errors.ToString().Trim());
-            Assert.DoesNotContain("Shop", Databases());
-            Assert.Contains("Login failed", Fails("ListAllDatabases", As("gina", "pw")));
-            Run("GrantLogin", "<loginName>CORP\\hal</loginName>");
+            return errors.ToString().Trim();
+        }
+
+        [Fact]
+        public void ARolledBackModifyDatabaseFileSetsTheFileBackButForItsSize()
+        {
+            string mdf = Path.Combine(folder, "Shop.mdf"), ldf = Path.Combine(folder, "Shop.ldf");
+            Run("CreateDatabase", "<name>Shop</name><dataFile><logicalName>Shop_data</logicalName><filePath>" + mdf + "</filePath><fileMaxSize>50MB</fileMaxSize>"
+                + "<fileGrowth>1MB</fileGrowth></dataFile><logFile><logicalName>Shop_log</logicalName><filePath>" + ldf + "</filePath></logFile>");
+            Assert.EndsWith("failed: 'nobody' is not a valid login or you do not have permission.", RunFailing(
+                Request("ModifyDatabaseFile", "<name>Shop</name><logicalName>Shop_data</logicalName><newLogicalName>Shop_main</newLogicalName><filePath>"
+                    + mdf + ".new</filePath><fileSize>10MB</fileSize><fileMaxSize>Unlimited</fileMaxSize><fileGrowth>10%</fileGrowth>"),
+                Request("ModifyDatabaseFile", "<name>Shop</name><logicalName>Shop_log</logicalName><fileMaxSize>90MB</fileMaxSize><fileGrowth>2MB</fileGrowth>"),
+                Request("DropLogin", "<name>nobody</name>")));
+            IXMLDOMNode data = Run("ModifyDatabaseFile", "<name>Shop</name><logicalName>Shop_log</logicalName><fileSize>2MB</fileSize>");
+            Assert.Equal(new[] { "Shop_data", mdf, "10240 KB", "51200 KB", "1024 KB" }, File(data, "dataFile"));
+            Assert.Equal(new[] { "Shop_log", ldf, "2048 KB", "Unlimited", "10%" }, File(data, "logFile"));
         }
     }
 }
