@@ -1392,6 +1392,11 @@ namespace Microsoft.Provisioning.Providers
                 DnsManagement dnsManager = CreateRemoteDnsObject(serverIdentifier, userName, password);
                 Trace.WriteLine("RemoteDnsObject dnsManager created");
 
+                // the record before the change holds the values the rollback sets back
+                dnsManager.GetResourceRecord(serverIdentifier, userName, password, zoneName, rrType, rrName, debugLevel, GetOptionalXmlString(executeDataNode, @"properties/recordCurrent"), out operationStatus, out outputProperties);
+                DOMDocument recordBefore = new DOMDocumentClass();
+                recordBefore.loadXML(outputProperties);
+
                 // make method call to component here
                 Trace.WriteLine("Calling remote object");
                 dnsManager.ModifyResourceRecord(serverIdentifier, userName, password, zoneName, rrType, rrName, commitFlag, debugLevel, propertyTree, out operationStatus, out outputProperties);
@@ -1432,8 +1437,21 @@ namespace Microsoft.Provisioning.Providers
                 ProviderHelper.SetRollbackData(@"debugLevel", debugLevel);
                 Trace.WriteLine("debugLevel: " + debugLevel);
 
-                // The rollback only has this input tree, not the record's earlier state, so
-                // ModifyResourceRecordRollback re-applies the same modification.
+                // The rollback selects the record by the request's filters with the values set here,
+                // and sets back the values these properties had before the change.
+                DOMDocument request = new DOMDocumentClass();
+                request.loadXML(propertyTree);
+                string recordCurrent = "";
+                string recordUpdate = "";
+                foreach (IXMLDOMNode property in request.selectNodes(@"properties/recordCurrent/property[not(@name = ../../recordUpdate/property/@name)] | properties/recordUpdate/property"))
+                {
+                    recordCurrent += property.xml;
+                }
+                foreach (IXMLDOMNode property in request.selectNodes(@"properties/recordUpdate/property"))
+                {
+                    recordUpdate += recordBefore.selectSingleNode(@"properties/property[@name='" + ((IXMLDOMElement)property).getAttribute("name") + "']").xml;
+                }
+                propertyTree = "<properties><recordCurrent>" + recordCurrent + "</recordCurrent><recordUpdate>" + recordUpdate + "</recordUpdate></properties>";
                 ProviderHelper.SetRollbackData(@"propertyTree", propertyTree);
                 Trace.WriteLine("propertyTree: " + propertyTree);
 
@@ -1517,8 +1535,6 @@ namespace Microsoft.Provisioning.Providers
 
                 // pass the values out to the COM wrapper
                 Trace.WriteLine("Calling remote Object");
-                // The same propertyTree is applied again, so the record ends up as the execute
-                // left it and is not restored.
                 dnsManager.ModifyResourceRecord(serverIdentifier, userName, password, zoneName, rrType, rrName, commitFlag, debugLevel, propertyTree, out operationStatus, out outputProperties);
                 Trace.WriteLine("Returning from remote object");
                 // place returned values (out parameters) in the output XML...

@@ -185,6 +185,20 @@ namespace DnsProvider.Tests
             Assert.Equal(paused, ZoneProperty(zone, "Paused"));
         }
 
+        [Fact]
+        public void FailingStepSetsTheModifiedRecordBack()
+        {
+            List<XmlDocument> r; string err;
+            Assert.Equal(0, Run(out r, out err, Step("CreateDNSZone", Zone("mod.test") + "<zoneType>primary</zoneType>"),
+                Step("CreateResourceRecord", Record("mod.test", "A", "www", "IPAddress", "10.0.0.6"))));
+            Assert.Equal(1, Run(out r, out err, Step("ModifyResourceRecord", Zone("mod.test") + "<rrType>MicrosoftDNS_AType</rrType><rrName>www</rrName><properties><recordCurrent>"
+                + "<property name=\"IPAddress\">10.0.0.6</property></recordCurrent><recordUpdate><property name=\"IPAddress\">10.0.0.66</property></recordUpdate></properties>"),
+                Step("GetDNSZone", Zone("missing.test"))));
+            Assert.DoesNotContain("Rollback of step", err);
+            Assert.Equal(0, Run(out r, out err, Step("GetResourceRecord", Zone("mod.test") + "<rrType>MicrosoftDNS_AType</rrType><rrName>www</rrName>")));
+            Assert.Equal("10.0.0.6", Value(r[0], "properties/property[@name='IPAddress']"));
+        }
+
         [Theory]
         [InlineData("GetDNSZone", "", "The required element 'zoneName' is missing")]
         [InlineData("CreateDNSZone", "<zoneName>a.test</zoneName><zoneType/>", "The required element 'zoneType' must not be empty")]
