@@ -317,6 +317,10 @@ namespace Microsoft.Provisioning.Providers
                 DnsManagement dnsManager = CreateRemoteDnsObject(serverIdentifier, userName, password);
                 Trace.WriteLine("RemoteDNSObject dnsManager created");
 
+                // the zone before the reset holds the settings the rollback sets back
+                string zoneBefore;
+                dnsManager.GetDNSZone(serverIdentifier, userName, password, zoneName, debugLevel, propertyTree, out operationStatus, out zoneBefore);
+
                 // pass the values out to the COM wrapper
                 Trace.WriteLine("Calling Remote object");
                 dnsManager.ResetSecondaries(serverIdentifier, userName, password, zoneName, debugLevel, propertyTree, out operationStatus);
@@ -343,10 +347,10 @@ namespace Microsoft.Provisioning.Providers
                 ProviderHelper.SetRollbackData(@"debugLevel", debugLevel);
                 Trace.WriteLine("Rollback Data - debugLevel: " + debugLevel);
 
-                // The rollback re-sends this same propertyTree, so ResetSecondariesRollback
-                // repeats the requested change instead of restoring the earlier secondaries.
-                ProviderHelper.SetRollbackData(@"propertyTree", propertyTree);
-                Trace.WriteLine("Rollback Data - propertyTree: " + propertyTree);
+                // The zone's properties from before the reset: ResetSecondariesRollback sends back
+                // their SecureSecondaries, Notify, SecondaryServers and NotifyServers.
+                ProviderHelper.SetRollbackData(@"propertyTree", zoneBefore);
+                Trace.WriteLine("Rollback Data - propertyTree: " + zoneBefore);
 
                 // terminate tracing
                 Trace.WriteLine("Exiting ResetSecondariesExecute method");
@@ -413,8 +417,6 @@ namespace Microsoft.Provisioning.Providers
 
                 // pass the values out to the COM wrapper
                 Trace.WriteLine("Calling the remote object");
-                // The same tree that the execute sent is used here; nothing captured the zone's
-                // state before the change.
                 dnsManager.ResetSecondaries(serverIdentifier, userName, password, zoneName, debugLevel, propertyTree, out operationStatus);
                 Trace.WriteLine("Returning from the remote object");
                 // place returned values (out parameters) in the output XML...

@@ -199,6 +199,19 @@ namespace DnsProvider.Tests
             Assert.Equal("10.0.0.6", Value(r[0], "properties/property[@name='IPAddress']"));
         }
 
+        [Fact]
+        public void FailingStepSetsTheSecondariesBack()
+        {
+            List<XmlDocument> r; string err;
+            Func<string, string, string> reset = (secure, servers) => Step("ResetSecondaries", Zone("sec.test") + "<properties><property name=\"SecureSecondaries\">"
+                + secure + "</property><property name=\"Notify\">1</property><property name=\"SecondaryServers\">" + servers + "</property></properties>");
+            Assert.Equal(0, Run(out r, out err, Step("CreateDNSZone", Zone("sec.test") + "<zoneType>primary</zoneType>"), reset("2", "<value>10.0.0.7</value><value>10.0.0.8</value>")));
+            Assert.Equal(1, Run(out r, out err, reset("1", "<value>10.0.0.9</value>"), Step("GetDNSZone", Zone("missing.test"))));
+            Assert.DoesNotContain("Rollback of step", err);
+            Assert.Equal("2", ZoneProperty("sec.test", "SecureSecondaries"));
+            Assert.Equal("10.0.0.710.0.0.8", ZoneProperty("sec.test", "SecondaryServers"));
+        }
+
         [Theory]
         [InlineData("GetDNSZone", "", "The required element 'zoneName' is missing")]
         [InlineData("CreateDNSZone", "<zoneName>a.test</zoneName><zoneType/>", "The required element 'zoneType' must not be empty")]
