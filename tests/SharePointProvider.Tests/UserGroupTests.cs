@@ -60,6 +60,8 @@ namespace SharePointProvider.Tests
             "GetPermissions", "<name>Announcements</name><type>List</type>" }, "<Users><User LoginName=\"SP\\bob\" PermissionMask=\"5\" /></Users><Groups><Group GroupName=\"Team Editors\" PermissionMask=\"1\" /></Groups><Roles><Role RoleName=\"Contributor\"", true)]
         [InlineData(new[] { "UpdateWebPermissions", "<Permissions><Users/><Groups/><Roles><Role RoleName=\"Reader\" PermissionMask=\"7\"/><Role RoleName=\"Contributor\" PermissionMask=\"3\"/></Roles></Permissions>",
             "GetPermissions", "<name>" + Team + "</name><type>Web</type>" }, "<Roles><Role RoleName=\"Reader\" PermissionMask=\"7\" /><Role RoleName=\"Contributor\" PermissionMask=\"3\" />", true)]
+        [InlineData(new[] { "UpdateWebPermissions", "<Permissions><Users><User LoginName=\"SP\\carol\" PermissionMask=\"5\"/></Users><Groups><Group GroupName=\"Team Editors\" PermissionMask=\"3\"/></Groups><Roles/></Permissions>",
+            "GetPermissions", "<name>" + Team + "</name><type>Web</type>" }, "<Users><User LoginName=\"SP\\carol\" PermissionMask=\"5\" /></Users><Groups><Group GroupName=\"Team Editors\" PermissionMask=\"3\" /></Groups>", true)]
         [InlineData(new[] { "AddGroup", "<groupName>Temp</groupName><ownerId>Team Editors</ownerId><ownerType>group</ownerType><defaultUserLoginName>SP\\bob</defaultUserLoginName><description>Short-lived</description>",
             "RemoveGroup", "<groupName>Temp</groupName>", "AddRole", "<roleName>Temp</roleName><description>Short-lived</description><permissionMask>1</permissionMask>", "RemoveRole", "<roleName>Temp</roleName>",
             "GetGroupsFromUser", "<userLoginName>SP\\bob</userLoginName>", "GetRolesFromWeb", "" }, "Temp", false)]

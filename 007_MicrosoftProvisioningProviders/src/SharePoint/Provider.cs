@@ -293,11 +293,17 @@ namespace Microsoft.Provisioning.Providers.SharePoint
 
         public void SetListPermissions_Rollback(XmlElement executeData, ref string[] rollbackData, string target)
         {
+            RollbackPermissions(rollbackData, target, Provider.List);
+        }
+
+        // Undoes a PermissionState's change to a list or web (type) from its RollbackData.
+        private static void RollbackPermissions(string[] rollbackData, string target, string type)
+        {
             Permissions svr = new Permissions(target);
             
-            // Layout read here: two strings and three collections. Strings[0] is the list name and
-            // Strings[1] the saved permissions XML. Collections[0..2] are group, role and user
-            // names, matching the group/role/user order used in SetListPermissions_Process.
+            // Layout read here: two strings and three collections. Strings[0] is the list name (or
+            // the web's URL) and Strings[1] the saved permissions XML. Collections[0..2] are group, role
+            // and user names, matching the group/role/user order used in SetListPermissions_Process.
             RollbackData rb = new RollbackData(2, 3, rollbackData);
             XmlDocument xdoc = new XmlDocument();
             xdoc.LoadXml(rb.Strings[1]);
@@ -305,19 +311,19 @@ namespace Microsoft.Provisioning.Providers.SharePoint
             // The saved collection is re-applied first. After that, the recorded names are removed
             // with the Try* calls, so an entry that is already gone does not stop the rest of the
             // rollback.
-            svr.AddPermissionCollection(rb.Strings[0], Provider.List, rightsNode);
+            svr.AddPermissionCollection(rb.Strings[0], type, rightsNode);
 
             foreach (string group in rb.Collections[0])
             {
-                svr.TryRemoveGroupPermission(rb.Strings[0], group);
+                svr.TryRemoveGroupPermission(rb.Strings[0], type, group);
             }
             foreach (string role in rb.Collections[1])
             {
-                svr.TryRemoveRolePermission(rb.Strings[0], role);
+                svr.TryRemoveRolePermission(rb.Strings[0], type, role);
             }
             foreach (string user in rb.Collections[2])
             {
-                svr.TryRemoveUserPermission(rb.Strings[0], user);
+                svr.TryRemoveUserPermission(rb.Strings[0], type, user);
             }
         }
 
@@ -325,8 +331,6 @@ namespace Microsoft.Provisioning.Providers.SharePoint
         {
             UpdateWebPermissions_Data data = new UpdateWebPermissions_Data();
             data.Read(executeData);
-            // rollbackData[0] holds the web's full permission XML from before the update.
-            rollbackData = new string[1];
 
             Permissions svr = new Permissions(target);
             XmlNode newPerms = EnsureNode(executeData, "Permissions");
@@ -335,21 +339,14 @@ namespace Microsoft.Provisioning.Providers.SharePoint
             // rollback copy.
             PermissionState state = new PermissionState(svr, newPerms, target, Provider.Web);
 
-            // Saved as OuterXml so the rollback can parse it back into a standalone document.
-            rollbackData[0] = state.Permissions.OuterXml;
+            rollbackData = state.RollbackData;
 
             svr.AddPermissionCollection(target, Provider.Web, newPerms);
         }
 
         public void UpdateWebPermissions_Rollback(XmlElement executeData, ref string[] rollbackData, string target)
         {
-            Permissions svr = new Permissions(target);
-
-            XmlDocument xdoc = new XmlDocument();
-            // Restores the web to the permission snapshot taken in UpdateWebPermissions_Process.
-            xdoc.LoadXml(rollbackData[0]);
-            XmlNode rightsNode = xdoc.DocumentElement;
-            svr.AddPermissionCollection(target, Provider.Web, rightsNode);
+            RollbackPermissions(rollbackData, target, Provider.Web);
         }
 
         public void EnumerateFolder_Process(XmlElement executeData, ref string[] rollbackData, string target)

@@ -15,22 +15,22 @@ namespace Microsoft.Provisioning.Providers.SharePoint.WebRefs {
         }
 
         #region Custom methods
-        // Removes one member's permission from a list; a member that has none is not an error.
-        public void TryRemoveGroupPermission(string listName, string group) {
-            TryRemovePermission(listName, group, "group");
+        // Removes one member's permission from a list or web (objectType); a member that has none is not an error.
+        public void TryRemoveGroupPermission(string objectName, string objectType, string group) {
+            TryRemovePermission(objectName, objectType, group, "group");
         }
 
-        public void TryRemoveRolePermission(string listName, string role) {
-            TryRemovePermission(listName, role, "role");
+        public void TryRemoveRolePermission(string objectName, string objectType, string role) {
+            TryRemovePermission(objectName, objectType, role, "role");
         }
 
-        public void TryRemoveUserPermission(string listName, string user) {
-            TryRemovePermission(listName, user, "user");
+        public void TryRemoveUserPermission(string objectName, string objectType, string user) {
+            TryRemovePermission(objectName, objectType, user, "user");
         }
 
-        private void TryRemovePermission(string listName, string name, string type) {
+        private void TryRemovePermission(string objectName, string objectType, string name, string type) {
             try {
-                this.RemovePermission(listName, "List", name, type);
+                this.RemovePermission(objectName, objectType, name, type);
             } catch (SoapException) {
             }
         }
