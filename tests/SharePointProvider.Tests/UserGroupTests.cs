@@ -52,6 +52,9 @@ namespace SharePointProvider.Tests
             "<groupName>Team Editors</groupName><Roles />|<userLoginName>SP\\bob</userLoginName><Groups />|<userLoginName>SP\\carol</userLoginName><Roles />", true)]
         [InlineData(new[] { "UpdateGroupInfo", "<groupName>Team Editors</groupName><newGroupName>Editors</newGroupName><ownerId>SP\\bob</ownerId><ownerType>user</ownerType><description>Renamed</description>",
             "GetGroupsFromSite", "" }, "<Group ID=\"4\" Name=\"Editors\" Description=\"Renamed\" OwnerID=\"2\" OwnerIsUser=\"True\" />", true)]
+        [InlineData(new[] { "AddGroup", "<groupName>Designers</groupName><ownerId>SP\\alice</ownerId><ownerType>user</ownerType><defaultUserLoginName>SP\\bob</defaultUserLoginName><description>Design</description>",
+            "UpdateGroupInfo", "<groupName>Designers</groupName><newGroupName>Artists</newGroupName><ownerId>SP\\alice</ownerId><ownerType>user</ownerType><description>Draw</description>",
+            "GetGroupsFromSite", "" }, "<Group Name=\"Artists\" Description=\"Draw\" OwnerID=\"1\" OwnerIsUser=\"True\" />", true)]
         [InlineData(new[] { "UpdateRoleInfo", "<roleName>Reader</roleName><newRoleName>Viewer</newRoleName><description>Views</description><permissionMask>1</permissionMask>",
             "GetRolesFromUser", "<userLoginName>SP\\carol</userLoginName>" }, "<Role ID=\"5\" Name=\"Viewer\" Description=\"Views\" Mask=\"1\" />", true)]
         [InlineData(new[] { "UpdateUserInfo", "<loginName>SP\\carol</loginName><name>Caroline</name><email>caroline@example.org</email><notes>renamed</notes>",

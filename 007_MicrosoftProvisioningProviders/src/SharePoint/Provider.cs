@@ -1306,7 +1306,7 @@ namespace Microsoft.Provisioning.Providers.SharePoint
             }
 
             // OwnerID alone cannot restore the owner. It is resolved to a login name among the
-            // group's users, or to a group name among the site's groups, depending on the owner
+            // site's users, or to a group name among the site's groups, depending on the owner
             // type.
             if (ownerIsUser)
             {
@@ -1314,11 +1314,8 @@ namespace Microsoft.Provisioning.Providers.SharePoint
 
                 try
                 {
-                    XmlNode userGroupInfo = svr.GetUserCollectionFromGroup(rollbackData[0]);
+                    XmlNode userGroupInfo = svr.GetUserCollectionFromSite();
                     Xmlns p = new Xmlns(userGroupInfo);
-                    // The owner is looked up by ID inside the group's own user list. If the owner
-                    // is not a member, SelectSingleNode returns null and the catch wraps the
-                    // failure.
                     string path = string.Format("ns:Users/ns:User[@ID='{0}']/@LoginName", onwerId);
                     userGroupInfo = userGroupInfo.SelectSingleNode(path, p);
                     rollbackData[2] = userGroupInfo.InnerXml;
