@@ -1318,12 +1318,56 @@ namespace Microsoft.Provisioning.Providers
 
             RunSQLCommandString(sb.ToString());
 
+            ReadDatabaseFiles(executeData, databaseName);
+        }
+
+
+
+
+        /// <summary>
+        ///  Modifies an existing database file (log or data)
+        /// </summary>
+        private void ModifyDatabaseFile(MSXML2.IXMLDOMNode executeData,
+                                        string databaseName, 
+                                        string logicalName,
+                                        string newLogicalName,
+                                        string filePath,
+                                        string fileSize,
+                                        string fileMaxSize,
+                                        string fileGrowth)
+        {
+            StringBuilder sb = new StringBuilder(400);
+
+            sb.AppendFormat("ALTER DATABASE {0}", QuoteIdentifier(databaseName));
+
+            // The file to change is chosen by its current logical name, which is required. Each
+            // other setting is added only when it was supplied.
+            sb.AppendFormat(" MODIFY FILE ( NAME={0}", QuoteIdentifier(logicalName));
+            sb.Append(AddToSQLString(newLogicalName,"NEWNAME"));
+            sb.Append(AddToSQLString(filePath,      "FILENAME"));
+            sb.Append(AddToSQLString(fileSize,      "SIZE",     false));
+            sb.Append(AddToSQLString(fileMaxSize,   "MAXSIZE",  false));
+            sb.Append(AddToSQLString(fileGrowth,    "FILEGROWTH",  false));
+            sb.Append(") ");
+
+            RunSQLCommandString(sb.ToString());
+
+            ReadDatabaseFiles(executeData, databaseName);
+        }
+
+
+
+        /// <summary>
+        ///  Writes the database's files, as sp_HelpDB lists them, into the dataFile and logFile of the request
+        /// </summary>
+        private void ReadDatabaseFiles(MSXML2.IXMLDOMNode executeData, string databaseName)
+        {
             // get the current logical dbname for extraction -- bug 245538
 
 
             SqlParameter[] spParameterArray;
 	        // The name is trimmed to match QuoteIdentifier, which also trims, so that the lookup
-	        // finds the database that was just created.
+	        // finds the database.
 	        spParameterArray = new SqlParameter[1];
             spParameterArray[0] = new SqlParameter("@dbname", SqlDbType.NVarChar, 128);
             spParameterArray[0].Value = databaseName.Trim();
@@ -1376,96 +1420,6 @@ namespace Microsoft.Provisioning.Providers
             // The reader from RunProcedure is never closed directly. Closing the connection here
             // ends the reader too, and the connection can then be opened again by the next call on
             // this instance.
-            databaseConnection.Close();
-        }
-
-
-
-
-        /// <summary>
-        ///  Modifies an existing database file (log or data)
-        /// </summary>
-        private void ModifyDatabaseFile(MSXML2.IXMLDOMNode executeData,
-                                        string databaseName, 
-                                        string logicalName,
-                                        string newLogicalName,
-                                        string filePath,
-                                        string fileSize,
-                                        string fileMaxSize,
-                                        string fileGrowth)
-        {
-            StringBuilder sb = new StringBuilder(400);
-
-            sb.AppendFormat("ALTER DATABASE {0}", QuoteIdentifier(databaseName));
-
-            // The file to change is chosen by its current logical name, which is required. Each
-            // other setting is added only when it was supplied.
-            sb.AppendFormat(" MODIFY FILE ( NAME={0}", QuoteIdentifier(logicalName));
-            sb.Append(AddToSQLString(newLogicalName,"NEWNAME"));
-            sb.Append(AddToSQLString(filePath,      "FILENAME"));
-            sb.Append(AddToSQLString(fileSize,      "SIZE",     false));
-            sb.Append(AddToSQLString(fileMaxSize,   "MAXSIZE",  false));
-            sb.Append(AddToSQLString(fileGrowth,    "FILEGROWTH",  false));
-            sb.Append(") ");
-
-            RunSQLCommandString(sb.ToString());
-
-            ReadDatabaseFiles(executeData, databaseName);
-        }
-
-
-
-        /// <summary>
-        ///  Writes the database's files, as sp_HelpDB lists them, into the dataFile and logFile of the request
-        /// </summary>
-        private void ReadDatabaseFiles(MSXML2.IXMLDOMNode executeData, string databaseName)
-        {
-            // refresh the logical db names on the dbfile parameters -- bug 245538
-
-            SqlParameter[] spParameterArray;
-	        spParameterArray = new SqlParameter[1];
-            spParameterArray[0] = new SqlParameter("@dbname", SqlDbType.NVarChar, 128);
-            spParameterArray[0].Value = databaseName.Trim();
-
-            // The same two result set layout is read here as in CreateDatabase. The file rows are
-            // refreshed after the ALTER, so that a changed logical name or path is written back
-            // into the request.
-            SqlDataReader dbReader = RunProcedure("sp_HelpDB", spParameterArray);
-
-            dbReader.NextResult();
-            dbReader.Read();
-
-            MSXML2.IXMLDOMDocument  outputData  = executeData.ownerDocument;
-            MSXML2.IXMLDOMElement   outputNode  = (MSXML2.IXMLDOMElement)executeData.selectSingleNode("dataFile");
-
-            if (outputNode == null)
-            {
-                outputNode = outputData.createElement("dataFile");
-                executeData.appendChild(outputNode);
-            }
-
-            AddOrUpdateNode(outputData, outputNode, "logicalName", dbReader["name"].ToString().Trim());
-            AddOrUpdateNode(outputData, outputNode, "filePath",    dbReader["filename"].ToString().Trim());
-            AddOrUpdateNode(outputData, outputNode, "fileSize",    dbReader["size"].ToString().Trim());
-            AddOrUpdateNode(outputData, outputNode, "fileMaxSize", dbReader["maxsize"].ToString().Trim());
-            AddOrUpdateNode(outputData, outputNode, "fileGrowth",  dbReader["growth"].ToString().Trim());
-
-            dbReader.Read();
-
-            outputNode  = (MSXML2.IXMLDOMElement)executeData.selectSingleNode("logFile");
-
-            if (outputNode == null)
-            {
-                outputNode = outputData.createElement("logFile");
-                executeData.appendChild(outputNode);
-            }
-
-            AddOrUpdateNode(outputData, outputNode, "logicalName", dbReader["name"].ToString().Trim());
-            AddOrUpdateNode(outputData, outputNode, "filePath",    dbReader["filename"].ToString().Trim());
-            AddOrUpdateNode(outputData, outputNode, "fileSize",    dbReader["size"].ToString().Trim());
-            AddOrUpdateNode(outputData, outputNode, "fileMaxSize", dbReader["maxsize"].ToString().Trim());
-            AddOrUpdateNode(outputData, outputNode, "fileGrowth",  dbReader["growth"].ToString().Trim());
-
             databaseConnection.Close();
         }
 
