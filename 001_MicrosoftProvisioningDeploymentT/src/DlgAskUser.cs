@@ -146,6 +146,7 @@ namespace Microsoft.Provisioning.DeploymentTool
 			this.Name = "DlgAskUser";
 			this.ShowInTaskbar = false;
 			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+			this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.DlgAskUser_FormClosed);
 			this.ResumeLayout(false);
 
 		}
@@ -167,6 +168,15 @@ namespace Microsoft.Provisioning.DeploymentTool
 			// The caller can tell a cancel apart through UiInfo without needing the dialog result.
 			info.canceled = true ;
 			DialogResult = DialogResult.Cancel ;
+		}
+
+		private void DlgAskUser_FormClosed(object sender, System.Windows.Forms.FormClosedEventArgs e)
+		{
+			// A close by the title-bar box is a cancel too.
+			if ( DialogResult != DialogResult.OK )
+			{
+				info.canceled = true ;
+			}
 		}
 	}
 }

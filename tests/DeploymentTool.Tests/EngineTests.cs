@@ -77,8 +77,8 @@ namespace DeploymentTool.Tests
 		[Fact]
 		public void AskUserWritesAnswerOrCancelBack()
 		{
-			UiInfo answered = new UiInfo(), canceled = new UiInfo(), told = new UiInfo();
-			answered.answer = canceled.answer = "";
+			UiInfo answered = new UiInfo(), canceled = new UiInfo(), told = new UiInfo(), closed = new UiInfo();
+			answered.answer = canceled.answer = closed.answer = "";
 			answered.password = true;
 			told.cancelEnabled = false;
 			bool masked = false;
@@ -88,6 +88,9 @@ namespace DeploymentTool.Tests
 				new DlgAskUser(canceled).ShowDialog();
 			using (Fixture.Drive(f => f is DlgAskUser && Fixture.Click(f, "btnOK")))
 				new DlgAskUser(told).ShowDialog();
+			// The title bar's close box, where Cancel is offered.
+			using (Fixture.Drive(f => { if (f is DlgAskUser) f.Close(); return f is DlgAskUser; }))
+				new DlgAskUser(closed).ShowDialog();
 
 			Assert.True(masked);
 			Assert.Equal("secret", answered.answer);
@@ -95,6 +98,7 @@ namespace DeploymentTool.Tests
 			Assert.True(canceled.canceled);
 			Assert.Null(told.answer);
 			Assert.False(told.canceled);
+			Assert.True(closed.canceled);
 		}
 	}
 }
