@@ -2072,9 +2072,8 @@ namespace Microsoft.Provisioning.Providers
             {
                 //flush the Trace buffer
                 Trace.Flush();
-                // Trace.Close closes every registered listener, not only this provider's, before
-                // this one is removed.
-                Trace.Close();
+                //close my listener, not the other listeners of the process
+                myProviderListener.Close();
                 //remove my listener
                 if (null != myProviderListener)
                 {
