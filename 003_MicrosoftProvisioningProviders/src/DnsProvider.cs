@@ -645,14 +645,12 @@ namespace Microsoft.Provisioning.Providers
             debugLevel = GetOptionalElementValue(executeDataNode, @"debugLevel/@logging");
             Trace.WriteLine("debugLevel: " + debugLevel);
 
-            Trace.WriteLine("Creating the RemoteDnsObject");
-            // Unlike most handlers, the proxy is built outside the try block, so a failure here
-            // skips TerminateTracing and the error trace line.
-            DnsManagement dnsManager = CreateRemoteDnsObject(serverIdentifier, userName, password);
-            Trace.WriteLine("RemoteDnsObject dnsManager created");
-
             try
             {
+                Trace.WriteLine("Creating the RemoteDnsObject");
+                DnsManagement dnsManager = CreateRemoteDnsObject(serverIdentifier, userName, password);
+                Trace.WriteLine("RemoteDnsObject dnsManager created");
+
                 // make method call to component here
                 Trace.WriteLine("Calling Remote object");
                 dnsManager.PauseDNSZone(serverIdentifier, userName, password, zoneName, debugLevel, out operationStatus);
@@ -918,14 +916,12 @@ namespace Microsoft.Provisioning.Providers
             debugLevel = ProviderHelper.GetRollbackData(@"debugLevel").ToString();
             Trace.WriteLine("debugLevel: " + debugLevel);
 
-            Trace.WriteLine("Creating RemoteDnsObject");
-            // The proxy is built outside the try block, so a failure here bypasses
-            // TerminateTracing.
-            DnsManagement dnsManager = CreateRemoteDnsObject(serverIdentifier, userName, password);
-            Trace.WriteLine("RemoteDnsObject dnsManager created");
-
             try
             {
+                Trace.WriteLine("Creating RemoteDnsObject");
+                DnsManagement dnsManager = CreateRemoteDnsObject(serverIdentifier, userName, password);
+                Trace.WriteLine("RemoteDnsObject dnsManager created");
+
                 // pass the values out to the COM wrapper
                 Trace.WriteLine("Calling Remote Object");
                 // A resume is undone by pausing the zone again.
@@ -1291,14 +1287,12 @@ namespace Microsoft.Provisioning.Providers
             rrName = ProviderHelper.GetRollbackData(@"rrName").ToString();
             Trace.WriteLine("rrName: " + rrName);
             
-            Trace.WriteLine("Creating the RemoteDnsObject");
-            // The proxy is built before the try block, so a failure here skips TerminateTracing.
-            DnsManagement dnsManager = CreateRemoteDnsObject(serverIdentifier, userName, password);
-            Trace.WriteLine("RemoteDnsObject dnsManager Created");
-
-
             try
             {
+                Trace.WriteLine("Creating the RemoteDnsObject");
+                DnsManagement dnsManager = CreateRemoteDnsObject(serverIdentifier, userName, password);
+                Trace.WriteLine("RemoteDnsObject dnsManager Created");
+
                 // pass the values out to the COM wrapper
                 Trace.WriteLine("Calling remote Object");
                 // The new record is undone by deleting it with the same type, name and property
