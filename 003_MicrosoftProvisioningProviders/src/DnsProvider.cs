@@ -817,9 +817,7 @@ namespace Microsoft.Provisioning.Providers
             
             password = GetOptionalElementValue(executeDataNode, @"password");
 
-            // Here debugLevel is read from a property named debugLevel inside <properties>, not
-            // from the debugLevel/@logging attribute the other handlers use.
-            debugLevel = GetOptionalElementValue(executeDataNode, @"properties/property[@name='debugLevel']");
+            debugLevel = GetOptionalElementValue(executeDataNode, @"debugLevel/@logging");
             Trace.WriteLine("debugLevel: " + debugLevel);
 
             bool zoneWasModified = false;
