@@ -1852,11 +1852,16 @@ namespace Microsoft.Provisioning.Providers
 
             int rowsAffected;
 
-            SqlCommand dbCommand    = new SqlCommand(commandString, databaseConnection);
-            dbCommand.CommandType   = CommandType.Text;
-            rowsAffected            = dbCommand.ExecuteNonQuery();
-
-            databaseConnection.Close();
+            try
+            {
+                SqlCommand dbCommand    = new SqlCommand(commandString, databaseConnection);
+                dbCommand.CommandType   = CommandType.Text;
+                rowsAffected            = dbCommand.ExecuteNonQuery();
+            }
+            finally
+            {
+                databaseConnection.Close();
+            }
 
             return rowsAffected;
         }
