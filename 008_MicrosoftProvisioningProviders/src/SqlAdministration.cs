@@ -1928,13 +1928,18 @@ namespace Microsoft.Provisioning.Providers
 
             int iResult;
 
-	        SqlCommand dbCommand    = BuildIntCommand(storedProcedureName, parameterArray);
-	        rowsAffected            = dbCommand.ExecuteNonQuery();
-	        // The return value can only be read after ExecuteNonQuery has completed. The cast
-	        // expects the procedure to have set an integer value.
-	        iResult                 = (int) dbCommand.Parameters["ReturnValue"].Value;
-
-	        databaseConnection.Close();
+            try
+            {
+	            SqlCommand dbCommand    = BuildIntCommand(storedProcedureName, parameterArray);
+	            rowsAffected            = dbCommand.ExecuteNonQuery();
+	            // The return value can only be read after ExecuteNonQuery has completed. The cast
+	            // expects the procedure to have set an integer value.
+	            iResult                 = (int) dbCommand.Parameters["ReturnValue"].Value;
+            }
+            finally
+            {
+	            databaseConnection.Close();
+            }
 
 	        return iResult;
         }
