@@ -1880,7 +1880,16 @@ namespace Microsoft.Provisioning.Providers
 
             SqlCommand dbCommand    = new SqlCommand(commandString, databaseConnection);
             dbCommand.CommandType   = CommandType.Text;
-            queryResults            = dbCommand.ExecuteReader();
+            try
+            {
+                queryResults            = dbCommand.ExecuteReader();
+            }
+            catch
+            {
+                // no reader holds the connection when the command fails
+                databaseConnection.Close();
+                throw;
+            }
 
             return queryResults;
         }
@@ -1958,7 +1967,16 @@ namespace Microsoft.Provisioning.Providers
             SqlDataReader dataReader;
 	        SqlCommand dbCommand    = BuildQueryCommand(storedProcedureName, parameterArray);
 		    dbCommand.CommandType   = CommandType.StoredProcedure;
-            dataReader              = dbCommand.ExecuteReader();
+            try
+            {
+                dataReader              = dbCommand.ExecuteReader();
+            }
+            catch
+            {
+                // no reader holds the connection when the command fails
+                databaseConnection.Close();
+                throw;
+            }
 
             return dataReader;
         }
