@@ -44,6 +44,11 @@ namespace TRACEEVENTLib {
             int index;
             lock (this)
             {
+                // no sink is connected before the first add or after the last remove
+                if (m_aEventSinkHelpers == null)
+                {
+                    return;
+                }
                 int count = m_aEventSinkHelpers.Count;
                 for (index = 0; index < count; index++)
                 {
