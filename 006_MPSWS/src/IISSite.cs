@@ -122,6 +122,9 @@ namespace MPSWS {
 			XmlNode newNode2 = requestXml.ImportNode(tmpXml.SelectSingleNode("/import/key"), true);
 			dataNode.AppendChild(newNode2);
 
+			if (preferredDomainController.Length > 0)
+				util.AddNode(dataNode, "preferredDomainController", preferredDomainController);
+
 			// Unprivileged actions and userids are received from ASP page.
 			// MPSWS doesn't authenticate/authorize access directly.
 			if (sendCredentials)
