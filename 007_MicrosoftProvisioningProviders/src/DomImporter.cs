@@ -20,7 +20,7 @@ namespace Microsoft.Provisioning.Providers
 
             // External references in the incoming text are not fetched while it is loaded.
             refDoc.resolveExternals = false;
-            refDoc.loadXML( str );
+            if ( !refDoc.loadXML( str ) ) return;
             IXMLDOMElement parent = (IXMLDOMElement)node.selectSingleNode( "executeData" );
             IXMLDOMElement refDocEl = (IXMLDOMElement)refDoc.documentElement.selectSingleNode( "executeData" );
 

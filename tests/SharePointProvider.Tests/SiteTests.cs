@@ -1,4 +1,6 @@
+using Microsoft.Provisioning.Providers;
 using Microsoft.Provisioning.Providers.Remoting.Xml;
+using MSXML2;
 using Xunit;
 using static SharePointProvider.Tests.StandIn;
 
@@ -75,5 +77,16 @@ namespace SharePointProvider.Tests
             Assert.Contains("<element type=\"siteUrl\" minOccurs=\"0\" maxOccurs=\"1\"/>", s);
             Assert.Null(schemas["NoSuch_Data"]);
         }
+
+        // Text that is not well-formed XML leaves the request's executeData as it was.
+        [Fact]
+        public void ImportOfBadXmlLeavesExecuteData()
+        {
+            DOMDocument doc = new DOMDocumentClass();
+            doc.loadXML("<executeXml><executeData><target>t</target></executeData></executeXml>");
+            DomImporter.ImportExecuteData(doc.documentElement, "<executeXml><executeData>");
+            Assert.Equal("<executeXml><executeData><target>t</target></executeData></executeXml>", doc.xml);
+        }
+
     }
 }
