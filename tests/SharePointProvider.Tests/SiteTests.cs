@@ -1,3 +1,4 @@
+using System.Xml;
 using Microsoft.Provisioning.Providers;
 using Microsoft.Provisioning.Providers.Remoting.Xml;
 using MSXML2;
@@ -88,5 +89,14 @@ namespace SharePointProvider.Tests
             Assert.Equal("<executeXml><executeData><target>t</target></executeData></executeXml>", doc.xml);
         }
 
+        // An optional collection that Read did not find reads as empty.
+        [Fact]
+        public void MissingOptionalCollectionReadsEmpty()
+        {
+            var data = new XmlDataTypeBase();
+            var names = new OptionalTextElementCollection(data, "names", "name");
+            data.Read(new XmlDocument().CreateElement("executeData"));
+            Assert.Empty(names.Value);
+        }
     }
 }

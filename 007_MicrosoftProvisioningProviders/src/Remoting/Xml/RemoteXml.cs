@@ -148,7 +148,7 @@ namespace Microsoft.Provisioning.Providers.Remoting.Xml
                 // Returns a copy, so changes to the result are not seen here; assign Value to
                 // change the collection and mark it dirty.
                 StringCollection v = new StringCollection();
-                foreach( string s in value ) v.Add( s );
+                if ( value != null ) foreach( string s in value ) v.Add( s );
                 return v;
             }
             set
