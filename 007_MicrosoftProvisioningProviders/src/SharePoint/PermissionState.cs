@@ -228,9 +228,7 @@ namespace Microsoft.Provisioning.Providers.SharePoint
             names = new StringCollectionEx();
             foreach (XmlNode node in nodes)
             {
-                // InnerXml of an attribute node returns its value text. Any escaping in the value
-                // may differ from the value as read through Value.
-                string name = node.InnerXml;
+                string name = node.Value;
                 names.Add(name);
                 // Every input name goes into removeOnRollback in the same order as names.
                 // ProcessCurrentPermissions relies on this: an index found in names is used
@@ -285,7 +283,7 @@ namespace Microsoft.Provisioning.Providers.SharePoint
         {
             foreach (XmlNode node in nodes)
             {
-                string name = node.SelectSingleNode(nameXPath).InnerXml;
+                string name = node.SelectSingleNode(nameXPath).Value;
                 // If a name appears twice in the input, only its first index matches. The rollback
                 // entry for the later duplicate therefore stays non-null.
                 int i = names.IndexOfCI(name);
