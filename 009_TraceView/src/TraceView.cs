@@ -642,9 +642,9 @@ namespace TraceView
 
 		public bool IsExtraItem (ProcInfo info)
 		{
-			// Frames opened by BeginBrokenStack have an empty ProcWatch, so extra info is never
-			// attached to them.
-			if	(!m_bBrokenStack)
+			// The frame opened by BeginBrokenStack, directly under the root, has an empty ProcWatch,
+			// so extra info is never attached to it; the frames pushed below it keep theirs.
+			if	(!m_bBrokenStack || m_nodeCurrent.Parent.Parent != null)
 			{
 				// Begin extra-info watches are checked before end ones. An event matching both is
 				// stored only with the begin list.

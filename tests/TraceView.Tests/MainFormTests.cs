@@ -124,6 +124,14 @@ public class MainFormTests : IDisposable
 	}
 
 	[Fact]
+	public void FramesOfAStackWithoutItsTopKeepTheirExtraInfo()
+	{
+		MainForm form = Open();
+		Append(m_server, Record("CALL", "query=select 1", "enter outer", 3), Record("CALL", "rows=3", "note", 3));
+		Assert.True(Pump(() => form.m_root.Nodes.Count == 1 && form.m_root.Nodes[0].Nodes[0].Text == "Call select 1 (noted)"), Dump(form.m_root));
+	}
+
+	[Fact]
 	public void AValueThatIsNotXmlIsShownAsTextAndLaterRecordsGoOn()
 	{
 		MainForm form = Open();
