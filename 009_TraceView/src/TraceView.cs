@@ -689,10 +689,10 @@ namespace TraceView
 				{
 					TreeNode searchNode = m_nodeCurrent;
 					// This walks up from the current frame and stops before the top-level frame,
-					// so a top-level frame is never tested. On a match, the new frame is pushed
-					// under the matched frame's parent, which makes it a sibling of the match and
-					// closes the frames in between.
-					while (searchNode.Parent.Parent != null)
+					// so a top-level frame is never tested; on the root itself there is nothing to
+					// unwind. On a match, the new frame is pushed under the matched frame's parent,
+					// which makes it a sibling of the match and closes the frames in between.
+					while (searchNode.Parent != null && searchNode.Parent.Parent != null)
 					{
 						StackFrame tag = (StackFrame) searchNode.Tag;
 

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using System.Xml;
 using Microsoft.Win32;
 using TraceControllerStandIn;
 using TraceView;
@@ -129,6 +130,21 @@ public class MainFormTests : IDisposable
 		MainForm form = Open();
 		Append(m_server, Record("CALL", "query=select 1", "enter outer", 3), Record("CALL", "rows=3", "note", 3));
 		Assert.True(Pump(() => form.m_root.Nodes.Count == 1 && form.m_root.Nodes[0].Nodes[0].Text == "Call select 1 (noted)"), Dump(form.m_root));
+	}
+
+	[Fact]
+	public void AnUnwindingBeginOpensTheFirstFrameOfAStack()
+	{
+		XmlDocument doc = new XmlDocument();
+		doc.LoadXml(Watches);
+		ProcWatch watch = new ProcWatch();
+		watch.Init((XmlElement) doc.SelectSingleNode("//watch[begin/unwindTo]"));
+		ProcInfo info = new ProcInfo();
+		info.LoadFromStreamer(new StringReader(Record("ERR", "code=5", "fail")));
+		StackTraceState state = new StackTraceState();
+		state.m_nodeCurrent = new TreeView().Nodes.Add("");
+		Assert.True(state.CheckForStackFrameChange(info, watch));
+		Assert.Equal("Error - processing", state.m_nodeCurrent.Text);
 	}
 
 	[Fact]
