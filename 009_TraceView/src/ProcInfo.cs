@@ -134,9 +134,10 @@ public bool LoadFromStreamer( TextReader reader )
 
 protected string ExtractItem( string name )
 {
-	// Matches the first occurrence of "name=" anywhere, so "xpid=" also satisfies a lookup of
-	// "pid".
-	int i= m_traceValue.IndexOf(name+"=");	
+	// Matches the first field that begins with "name=", so "xpid=" does not satisfy a lookup of
+	// "pid". The search runs with a FIELD_CHAR put before the value, so the index it finds is
+	// that of the name in the value.
+	int i= (FIELD_CHAR+m_traceValue).IndexOf(FIELD_CHAR+name+"=");	
 	if( i!=-1 ) 
 	{
 		i+=name.Length+1;
