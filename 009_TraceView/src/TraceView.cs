@@ -457,6 +457,7 @@ namespace TraceView
 			{
 				styleReader = new StreamReader (appStyle);
 				m_displayFormat = styleReader.ReadToEnd();
+				styleReader.Close();
 			}
 			catch (Exception e)
 			{
