@@ -44,6 +44,9 @@ namespace TraceView
 			catch{
 				return null;
 			}
+			finally{
+				k.Close();
+			}
 		}
 
 		// Returns array of TraceConnections structures with the machine names and other info
