@@ -81,6 +81,9 @@ namespace TraceView
 			catch{
 				return null;
 			}
+			finally{
+				k.Close();
+			}
 		}
 
 		private System.Windows.Forms.Label label2;
