@@ -363,6 +363,8 @@ namespace TraceView
 			// This always writes value C0, so it replaces whatever the first stored connection
 			// was. The name is stored without '!', so it loads as active.
 			cons.SetValue("C0", Environment.MachineName);
+			cons.Close();
+			k.Close();
 		}
 
 		private void buttonOK_Click(object sender, System.EventArgs e)
