@@ -379,6 +379,7 @@ namespace TraceView
 				string valueName = string.Format("File{0}", i);
 				files.SetValue(valueName, listProcs.Items[i].Text);
 			}
+			files.Close();
 			k.DeleteSubKey(m_regkeyConnections, false);
 			Microsoft.Win32.RegistryKey cons = k.CreateSubKey(m_regkeyConnections);
 			// Unchecked items are stored with a '!' prefix, which GetTraceConnections strips to
@@ -394,6 +395,8 @@ namespace TraceView
 				}
 				cons.SetValue(valueName, s);
 			}
+			cons.Close();
+			k.Close();
 			DialogResult = DialogResult.OK;
 		}
 
