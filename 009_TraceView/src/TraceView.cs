@@ -915,10 +915,11 @@ namespace TraceView
 				string val = (string) regKey.GetValue("I" + i.ToString());
 
 				if (val == null)
-					return;
+					break;
 
 				((IList)m_obj).Add (val);
 			}
+			regKey.Close();
 		}
 
 		public void SaveToRegistry (string key)
@@ -945,6 +946,7 @@ namespace TraceView
 
 				regKey.SetValue("I" + i.ToString(), val);
 			}
+			regKey.Close();
 		}
 	}
 
