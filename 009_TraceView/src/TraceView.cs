@@ -987,10 +987,11 @@ namespace TraceView
 					if (ch == (char) System.Windows.Forms.Keys.Enter)
 					{
 						KeyPressEventArgs ev = new KeyPressEventArgs (ch);
-						OnKeyPress (ev);
+						if (msg == WM_CHAR)
+							OnKeyPress (ev);
 						// Returning 0 keeps Enter from reaching the edit control. OnKeyPress is
-						// raised for key-down, char and key-up, so a handler may see one press up
-						// to three times.
+						// raised for the char message only, so a handler sees one press once;
+						// key-down and key-up are swallowed.
 						return 0;
 					}
 					break;
