@@ -91,7 +91,7 @@ namespace Microsoft.Provisioning.Providers
         {
             System.Diagnostics.Trace.WriteLine("Entering Add");
             System.Diagnostics.Trace.WriteLine("xi_strPropertyName: " + xi_strPropertyName);
-            System.Diagnostics.Trace.WriteLine("xi_strPropertyValueArray[] " + xi_strPropertyValueArray.ToString());
+            System.Diagnostics.Trace.WriteLine("xi_strPropertyValueArray[] " + xi_strPropertyValueArray);
 
             bool PropertyAdded = false;
             if (xi_strPropertyName == null)

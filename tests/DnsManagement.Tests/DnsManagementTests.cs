@@ -271,4 +271,14 @@ namespace DnsManagement.Tests
             Assert.Equal(new[] { "10.2.2.2", "10.2.2.3" }, new DnsPropertyTree(new Probe().Tree((ManagementObject)e.Current)).GetArrayValue("MasterServers"));
         }
     }
+
+    public class DnsPropertyTreeTests
+    {
+        [Fact]
+        public void PropertiesAreFoundByTheirName()
+        {
+            var t = new DnsPropertyTree();
+            Assert.False(t.Add("NotifyServers", (string[])null));
+        }
+    }
 }
