@@ -216,9 +216,9 @@ namespace Microsoft.Provisioning.Providers
                 return Deleted;
             }
 
-            // Selection is by element name relative to the root, and only the first match is
-            // removed.
-            XmlNode xmlPropertyNode = _xmlRootNode.SelectSingleNode(xi_strPropertyName);
+            // Selection is by the name attribute among the root's properties, and only the first
+            // match is removed.
+            XmlNode xmlPropertyNode = _xmlRootNode.SelectSingleNode(string.Format("property[@name='{0}']", xi_strPropertyName));
             if (xmlPropertyNode == null)
             {
                 return Deleted;
@@ -252,7 +252,7 @@ namespace Microsoft.Provisioning.Providers
                 return Updated;
             }
 
-            XmlNode xmlPropertyNode = _xmlRootNode.SelectSingleNode(xi_strPropertyName);
+            XmlNode xmlPropertyNode = _xmlRootNode.SelectSingleNode(string.Format("property[@name='{0}']", xi_strPropertyName));
             if (xmlPropertyNode == null)
             {
                 return Updated;

@@ -279,6 +279,11 @@ namespace DnsManagement.Tests
         {
             var t = new DnsPropertyTree();
             Assert.False(t.Add("NotifyServers", (string[])null));
+            t.Add("TTL", "3600");
+            Assert.True(t.Update("TTL", "600"));
+            Assert.Equal("600", t.GetValue("TTL"));
+            Assert.True(t.Delete("TTL"));
+            Assert.Equal(0, t.Count);
         }
     }
 }
