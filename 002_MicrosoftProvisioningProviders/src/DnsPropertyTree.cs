@@ -642,6 +642,22 @@ namespace Microsoft.Provisioning.Providers
 			return PropertyValue;
 		}
 
+		/// <summary>
+		/// Get an element values array with the given property name from the current record direction.
+		/// </summary>
+		/// <param name="PropertyName">Property name of element to retrieve.</param>
+		/// <returns>null or element array on success</returns>
+		public override string[] GetArrayValue(string PropertyName)
+		{
+			XmlNode recordDirectionNode = RecordDirectionNode(RecordDirection) ;
+			if (recordDirectionNode == null)
+			{
+				return null;
+			}
+			// The section's properties are read as a plain tree of their own.
+			return new DnsPropertyTree(recordDirectionNode.OuterXml).GetArrayValue(PropertyName) ;
+		}
+
         /// <summary>
         /// Add an element to the associated XML document 
         /// specified by the xi_strPropertyName.

@@ -284,6 +284,9 @@ namespace DnsManagement.Tests
             Assert.Equal("600", t.GetValue("TTL"));
             Assert.True(t.Delete("TTL"));
             Assert.Equal(0, t.Count);
+            var m = new DnsModifyPropertyTree();
+            m.Add("NotifyServers", new[] { "10.0.0.9" });
+            Assert.Equal(new[] { "10.0.0.9" }, m.GetArrayValue("NotifyServers"));
         }
     }
 }
