@@ -367,9 +367,9 @@ namespace Microsoft.Provisioning.Providers
                 // With no resolver, external DTDs and entities are not fetched while parsing.
                 localDoc.XmlResolver = null;
                 localDoc.LoadXml(xi_PropertyTreeXML);
-                // Only the content of the first node is copied, so the outer element's name is
-                // never checked against "properties".
-                _xmlRootNode.InnerXml = localDoc.FirstChild.InnerXml;
+                // Only the content of the document element is copied, so the outer element's name
+                // is never checked against "properties".
+                _xmlRootNode.InnerXml = localDoc.DocumentElement.InnerXml;
                 Cleared = true;
             }
             catch
@@ -408,7 +408,7 @@ namespace Microsoft.Provisioning.Providers
                 }
 
                 d.Load(reader);
-                _xmlRootNode.InnerXml = d.FirstChild.InnerXml;
+                _xmlRootNode.InnerXml = d.DocumentElement.InnerXml;
             }
             finally
             {

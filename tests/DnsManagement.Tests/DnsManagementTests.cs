@@ -288,5 +288,15 @@ namespace DnsManagement.Tests
             m.Add("NotifyServers", new[] { "10.0.0.9" });
             Assert.Equal(new[] { "10.0.0.9" }, m.GetArrayValue("NotifyServers"));
         }
+
+        [Fact]
+        public void XmlWithADeclarationIsRead()
+        {
+            string xml = "<?xml version=\"1.0\"?><!-- zone --><properties><property name=\"TTL\">600</property></properties>";
+            Assert.Equal("600", new DnsPropertyTree(xml).GetValue("TTL"));
+            var t = new DnsPropertyTree();
+            t.InitializeTree(xml);
+            Assert.Equal("600", t.GetValue("TTL"));
+        }
     }
 }
