@@ -155,7 +155,7 @@ namespace Microsoft.Provisioning.Providers
 
             // Creation works on the WMI class, not an instance. The record itself comes from the
             // static CreateInstanceFromPropertyData method.
-            DNSRRComputerManagementObject = GetRRClassInstance(xi_strServerIdentifier);
+            DNSRRComputerManagementObject = GetRRClassInstance(xi_strServerIdentifier, xi_strUserName, xi_strPassword);
 
 			if (DNSRRComputerManagementObject == null)
 			{
@@ -243,7 +243,7 @@ namespace Microsoft.Provisioning.Providers
 			try		// Update the record
 			{
 				ManagementClass DNSCreateRecordObject = null ;
-				DNSCreateRecordObject = GetRRClassInstance(xi_strServerIdentifier);
+				DNSCreateRecordObject = GetRRClassInstance(xi_strServerIdentifier, xi_strUserName, xi_strPassword);
 				if (DNSCreateRecordObject == null)
 				{
 					_strLastError = "Couldn't get object";
@@ -461,7 +461,6 @@ namespace Microsoft.Provisioning.Providers
 			ConnectionOptions options = new ConnectionOptions();
 			options.Username = UserName ;
 			options.Password = Password ;
-			options = null ;
 
 			ManagementScope scope=new ManagementScope
 				("\\\\"+DNSServer+"\\root\\MicrosoftDNS",options);
@@ -523,9 +522,11 @@ namespace Microsoft.Provisioning.Providers
 			return OBJECT;
 		}
 
-		private ManagementClass GetRRClassInstance(string DNSServer)
+		private ManagementClass GetRRClassInstance(string DNSServer, string UserName, string Password)
 		{
 			ConnectionOptions options = new ConnectionOptions();
+			options.Username = UserName ;
+			options.Password = Password ;
 
 			ManagementScope scope=new ManagementScope("\\\\"+DNSServer+"\\root\\MicrosoftDNS",options);
 
