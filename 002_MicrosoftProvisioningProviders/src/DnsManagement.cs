@@ -1272,15 +1272,16 @@ namespace Microsoft.Provisioning.Providers
             string Password, 
             string WMISelectQuery)
         {
-            ConnectionOptions connOptions = null;
+            ConnectionOptions connOptions = new ConnectionOptions();
+            connOptions.Username = UserName;
+            connOptions.Password = Password;
 
             ManagementScope mscope = new ManagementScope(
                 @"\\" + DNSServer + @"\"+ DNSWMINAMESPACE,connOptions);
             SelectQuery query = new SelectQuery(WMISelectQuery);
             ManagementObjectSearcher searcher = new ManagementObjectSearcher(mscope, query);
 
-            // No credentials are placed in the connection options, so the scope connects as the
-            // current process identity.
+            // The scope connects with the given user name and password.
             return searcher.Get();
         }
 
