@@ -441,8 +441,10 @@ namespace Microsoft.Provisioning.Providers
             }
 
             ConnectionOptions connOptions = new ConnectionOptions();
-            // The zone class is reached as \\server\root\MicrosoftDNS. The user name and password
-            // are not placed in these connection options.
+            connOptions.Username = xi_strUserName;
+            connOptions.Password = xi_strPassword;
+            // The zone class is reached as \\server\root\MicrosoftDNS with the given user name and
+            // password.
             ManagementScope mscope = new ManagementScope(@"\\" + xi_strServerIdentifier + @"\"+ DNSWMINAMESPACE,connOptions);
             ManagementPath mpath = new ManagementPath ("MicrosoftDNS_Zone");
             ManagementClass DnsZoneClass = new ManagementClass (mscope,mpath,null);
