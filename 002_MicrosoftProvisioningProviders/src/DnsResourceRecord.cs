@@ -510,14 +510,16 @@ namespace Microsoft.Provisioning.Providers
 				_strLastError = _strLastError +  "\r\nError:" + Ex.Message;
 				throw new Exception(_strLastError);
 			}
-
-			if (searcher != null)
+			finally
 			{
-				searcher.Dispose();
-			}
-			if (queryCollection != null)
-			{
-				queryCollection.Dispose();
+				if (searcher != null)
+				{
+					searcher.Dispose();
+				}
+				if (queryCollection != null)
+				{
+					queryCollection.Dispose();
+				}
 			}
 			return OBJECT;
 		}
