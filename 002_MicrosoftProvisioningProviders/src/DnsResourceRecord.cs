@@ -371,6 +371,7 @@ namespace Microsoft.Provisioning.Providers
 				}
 				finally
 				{
+					DNSRRComputerManagementObject.Dispose();
 					DNSRRComputerManagementObject = null;
 				}
 			}
