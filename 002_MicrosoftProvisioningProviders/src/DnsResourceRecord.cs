@@ -189,6 +189,7 @@ namespace Microsoft.Provisioning.Providers
 				// original exception type is not kept.
 				_strLastError = string.Format("Error in CreateResourceRecord method for zone {0}: {1}",xi_strZoneName,Ex.Message);
 				xo_strOperationStatus = _strLastError;
+				DNSRRComputerManagementObject.Dispose();
 				throw new Exception(_strLastError);
 			}
 			DNSRRComputerManagementObject.Dispose();
