@@ -252,6 +252,7 @@ namespace Microsoft.Provisioning.Providers
 				}
 
 				ManagementBaseObject inParams = DNSCreateRecordObject.GetMethodParameters("Modify");
+				DNSCreateRecordObject.Dispose();
 
 				// The switch to the update section must come after GetRRObject, because the lookup
 				// enumerates whichever section is selected.
@@ -318,6 +319,7 @@ namespace Microsoft.Provisioning.Providers
 			{
 				_strLastError = string.Format("Error in ModifyResourceRecord method for {0} in zone {1}\r\n{2}",xi_strRRName, xi_strZoneName, Ex.Message);
 				xo_strOperationStatus = _strLastError;
+				DNSRRComputerManagementObject.Dispose();
 				throw new Exception(xo_strOperationStatus);
 			}
 
