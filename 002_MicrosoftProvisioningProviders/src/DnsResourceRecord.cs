@@ -300,7 +300,7 @@ namespace Microsoft.Provisioning.Providers
                         case System.Management.CimType.UInt32:
                             // Non-numeric or non-boolean text makes Parse throw, and the exception
                             // is reported through the catch.
-                            localPropertyValue = Int32.Parse(localPropertyValue.ToString());
+                            localPropertyValue = UInt32.Parse(localPropertyValue.ToString());
                             break;
                         case System.Management.CimType.Boolean:
                             localPropertyValue = Boolean.Parse(localPropertyValue.ToString());
