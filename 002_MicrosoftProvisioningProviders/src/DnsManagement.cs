@@ -1452,9 +1452,10 @@ namespace Microsoft.Provisioning.Providers
             // Tracing is switched off first, so a missing key, a level of Off, or a read failure
             // all leave it off.
             GeneralTraceLevel = TraceLevel.Off;
+            RegistryKey traceInfo = null;
             try 
             {
-                RegistryKey traceInfo = Registry.LocalMachine.OpenSubKey(TRACE_REGKEY_NAME);
+                traceInfo = Registry.LocalMachine.OpenSubKey(TRACE_REGKEY_NAME);
                 if( null == traceInfo ) return;
 
                 // A missing TraceLevel value makes this cast throw. The exception is rethrown
@@ -1466,7 +1467,6 @@ namespace Microsoft.Provisioning.Providers
                 if ( level <= TraceLevel.Off ) return; // the values are ordered by verbosity
 
                 string traceFile = (string)traceInfo.GetValue("TraceFile");
-                traceInfo.Close();
 
                 // AutoFlush makes every trace line reach the file even if TerminateTracing is
                 // never reached because an operation threw.
@@ -1480,6 +1480,10 @@ namespace Microsoft.Provisioning.Providers
             {
                 _strLastError = string.Format("Error reading Trace information from registry\r\n{0}", this.ErrorLoggingData(e, DnsManagement.DEBUGLEVEL.HIGH));
                 throw new System.Exception(_strLastError);
+            }
+            finally
+            {
+                if( null != traceInfo ) traceInfo.Close();
             }
         }
 
