@@ -743,6 +743,7 @@ namespace Microsoft.Provisioning.Providers
             {
                 _strLastError = string.Format("Error calling PauseZone method for zone {0}\r\n{1}", xi_strZoneName, this.ErrorLoggingData(e, debugLevel));
                 xo_strOperationStatus = _strLastError;
+                rr.Dispose();
                 throw new System.Exception(_strLastError);
             }
 
@@ -801,6 +802,7 @@ namespace Microsoft.Provisioning.Providers
             {
                 _strLastError = string.Format("Error calling ResumeZone method for zone {0}\r\n{1}", xi_strZoneName, this.ErrorLoggingData(e, debugLevel));
                 xo_strOperationStatus = _strLastError;
+                rr.Dispose();
                 throw new System.Exception(_strLastError);
             }
 
@@ -855,6 +857,7 @@ namespace Microsoft.Provisioning.Providers
             {
                 _strLastError = string.Format("Error calling ReloadZone method for zone {0}\r\n{1}", xi_strZoneName, this.ErrorLoggingData(e, debugLevel));
                 xo_strOperationStatus = _strLastError;
+                rr.Dispose();
                 throw new System.Exception(_strLastError);
             }
 
@@ -908,6 +911,7 @@ namespace Microsoft.Provisioning.Providers
             {
                 _strLastError = string.Format("Error calling ForceRefresh method for zone {0}\r\n{1}", xi_strZoneName, this.ErrorLoggingData(e, debugLevel));
                 xo_strOperationStatus = _strLastError;
+                rr.Dispose();
                 throw new System.Exception(_strLastError);
             }
 
