@@ -135,7 +135,7 @@ namespace MpfDbView
         public int ExecuteCommand(string strCommand, string strServer, string strDatabase, string strUser, string strPassword)
         {
             SqlConnection sqlConnection = new SqlConnection(connectionString(strServer, strDatabase, strUser, strPassword));
-            SqlCommand sqlCommand = new SqlCommand(strCommand, sqlConnection);
+            SqlCommand sqlCommand = _sqlCommand = new SqlCommand(strCommand, sqlConnection);
             int iRecs = 0;
             try
             {
@@ -166,7 +166,7 @@ namespace MpfDbView
 			XmlDocument xmlFilter = null;
 			try
 			{
-                reader = new SqlXmlReader(strQuery, connectionString(strServer, strDatabase, strUser, strPassword));
+                reader = _reader = new SqlXmlReader(strQuery, connectionString(strServer, strDatabase, strUser, strPassword));
                 _handler.ShowStatus("Connecting to server: " + strServer + ", database: " + strDatabase);
 				reader.Open();
                 _handler.ShowStatus("Retrieving records from database");
@@ -245,7 +245,16 @@ namespace MpfDbView
         public void CancelExecution()
         {
             if (_bInProgress)
+            {
                 _thread.Abort();
+                // The abort waits for a statement running on the server; cancelling it ends the
+                // wait, and the worker is done before another one may start.
+                if (_reader != null) _reader.Cancel();
+                if (_sqlCommand != null)
+                    try { _sqlCommand.Cancel(); }
+                    catch (Exception) { }
+                _thread.Join();
+            }
             _bInProgress = false;
         }
 
@@ -326,6 +335,8 @@ namespace MpfDbView
             _strCurrentUser,
             _strCurrentPassword;
         private Thread _thread;
+        private SqlXmlReader _reader;
+        private SqlCommand _sqlCommand;
         #endregion
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 using static MpfDbView.Tests.Viewer;
@@ -57,6 +58,21 @@ namespace MpfDbView.Tests
 		{
 			MainFrame frame = Fresh();
 			Assert.Equal(batches.Split(' '), Retrieve(frame, field, value, allBatches));
+			frame.Close();
+		}
+
+		[Fact]
+		public void RetrieveCancelsTheRunningQueryBeforeItStarts()
+		{
+			MainFrame frame = Fresh();
+			SqlXmlLoader loader = Field<SqlXmlLoader>(frame, "loader");
+			loader.StartQuery("select pg_sleep(10)", "(local)", "MPFTranLogData", "", "");
+			Thread running = Field<Thread>(loader, "_thread");
+			Thread.Sleep(500);
+			Answer("Data Loading", DialogResult.Yes);
+			Answer("Error execution command", DialogResult.OK);
+			Assert.Equal(new[] { "B-0001", "B-0002", "B-0003", "B-0004" }, Retrieve(frame, null, null, false));
+			Assert.False(running.IsAlive);
 			frame.Close();
 		}
 
