@@ -1416,6 +1416,7 @@ namespace MpfDbView
                 if (threadProgress.IsAlive)
                 {
                     threadProgress.Abort();
+                    threadProgress.Join();
                 }
                 // The field is cleared so the next start creates a new thread.
                 threadProgress = null;
@@ -1444,7 +1445,7 @@ namespace MpfDbView
                     // The bar cycles 0..99 with one step every 100 ms, so a full sweep takes about
                     // ten seconds.
                     iProgressState = i % 100;
-                    statusBarPanelProgress.Text = iProgressState.ToString();
+                    this.BeginInvoke((MethodInvoker) delegate { statusBarPanelProgress.Text = iProgressState.ToString(); });
                     System.Threading.Thread.Sleep(100);
                 }
             }
@@ -1453,7 +1454,7 @@ namespace MpfDbView
                 // This runs when stopRunningProgress aborts the thread, which leaves the progress
                 // panel empty.
                 iProgressState = 0;
-                statusBarPanelProgress.Text = "";
+                this.BeginInvoke((MethodInvoker) delegate { statusBarPanelProgress.Text = ""; });
             }
 		}
 
@@ -1477,13 +1478,17 @@ namespace MpfDbView
 			}
 		}
 
+		// The loader calls these members on its worker thread; each one hands itself to the frame's
+		// own thread.
 		public void OnQueryStart()
 		{
+			if (this.InvokeRequired) { this.BeginInvoke(new MethodInvoker(OnQueryStart)); return; }
 			this.startRunningProgress();
 		}
 
 		public void OnQueryComplete(XmlDocument xmlResult)
 		{
+			if (this.InvokeRequired) { this.BeginInvoke(new Action<XmlDocument>(OnQueryComplete), xmlResult); return; }
 			// The result is normalized before it is stored and bound to the lists.
 			MpfQuery.NormalizeBatches(xmlResult);
 			MpfQuery.xmlCurrentBMResult = xmlResult;
@@ -1494,17 +1499,20 @@ namespace MpfDbView
 
 		public void OnQueryError(Exception exception)
 		{
+			if (this.InvokeRequired) { this.BeginInvoke(new Action<Exception>(OnQueryError), exception); return; }
 			this.reportSqlException(exception);
 			this.stopRunningProgress();
 		}
 
 		public void OnCommandStart()
 		{
+			if (this.InvokeRequired) { this.BeginInvoke(new MethodInvoker(OnCommandStart)); return; }
 			this.startRunningProgress();
 		}
 
 		public void OnCommandComplete(int iResult)
 		{
+			if (this.InvokeRequired) { this.BeginInvoke(new Action<int>(OnCommandComplete), iResult); return; }
 			MessageBox.Show(
 				this, 
 				String.Format("Command completed successfuly.\nWas updated {0} row(s)", iResult),
@@ -1523,6 +1531,7 @@ namespace MpfDbView
 
 		public void OnCommandError(Exception exception)
 		{
+			if (this.InvokeRequired) { this.BeginInvoke(new Action<Exception>(OnCommandError), exception); return; }
 			this.reportSqlException(exception);
 			this.stopRunningProgress();
 		}
@@ -1541,16 +1550,18 @@ namespace MpfDbView
 
 		public void ShowStatus(string strStatus)
 		{
+			if (this.InvokeRequired) { this.BeginInvoke(new Action<string>(ShowStatus), strStatus); return; }
 			this.statusBarPanelStatus.Text = strStatus;
 		}
 
 		private void OnCloseMainFrame(object sender, CancelEventArgs e)
 		{
-			// Closing is never cancelled. Any pending load is cancelled, then settings are
-			// written.
+			// Closing is never cancelled. Any pending load is cancelled with its progress, then
+			// settings are written.
 			if (loader.InProgress == true)
 			{
 				loader.CancelExecution();
+				this.stopRunningProgress();
 			}
 			this.saveSettings();
 			Settings.Save();

@@ -102,12 +102,12 @@ namespace MpfDbView.Tests
 		public static void Wait(MainFrame frame)
 		{
 			SqlXmlLoader loader = Field<SqlXmlLoader>(frame, "loader");
-			for (Thread thread = null; thread != Field<Thread>(loader, "_thread"); )
+			// the loader's callbacks run on this thread, in DoEvents
+			for (Thread thread = null; thread != Field<Thread>(loader, "_thread"); Application.DoEvents())
 			{
 				thread = Field<Thread>(loader, "_thread");
 				Assert.True(thread.Join(30000));
 			}
-			Application.DoEvents();
 		}
 	}
 

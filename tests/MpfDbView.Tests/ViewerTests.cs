@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using Xunit;
@@ -31,6 +32,29 @@ namespace MpfDbView.Tests
 			Assert.Equal("25", Field<TextBox>(frame, "textBoxBMPageSize").Text);
 			Assert.True(Field<CheckBox>(frame, "checkBoxBMAllBatches").Checked);
 			Assert.Equal(new Size(900, 700), frame.Size);
+			frame.Close();
+		}
+
+		[Fact]
+		public void WorkerThreadsShowStatusAndProgressOnTheFramesThread()
+		{
+			MainFrame frame = Fresh();
+			Exception error = null;
+			Control.CheckForIllegalCrossThreadCalls = true;
+			Thread worker = new Thread(() =>
+			{
+				try { frame.ShowStatus("Executing query"); Call(frame, "runProgress"); }
+				catch (Exception e) { error = e.GetBaseException(); }
+			});
+			worker.Start();
+			Thread.Sleep(300);
+			worker.Abort();
+			worker.Join();
+			Control.CheckForIllegalCrossThreadCalls = false;
+			Application.DoEvents();
+			Assert.IsType<ThreadAbortException>(error);
+			Assert.Equal("Executing query", Field<StatusBarPanel>(frame, "statusBarPanelStatus").Text);
+			Assert.Equal("", Field<StatusBarPanel>(frame, "statusBarPanelProgress").Text);
 			frame.Close();
 		}
 
