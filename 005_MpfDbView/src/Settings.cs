@@ -721,13 +721,16 @@ namespace MpfDbView
 					// appended as a whole.
 					if (iDelimiter <= 0) break; // string reached 
 
+					// With no delimiter within the limit, the block runs to the first one past it.
+					if (iDelimiterFound == iSourceFrom) iDelimiterFound = iDelimiter;
+
 					// add eol char, and preceding text to strXmlBuf
 
 					if (iSourceFrom > 0) strDestination += strEndOfLine;
 					
 					strDestination += strValue.Substring(iSourceFrom, iDelimiterFound-iSourceFrom+1);
 						
-					iSourceFrom = iDelimiter+1;	// set start of next text block
+					iSourceFrom = iDelimiterFound+1;	// set start of next text block
 				}
 
 				strDestination = strDestination + strEndOfLine + strValue.Substring(iSourceFrom) + "\r\n" + new string('\t', iIndent);

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
@@ -56,6 +57,14 @@ namespace MpfDbView.Tests
 			Assert.Equal("Executing query", Field<StatusBarPanel>(frame, "statusBarPanelStatus").Text);
 			Assert.Equal("", Field<StatusBarPanel>(frame, "statusBarPanelProgress").Text);
 			frame.Close();
+		}
+
+		[Fact]
+		public void ALongAttributeValueIsShownWhole()
+		{
+			string value = new string('a', 100) + " " + new string('b', 100) + " " + new string('c', 100);
+			string shown = Store.FormatXml("<error code=\"5\" text=\"" + value + "\"/>");
+			Assert.Contains(value.Replace(" ", ""), Regex.Replace(shown, @"\s", ""));
 		}
 
 		static Control Pick(Filter filter, int row, string field)
