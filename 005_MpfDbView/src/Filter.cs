@@ -309,7 +309,7 @@ namespace MpfDbView
         public void Clear()
         {
             SuspendLayout();
-            Controls.Clear();
+            while (Controls.Count > 0) Controls[0].Dispose(); // a disposed row leaves Controls
             addRow();
             ResumeLayout(false);
         }
