@@ -2201,7 +2201,7 @@ namespace MpfDbView
 				{
 					// Each id is wrapped in single quotes with any inner quote doubled. The ids a
 					// and O'b give "'a','O''b'".
-					strBatchIdList += (i > 0 ? "," : "") + "'" + strBatchId.Replace("'", "''") + "'";
+					strBatchIdList += (strBatchIdList != "" ? "," : "") + "'" + strBatchId.Replace("'", "''") + "'";
 				}
 			}
 			return strBatchIdList;
@@ -2217,7 +2217,7 @@ namespace MpfDbView
 				string strActionId = Store.nodeString(xmlBatch, "action_id", "");
 				if (strActionId != "")
 				{
-					strActionIdList += (i > 0 ? "," : "") + "'" + strActionId.Replace("'", "''") + "'";
+					strActionIdList += (strActionIdList != "" ? "," : "") + "'" + strActionId.Replace("'", "''") + "'";
 				}
 			}
 			return strActionIdList;
