@@ -1576,11 +1576,11 @@ namespace MpfDbView
 				if (this.checkBoxBMAllRecords.Checked != true)
 				{
 					string strPageSize = this.textBoxBMPageSize.Text;
-					// The pattern accepts one to six decimal digits. Empty text, signs and spaces
-					// fail.
+					// The pattern accepts one to six decimal digits, and the number must lie in
+					// 1-65000. Empty text, signs and spaces fail.
 					Regex regex = new Regex(@"^[0-9]{1,6}$");
 					Match match= regex.Match(strPageSize);
-					if (match.Success != true)
+					if (match.Success != true || int.Parse(strPageSize) < 1 || int.Parse(strPageSize) > 65000)
 					{
 						MessageBox.Show(
 							Form.ActiveForm,
