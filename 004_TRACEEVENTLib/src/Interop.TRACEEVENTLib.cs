@@ -53,7 +53,7 @@ namespace TRACEEVENTLib
     /// The DispIds below must match the server's dispatch IDs. Reordering the members changes
     /// vtable slots, and the calls then reach the wrong methods.
     /// </summary>
-    [ComImport, Guid("1B63FEE7-CAB1-471A-B50C-0211F6D36894"), TypeLibType((short) 0x1040)]
+    [ComImport, Guid("1B63FEE7-CAB1-471A-B50C-0211F6D36894"), TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FDispatchable)]
     public interface ITraceController
     {
         [DispId(1), MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
