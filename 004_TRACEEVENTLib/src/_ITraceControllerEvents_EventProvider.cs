@@ -11,10 +11,8 @@ namespace TRACEEVENTLib {
         
         private void Init()
         {
-            UCOMIConnectionPoint tmp;
             Guid g = new Guid(new byte[] { 239, 39, 106, 255, 8, 78, 15, 70, 167, 240, 221, 194, 231, 245, 25, 39 });
-            m_ConnectionPointContainer.FindConnectionPoint(ref g, out tmp);
-            m_ConnectionPoint = (UCOMIConnectionPoint)tmp;
+            m_ConnectionPointContainer.FindConnectionPoint(ref g, out m_ConnectionPoint);
             m_aEventSinkHelpers = new ArrayList();
         }
 
@@ -32,7 +30,7 @@ namespace TRACEEVENTLib {
                 int cookie;
                 // Advise returns the cookie that Unadvise needs later, so it is stored on the
                 // helper.
-                m_ConnectionPoint.Advise((Object)helper, out cookie);
+                m_ConnectionPoint.Advise(helper, out cookie);
                 helper.m_dwCookie = cookie;
                 helper.m_TraceEventDelegate = handler;
                 m_aEventSinkHelpers.Add(helper);
