@@ -757,10 +757,10 @@ namespace Microsoft.Provisioning.Providers
                 executeDataNode.appendChild(outputOperationStatusNode);
                 Trace.WriteLine("zoneWasModified: " + zoneWasModified.ToString());
 
-                IXMLDOMElement outputReverseRecordCountCreated = executeDataNode.ownerDocument.createElement("zoneWasModified");
-                outputReverseRecordCountCreated.text = zoneWasModified.ToString();
+                IXMLDOMElement zoneModifiedNode = executeDataNode.ownerDocument.createElement("zoneWasModified");
+                zoneModifiedNode.text = zoneWasModified.ToString();
                 
-                executeDataNode.appendChild(outputReverseRecordCountCreated);
+                executeDataNode.appendChild(zoneModifiedNode);
                 
                 // terminate tracing
                 Trace.WriteLine("Exiting PauseDNSZoneRollback Method");
