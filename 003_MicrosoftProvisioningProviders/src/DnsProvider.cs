@@ -1799,15 +1799,15 @@ namespace Microsoft.Provisioning.Providers
                 // A property with child nodes is checked for <value> children. When none are
                 // found, its flattened text is copied instead, so a property holding only a text
                 // node keeps its text.
-                if (((IXMLDOMElement)wmiProperty).childNodes.length > 0)
+                if (wmiProperty.childNodes.length > 0)
                 {
-                    Trace.WriteLine("child nodes: " + ((IXMLDOMElement)wmiProperty).childNodes.length);
+                    Trace.WriteLine("child nodes: " + wmiProperty.childNodes.length);
                     
                     IXMLDOMNodeList wmiValueList = wmiProperty.selectNodes("value");
                     Trace.WriteLine("Getting the value nodes");
                     if (0 == wmiValueList.length)
                     {
-                        newPropertyNode.text = ((IXMLDOMElement)wmiProperty).text;
+                        newPropertyNode.text = wmiProperty.text;
                     }
                     else
                     {
@@ -1819,7 +1819,7 @@ namespace Microsoft.Provisioning.Providers
                             IXMLDOMElement newValueNode = mpfXml.ownerDocument.createElement("value");
                             Trace.WriteLine("Create a new node for the output doc");
 
-                            newValueNode.text = ((IXMLDOMElement)wmiValue).text;
+                            newValueNode.text = wmiValue.text;
                             Trace.WriteLine("Set the text of the node");
 
                             newPropertyNode.appendChild(newValueNode);
@@ -1829,7 +1829,7 @@ namespace Microsoft.Provisioning.Providers
                 }
                 else
                 {
-                    newPropertyNode.text = ((IXMLDOMElement)wmiProperty).text;
+                    newPropertyNode.text = wmiProperty.text;
                 }
 
                 // add the new node to the output stream
