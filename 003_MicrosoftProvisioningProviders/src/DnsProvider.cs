@@ -1953,7 +1953,7 @@ namespace Microsoft.Provisioning.Providers
             // Activator.GetObject only builds a proxy from the URL; nothing goes over the wire
             // until the first method call. That means a wrong server or port only shows up when
             // the remote call is made.
-            dnsManager = (DnsManagement)Activator.GetObject(typeof(DnsManagement), @BuildClientURL(serverName));
+            dnsManager = (DnsManagement)Activator.GetObject(typeof(DnsManagement), BuildClientURL(serverName));
             Trace.WriteLine("Get the proxy object to the remote object");
             // An empty userName selects the process's default credentials. Any non-empty userName
             // sends username and password through the channel sink properties, even when password
