@@ -581,20 +581,20 @@ namespace MPSWS
 			XmlDocument reqDoc = u.BuildBaseRequest("Hosted Exchange", "ChangeUserPassword");
 			XmlNode dataNode = reqDoc.SelectSingleNode("request/data");
 			
-			Hashtable tt = new Hashtable();
+			Hashtable noLogTable = new Hashtable();
 
 			try
 			{
 				// Add nodes
 				u.AddNode(dataNode, "path",  ldapPath);
 				// Both passwords are always sent, each with do-not-log set to "1".
-				tt.Add("do-not-log", "1");
-				u.AddNode(dataNode, "oldPassword", tt, oldPassword); 
+				noLogTable.Add("do-not-log", "1");
+				u.AddNode(dataNode, "oldPassword", noLogTable, oldPassword); 
 				// Hashtable.Add throws ArgumentException for an existing key, so the table is
 				// cleared before the same key is added for the second password.
-				tt.Clear();
-				tt.Add("do-not-log", "1");
-				u.AddNode(dataNode, "newPassword", tt, newPassword); 
+				noLogTable.Clear();
+				noLogTable.Add("do-not-log", "1");
+				u.AddNode(dataNode, "newPassword", noLogTable, newPassword); 
 				u.AddNode(dataNode, "preferredDomainController", preferredDomainController);
 
 				string responseStr;
@@ -607,7 +607,7 @@ namespace MPSWS
 				u=null;
 				reqDoc=null;
 				dataNode=null;
-				tt=null;
+				noLogTable=null;
 			}
 		}
 

@@ -119,8 +119,8 @@ namespace MPSWS {
 				dataNode.AppendChild(newNode);
 			}
 			tmpXml.LoadXml("<import>" + keyXml  + "</import>");
-			XmlNode newNode2 = requestXml.ImportNode(tmpXml.SelectSingleNode("/import/key"), true);
-			dataNode.AppendChild(newNode2);
+			XmlNode keyNode = requestXml.ImportNode(tmpXml.SelectSingleNode("/import/key"), true);
+			dataNode.AppendChild(keyNode);
 
 			if (preferredDomainController.Length > 0)
 				util.AddNode(dataNode, "preferredDomainController", preferredDomainController);

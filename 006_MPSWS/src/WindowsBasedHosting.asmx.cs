@@ -307,20 +307,20 @@ namespace MPSWS {
 
                 // Categories node
                 if(planCategoriesXmlString.Length > 0) {
-                    XmlDocument xmlDoc = new XmlDocument();
-                    xmlDoc.XmlResolver = null;
-                    xmlDoc.Load(new System.IO.StringReader(planCategoriesXmlString));
-                    XmlNode newNode = xmlDoc.SelectSingleNode("planCategories");
+                    XmlDocument categoriesXmlDoc = new XmlDocument();
+                    categoriesXmlDoc.XmlResolver = null;
+                    categoriesXmlDoc.Load(new System.IO.StringReader(planCategoriesXmlString));
+                    XmlNode newNode = categoriesXmlDoc.SelectSingleNode("planCategories");
                     XmlNode importNode = isXmlDoc.ImportNode(newNode, true);
                     node.AppendChild(importNode);
                 }
 
                 //Features
                 if(planFeaturesXmlString.Length > 0) {
-                    XmlDocument xmlDoc2 = new XmlDocument();
-                    xmlDoc2.XmlResolver = null;
-                    xmlDoc2.Load(new System.IO.StringReader(planFeaturesXmlString));
-                    XmlNode features = xmlDoc2.SelectSingleNode("planFeatures");
+                    XmlDocument featuresXmlDoc = new XmlDocument();
+                    featuresXmlDoc.XmlResolver = null;
+                    featuresXmlDoc.Load(new System.IO.StringReader(planFeaturesXmlString));
+                    XmlNode features = featuresXmlDoc.SelectSingleNode("planFeatures");
                     XmlNode importFeaturesNode = isXmlDoc.ImportNode(features, true);
                     node.AppendChild(importFeaturesNode);
                 }
@@ -994,10 +994,10 @@ namespace MPSWS {
               "CreateCustomerDatabase");
             XmlNode node = isXmlDoc.SelectSingleNode("request/data");
             Hashtable htPairs = new Hashtable();
-            XmlDocument xmlDoc = new XmlDocument();
-            xmlDoc.XmlResolver = null;
-            XmlDocument xmlDoc2 = new XmlDocument();
-            xmlDoc2.XmlResolver = null;
+            XmlDocument dataFileXmlDoc = new XmlDocument();
+            dataFileXmlDoc.XmlResolver = null;
+            XmlDocument logFileXmlDoc = new XmlDocument();
+            logFileXmlDoc.XmlResolver = null;
 
 
             try {
@@ -1034,15 +1034,15 @@ namespace MPSWS {
 
                 // Get data and log nodes, so we can append them to the request.
                 if(dataFileXmlString.Length > 0) {
-                    xmlDoc.Load(new System.IO.StringReader(dataFileXmlString));
-                    XmlNode fileNode = xmlDoc.SelectSingleNode("dataFile");
+                    dataFileXmlDoc.Load(new System.IO.StringReader(dataFileXmlString));
+                    XmlNode fileNode = dataFileXmlDoc.SelectSingleNode("dataFile");
                     XmlNode dataFileNode = isXmlDoc.ImportNode(fileNode, true);
                     node.AppendChild(dataFileNode);
                 }
 
                 if(logFileXmlString.Length > 0) {
-                    xmlDoc2.Load(new System.IO.StringReader(logFileXmlString));
-                    XmlNode logFile = xmlDoc2.SelectSingleNode("logFile");
+                    logFileXmlDoc.Load(new System.IO.StringReader(logFileXmlString));
+                    XmlNode logFile = logFileXmlDoc.SelectSingleNode("logFile");
                     XmlNode logFileNode = isXmlDoc.ImportNode(logFile, true);
                     node.AppendChild(logFileNode);
                 }
