@@ -155,9 +155,7 @@ namespace MPSWS
 				u.AddNode(dataNode, "path", ldapPath);
 				u.AddNode(dataNode, "preferredDomainController", preferredDomainController);
 				
-				string responseStr;
-				responseStr = u.SubmitRequest(reqDoc);
-				return responseStr;
+				return u.SubmitRequest(reqDoc);
 			}		
 			finally
 			{
@@ -193,9 +191,7 @@ namespace MPSWS
 					u.AddNode(dataNode, "planTypeName", planTypeName);
 				u.AddNode(dataNode, "preferredDomainController", preferredDomainController);
 
-				string responseStr;
-				responseStr = u.SubmitRequest(reqDoc);
-				return responseStr;
+				return u.SubmitRequest(reqDoc);
 			}		
 			finally
 			{

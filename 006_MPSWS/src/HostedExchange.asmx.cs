@@ -57,9 +57,7 @@ namespace MPSWS
 				{
 					u.AddNode(dataNode, "createSMTPDomain");
 				}
-				string responseStr;
-				responseStr = u.SubmitRequest(reqDoc);
-				return responseStr;
+				return u.SubmitRequest(reqDoc);
 			}		
 			finally
 			{
@@ -93,9 +91,7 @@ namespace MPSWS
 				{
 					u.AddNode(dataNode, "deleteSMTPDomain");
 				}
-				string responseStr;
-				responseStr = u.SubmitRequest(reqDoc);
-				return responseStr;
+				return u.SubmitRequest(reqDoc);
 			}		
 			finally
 			{
@@ -135,9 +131,7 @@ namespace MPSWS
 					u.AddNode(dataNode, "proxyAddress", proxyAddress);
 				}
 						
-				string responseStr;
-				responseStr = u.SubmitRequest(reqDoc);
-				return responseStr;
+				return u.SubmitRequest(reqDoc);
 			}		
 			finally
 			{
@@ -165,9 +159,7 @@ namespace MPSWS
 				u.AddNode(dataNode, "preferredDomainController", preferredDomainController);
 				u.AddNode(dataNode, "proxyAddress", proxyAddress);
 						
-				string responseStr;
-				responseStr = u.SubmitRequest(reqDoc);
-				return responseStr;
+				return u.SubmitRequest(reqDoc);
 			}		
 			finally
 			{
@@ -207,9 +199,7 @@ namespace MPSWS
 					// "0" rule.
 					u.AddNode(dataNode, "deleteSMTPDomain");
 				}
-				string responseStr;
-				responseStr = u.SubmitRequest(reqDoc);
-				return responseStr;
+				return u.SubmitRequest(reqDoc);
 			}		
 			finally
 			{
@@ -248,9 +238,7 @@ namespace MPSWS
 				}
 				u.AddNode(dataNode, "preferredDomainController", preferredDomainController);
 				u.AddBasicAuth(reqDoc);
-				string responseStr;
-				responseStr = u.SubmitRequest(reqDoc);
-				return responseStr;
+				return u.SubmitRequest(reqDoc);
 			}		
 			finally
 			{
@@ -272,7 +260,6 @@ namespace MPSWS
 			string availablePlansXmlString,
 			string preferredDomainController)
 		{
-			string sAvailablePlans;
 			string sEnableEventSink = ConfigurationSettings.AppSettings["EnableEventSink"];
 			string sEnableMapi = ConfigurationSettings.AppSettings["EnableMapi"];
 			string sNotEventSink = "0";
@@ -335,8 +322,7 @@ namespace MPSWS
 				if (availablePlansXmlString.Length > 0)
 				{	
 					// Create properties node
-					sAvailablePlans = availablePlansXmlString;
-					availablePlansDoc.Load(new StringReader(sAvailablePlans));
+					availablePlansDoc.Load(new StringReader(availablePlansXmlString));
 					// The plan list must have an availablePlans root; it is copied whole, after
 					// preferredDomainController, so it ends up as the last data child.
 					XmlNode availablePlansXmlNode = availablePlansDoc.SelectSingleNode("availablePlans");
@@ -349,9 +335,7 @@ namespace MPSWS
 				}
 				
 				u.AddBasicAuth(reqDoc);
-				string responseStr;
-				responseStr = u.SubmitRequest(reqDoc);
-				return responseStr;			}		
+				return u.SubmitRequest(reqDoc);			}		
 			finally
 			{
 				// Clean up
@@ -451,9 +435,7 @@ namespace MPSWS
 				u.AddNode(dataNode, "preferredDomainController", preferredDomainController);
 
 				u.AddBasicAuth(reqDoc);
-				string responseStr;
-				responseStr = u.SubmitRequest(reqDoc);
-				return responseStr;
+				return u.SubmitRequest(reqDoc);
 			}		
 			finally
 			{
@@ -494,9 +476,7 @@ namespace MPSWS
 					u.AddNode(dataNode, "deleteSMTPDomain");
 				}
 				u.AddBasicAuth(reqDoc);
-				string responseStr;
-				responseStr = u.SubmitRequest(reqDoc);
-				return responseStr;
+				return u.SubmitRequest(reqDoc);
 			}		
 			finally
 			{
@@ -523,9 +503,7 @@ namespace MPSWS
 				u.AddNode(dataNode, "path",  ldapPath);
 				u.AddNode(dataNode, "preferredDomainController", preferredDomainController);
 				
-				string responseStr;
-				responseStr = u.SubmitRequest(reqDoc);
-				return responseStr;
+				return u.SubmitRequest(reqDoc);
 			}		
 			finally
 			{
@@ -557,9 +535,7 @@ namespace MPSWS
 				if (userType.Length >0)
 					u.AddNode(dataNode, "customerTypeName", userType);
 				u.AddBasicAuth(reqDoc);
-				string responseStr;
-				responseStr = u.SubmitRequest(reqDoc);
-				return responseStr;
+				return u.SubmitRequest(reqDoc);
 			}		
 			finally
 			{
@@ -597,9 +573,7 @@ namespace MPSWS
 				u.AddNode(dataNode, "newPassword", noLogTable, newPassword); 
 				u.AddNode(dataNode, "preferredDomainController", preferredDomainController);
 
-				string responseStr;
-				responseStr = u.SubmitRequest(reqDoc);
-				return responseStr;
+				return u.SubmitRequest(reqDoc);
 			}		
 			finally
 			{
@@ -633,9 +607,7 @@ namespace MPSWS
 				}
 				u.AddNode(dataNode, "isAdmin", iTmpIsAdmin.ToString(CultureInfo.CurrentUICulture));
 				u.AddNode(dataNode, "preferredDomainController", preferredDomainController);
-				string responseStr;
-				responseStr = u.SubmitRequest(reqDoc);
-				return responseStr;			}		
+				return u.SubmitRequest(reqDoc);			}		
 			finally
 			{
 				// Clean up
@@ -697,9 +669,7 @@ namespace MPSWS
 				}
 
 				u.AddBasicAuth(reqDoc);
-				string responseStr;
-				responseStr = u.SubmitRequest(reqDoc);
-				return responseStr;
+				return u.SubmitRequest(reqDoc);
 			}		
 			finally
 			{
@@ -731,9 +701,7 @@ namespace MPSWS
 				u.AddNode(dataNode, "newPassword", noLogTable, newPassword); 
 				u.AddNode(dataNode, "preferredDomainController", preferredDomainController);
 				u.AddBasicAuth(reqDoc);
-				string responseStr;
-				responseStr = u.SubmitRequest(reqDoc);
-				return responseStr;
+				return u.SubmitRequest(reqDoc);
 			}		
 			finally
 			{
@@ -759,9 +727,7 @@ namespace MPSWS
 				u.AddNode(dataNode, "path",  ldapPath);
 				u.AddNode(dataNode, "preferredDomainController", preferredDomainController);
 				u.AddBasicAuth(reqDoc);
-				string responseStr;
-				responseStr = u.SubmitRequest(reqDoc);
-				return responseStr;
+				return u.SubmitRequest(reqDoc);
 			}		
 			finally
 			{
@@ -788,9 +754,7 @@ namespace MPSWS
 				u.AddNode(dataNode, "path",  ldapPath);
 				u.AddNode(dataNode, "preferredDomainController", preferredDomainController);
 				u.AddBasicAuth(reqDoc);
-				string responseStr;
-				responseStr = u.SubmitRequest(reqDoc);
-				return responseStr;
+				return u.SubmitRequest(reqDoc);
 			}	
 			finally
 			{
@@ -839,9 +803,7 @@ namespace MPSWS
 				}
 
 				u.AddBasicAuth(reqDoc);
-				string responseStr;
-				responseStr = u.SubmitRequest(reqDoc);
-				return responseStr;
+				return u.SubmitRequest(reqDoc);
 			}		
 			finally
 			{
@@ -868,9 +830,7 @@ namespace MPSWS
 				u.AddNode(dataNode, "path",  path);
 				u.AddNode(dataNode, "preferredDomainController", preferredDomainController);
 				
-				string responseStr;
-				responseStr = u.SubmitRequest(reqDoc);
-				return responseStr;
+				return u.SubmitRequest(reqDoc);
 			}		
 			finally
 			{
@@ -924,9 +884,7 @@ namespace MPSWS
 					u.AddBasicAuth(reqDoc);
 				}
 
-				string responseStr;
-				responseStr = u.SubmitRequest(reqDoc);
-				return responseStr;
+				return u.SubmitRequest(reqDoc);
 			}		
 			finally
 			{

@@ -89,8 +89,7 @@ namespace MPSWS
 				}
 				if ( sendCredentials == true )
 					w.AddBasicAuth(retReq);
-				string retString = w.SubmitRequest(retReq);
-				return(retString);
+				return w.SubmitRequest(retReq);
 			}
 			finally
 			{
@@ -123,8 +122,7 @@ namespace MPSWS
 				w.AddNode(ndData,"serverState",serverState);
 				if ( sendCredentials == true )
 					w.AddBasicAuth(retReq);
-				string retString = w.SubmitRequest(retReq);
-				return(retString);
+				return w.SubmitRequest(retReq);
 			}
 			finally
 			{
@@ -155,8 +153,7 @@ namespace MPSWS
 				}
 				if ( sendCredentials == true )
 					w.AddBasicAuth(retReq);
-				string retString = w.SubmitRequest(retReq);
-				return(retString);
+				return w.SubmitRequest(retReq);
 			}
 			finally
 			{
@@ -190,8 +187,7 @@ namespace MPSWS
 					w.AddNode(ndData,"archiveShare",archiveShare);
 				if ( sendCredentials == true )
 					w.AddBasicAuth(retReq);
-				string retString = w.SubmitRequest(retReq);
-				return(retString);
+				return w.SubmitRequest(retReq);
 			}
 			finally
 			{
@@ -212,8 +208,7 @@ namespace MPSWS
 				w.AddNode(ndData,"appPoolId",appPoolId);
 				if ( sendCredentials == true )
 					w.AddBasicAuth(retReq);
-				string retString = w.SubmitRequest(retReq);
-				return(retString);
+				return w.SubmitRequest(retReq);
 			}
 			finally
 			{
@@ -257,8 +252,7 @@ namespace MPSWS
 					w.AddNode(ndData,"keys",keys);
 				if ( sendCredentials == true )
 					w.AddBasicAuth(retReq);
-				string retString = w.SubmitRequest(retReq);
-				return(retString);
+				return w.SubmitRequest(retReq);
 			}
 			finally
 			{
@@ -318,8 +312,7 @@ namespace MPSWS
 					w.AddNode(ndData,"keys",keys);
 				if ( sendCredentials == true )
 					w.AddBasicAuth(retReq);
-				string retString = w.SubmitRequest(retReq);
-				return(retString);
+				return w.SubmitRequest(retReq);
 			}
 			finally
 			{
@@ -342,8 +335,7 @@ namespace MPSWS
 				w.AddNode(ndData,"preferredDomainController",preferredDomainController);
 				if ( sendCredentials == true )
 					w.AddBasicAuth(retReq);
-				string retString = w.SubmitRequest(retReq);
-				return(retString);
+				return w.SubmitRequest(retReq);
 			}
 			finally
 			{

@@ -52,8 +52,7 @@ namespace MPSWS
 					w.AddNode(ndData,"planTypeName",planTypeName);
 				w.AddNode(ndData,"preferredDomainController",preferredDomainController);
 				
-				string retString = w.SubmitRequest(retReq);
-				return(retString);
+				return w.SubmitRequest(retReq);
 			}
 			finally
 			{
@@ -73,8 +72,7 @@ namespace MPSWS
 				w.AddNode(ndData,"path",ldapPath);
 				w.AddNode(ndData,"preferredDomainController",preferredDomainController);
 			
-				string retString = w.SubmitRequest(retReq);
-				return(retString);
+				return w.SubmitRequest(retReq);
 			}
 			finally
 			{

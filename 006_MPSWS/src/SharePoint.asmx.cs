@@ -62,8 +62,7 @@ namespace MPSWS
 				if ( sendCredentials == true )
 					w.AddBasicAuth(retReq);
 
-				string retString = w.SubmitRequest(retReq);
-				return(retString);
+				return w.SubmitRequest(retReq);
 			}
 			finally
 			{
@@ -104,8 +103,7 @@ namespace MPSWS
 					w.AddBasicAuth(retReq);
 				}
 
-				string retString = w.SubmitRequest(retReq);
-				return(retString);
+				return w.SubmitRequest(retReq);
 			}
 			finally
 			{
@@ -136,8 +134,7 @@ namespace MPSWS
 				if ( sendCredentials == true )
 					w.AddBasicAuth(retReq);
 
-				string retString = w.SubmitRequest(retReq);
-				return(retString);
+				return w.SubmitRequest(retReq);
 			}
 			finally
 			{
@@ -168,8 +165,7 @@ namespace MPSWS
 				if ( sendCredentials == true )
 					w.AddBasicAuth(retReq);
 
-				string retString = w.SubmitRequest(retReq);
-				return(retString);
+				return w.SubmitRequest(retReq);
 			}
 			finally
 			{
@@ -193,8 +189,7 @@ namespace MPSWS
 				if ( sendCredentials == true )
 					w.AddBasicAuth(retReq);
 
-				string retString = w.SubmitRequest(retReq);
-				return(retString);
+				return w.SubmitRequest(retReq);
 			}
 			finally
 			{
@@ -234,8 +229,7 @@ namespace MPSWS
 				if ( sendCredentials == true )
 					w.AddBasicAuth(retReq);
 
-				string retString = w.SubmitRequest(retReq);
-				return(retString);
+				return w.SubmitRequest(retReq);
 			}
 			finally
 			{

@@ -65,9 +65,7 @@ namespace MPSWS {
                     utilities.AddBasicAuth(isXmlDoc);
                 }
 
-                string response = utilities.SubmitRequest(isXmlDoc);
-
-                return response;
+                return utilities.SubmitRequest(isXmlDoc);
 
             }
             finally{
@@ -95,9 +93,7 @@ namespace MPSWS {
                     utilities.AddBasicAuth(isXmlDoc);
                 }
 
-                string response = utilities.SubmitRequest(isXmlDoc);
-
-                return response;
+                return utilities.SubmitRequest(isXmlDoc);
 
             }
             finally{
@@ -147,9 +143,7 @@ namespace MPSWS {
                     utilities.AddBasicAuth(isXmlDoc);
                 }
 
-                string response = utilities.SubmitRequest(isXmlDoc);
-
-                return response;
+                return utilities.SubmitRequest(isXmlDoc);
 
             }
             finally{
@@ -202,9 +196,7 @@ namespace MPSWS {
                     utilities.AddBasicAuth(isXmlDoc);
                 }
 
-                string response = utilities.SubmitRequest(isXmlDoc);
-
-                return response;
+                return utilities.SubmitRequest(isXmlDoc);
             }
             finally {
                 utilities = null;
@@ -232,9 +224,7 @@ namespace MPSWS {
                     utilities.AddBasicAuth(isXmlDoc);
                 }
 
-                string response = utilities.SubmitRequest(isXmlDoc);
-
-                return response;
+                return utilities.SubmitRequest(isXmlDoc);
 
             }
             finally{
@@ -276,9 +266,7 @@ namespace MPSWS {
                     utilities.AddBasicAuth(isXmlDoc);
                 }
 
-                string response = utilities.SubmitRequest(isXmlDoc);
-
-                return response;
+                return utilities.SubmitRequest(isXmlDoc);
             }
             finally {
                 utilities = null;
@@ -329,9 +317,7 @@ namespace MPSWS {
                     utilities.AddBasicAuth(isXmlDoc);
                 }
 
-                string response = utilities.SubmitRequest(isXmlDoc);
-
-                return response;
+                return utilities.SubmitRequest(isXmlDoc);
             }
             finally{
                 utilities = null;
@@ -358,9 +344,7 @@ namespace MPSWS {
                     utilities.AddBasicAuth(isXmlDoc);
                 }
 
-                string response = utilities.SubmitRequest(isXmlDoc);
-
-                return response;
+                return utilities.SubmitRequest(isXmlDoc);
             }
             finally{
                 utilities = null;
@@ -386,9 +370,7 @@ namespace MPSWS {
                     utilities.AddBasicAuth(isXmlDoc);
                 }
 
-                string response = utilities.SubmitRequest(isXmlDoc);
-
-                return response;
+                return utilities.SubmitRequest(isXmlDoc);
 
             }
             finally{
@@ -427,9 +409,7 @@ namespace MPSWS {
                     utilities.AddBasicAuth(isXmlDoc);
                 }
 
-                string response = utilities.SubmitRequest(isXmlDoc);
-
-                return response;
+                return utilities.SubmitRequest(isXmlDoc);
 
             }
             finally{
@@ -458,9 +438,7 @@ namespace MPSWS {
                     utilities.AddBasicAuth(isXmlDoc);
                 }
 
-                string response = utilities.SubmitRequest(isXmlDoc);
-
-                return response;
+                return utilities.SubmitRequest(isXmlDoc);
 
             }
             finally{
@@ -492,9 +470,7 @@ namespace MPSWS {
                     utilities.AddBasicAuth(isXmlDoc);
                 }
 
-                string response = utilities.SubmitRequest(isXmlDoc);
-
-                return response;
+                return utilities.SubmitRequest(isXmlDoc);
             }
             finally {
                 utilities = null;
@@ -524,9 +500,7 @@ namespace MPSWS {
                     utilities.AddBasicAuth(isXmlDoc);
                 }
 
-                string response = utilities.SubmitRequest(isXmlDoc);
-
-                return response;
+                return utilities.SubmitRequest(isXmlDoc);
 
             }
             finally{
@@ -560,9 +534,7 @@ namespace MPSWS {
                     utilities.AddBasicAuth(isXmlDoc);
                 }
 
-                string response = utilities.SubmitRequest(isXmlDoc);
-
-                return response;
+                return utilities.SubmitRequest(isXmlDoc);
 
             }
             finally{
@@ -642,9 +614,7 @@ namespace MPSWS {
                     utilities.AddBasicAuth(isXmlDoc);
                 }
 
-                string response = utilities.SubmitRequest(isXmlDoc);
-
-                return response;
+                return utilities.SubmitRequest(isXmlDoc);
 
             }
             finally{
@@ -683,9 +653,7 @@ namespace MPSWS {
                     utilities.AddBasicAuth(isXmlDoc);
                 }
 
-                string response = utilities.SubmitRequest(isXmlDoc);
-
-                return response;
+                return utilities.SubmitRequest(isXmlDoc);
             }
             finally{
                 utilities = null;
@@ -723,8 +691,7 @@ namespace MPSWS {
                     utilities.AddBasicAuth(isXmlDoc);
                 }
 
-                string response = utilities.SubmitRequest(isXmlDoc);
-                return response;
+                return utilities.SubmitRequest(isXmlDoc);
 
             }
             finally{
@@ -789,8 +756,7 @@ namespace MPSWS {
                     utilities.AddBasicAuth(isXmlDoc);
                 }
 
-                string response = utilities.SubmitRequest(isXmlDoc);
-                return response;
+                return utilities.SubmitRequest(isXmlDoc);
 
             }
             finally{
@@ -837,8 +803,7 @@ namespace MPSWS {
                     utilities.AddBasicAuth(isXmlDoc);
                 }
 
-                string response = utilities.SubmitRequest(isXmlDoc);
-                return response;
+                return utilities.SubmitRequest(isXmlDoc);
 
             }
             finally{
@@ -883,8 +848,7 @@ namespace MPSWS {
                     utilities.AddBasicAuth(isXmlDoc);
                 }
 
-                string response = utilities.SubmitRequest(isXmlDoc);
-                return response;
+                return utilities.SubmitRequest(isXmlDoc);
 
             }
             finally{
@@ -920,8 +884,7 @@ namespace MPSWS {
                     utilities.AddBasicAuth(isXmlDoc);
                 }
 
-                string response = utilities.SubmitRequest(isXmlDoc);
-                return response;
+                return utilities.SubmitRequest(isXmlDoc);
 
             }
             finally{
@@ -967,8 +930,7 @@ namespace MPSWS {
                     utilities.AddBasicAuth(isXmlDoc);
                 }
 
-                string response = utilities.SubmitRequest(isXmlDoc);
-                return response;
+                return utilities.SubmitRequest(isXmlDoc);
 
             }
             finally{
@@ -1051,9 +1013,7 @@ namespace MPSWS {
                     utilities.AddBasicAuth(isXmlDoc);
                 }
 
-                string response = utilities.SubmitRequest(isXmlDoc);
-
-                return response;
+                return utilities.SubmitRequest(isXmlDoc);
 
             }
             finally{
@@ -1093,9 +1053,7 @@ namespace MPSWS {
                     utilities.AddBasicAuth(isXmlDoc);
                 }
 
-                string response = utilities.SubmitRequest(isXmlDoc);
-
-                return response;
+                return utilities.SubmitRequest(isXmlDoc);
 
             }
             finally{
@@ -1137,9 +1095,7 @@ namespace MPSWS {
                     utilities.AddBasicAuth(isXmlDoc);
                 }
 
-                string response = utilities.SubmitRequest(isXmlDoc);
-
-                return response;
+                return utilities.SubmitRequest(isXmlDoc);
             }
             finally {
                 utilities = null;
@@ -1195,9 +1151,7 @@ namespace MPSWS {
                     utilities.AddBasicAuth(isXmlDoc);
                 }
 
-                string response = utilities.SubmitRequest(isXmlDoc);
-
-                return response;
+                return utilities.SubmitRequest(isXmlDoc);
 
             }
             finally{
@@ -1242,9 +1196,7 @@ namespace MPSWS {
                     utilities.AddBasicAuth(isXmlDoc);
                 }
 
-                string response = utilities.SubmitRequest(isXmlDoc);
-
-                return response;
+                return utilities.SubmitRequest(isXmlDoc);
 
             }
             finally{
@@ -1301,9 +1253,7 @@ namespace MPSWS {
                     utilities.AddBasicAuth(isXmlDoc);
                 }
 
-                string response = utilities.SubmitRequest(isXmlDoc);
-
-                return response;
+                return utilities.SubmitRequest(isXmlDoc);
             }
             finally {
                 utilities = null;
@@ -1357,9 +1307,7 @@ namespace MPSWS {
                     utilities.AddBasicAuth(isXmlDoc);
                 }
 
-                string response = utilities.SubmitRequest(isXmlDoc);
-
-                return response;
+                return utilities.SubmitRequest(isXmlDoc);
             }
             finally {
                 utilities = null;
