@@ -37,9 +37,9 @@ namespace MPSWS {
         bool sendCredentials) {
 
             Utilities utilities = new Utilities();
-            XmlDocument isXmlDoc = utilities.BuildBaseRequest("Windows-based Hosting",
+            XmlDocument requestDoc = utilities.BuildBaseRequest("Windows-based Hosting",
               "CreateResellerOrganization");
-            XmlNode node = isXmlDoc.SelectSingleNode("request/data");
+            XmlNode node = requestDoc.SelectSingleNode("request/data");
             //Used to load up props.
             XmlDocument xmlDoc = new XmlDocument();
             xmlDoc.XmlResolver = null;
@@ -53,7 +53,7 @@ namespace MPSWS {
                 if(propertiesXmlString.Length > 0) {
                     xmlDoc.Load(new System.IO.StringReader(propertiesXmlString));
                     XmlNode properties = xmlDoc.SelectSingleNode("properties");
-                    XmlNode importNode = isXmlDoc.ImportNode(properties, true);
+                    XmlNode importNode = requestDoc.ImportNode(properties, true);
                     node.AppendChild(importNode);
                 }
 
@@ -62,15 +62,15 @@ namespace MPSWS {
                 }
                 
                 if(sendCredentials) {
-                    utilities.AddBasicAuth(isXmlDoc);
+                    utilities.AddBasicAuth(requestDoc);
                 }
 
-                return utilities.SubmitRequest(isXmlDoc);
+                return utilities.SubmitRequest(requestDoc);
 
             }
             finally{
                 utilities = null;
-                isXmlDoc = null;
+                requestDoc = null;
                 node = null;
             }
         }
@@ -81,24 +81,24 @@ namespace MPSWS {
         public string DeleteOrganization(string orgLdapPath, string preferredDomainController,
         bool sendCredentials) {
             Utilities utilities = new Utilities();
-            XmlDocument isXmlDoc = utilities.BuildBaseRequest("Windows-based Hosting",
+            XmlDocument requestDoc = utilities.BuildBaseRequest("Windows-based Hosting",
               "DeleteOrganization");
-            XmlNode node = isXmlDoc.SelectSingleNode("request/data");
+            XmlNode node = requestDoc.SelectSingleNode("request/data");
 
             try {
                 utilities.AddNode(node, "org", orgLdapPath);
                 utilities.AddNode(node, "preferredDomainController", preferredDomainController);
 
                 if(sendCredentials) {
-                    utilities.AddBasicAuth(isXmlDoc);
+                    utilities.AddBasicAuth(requestDoc);
                 }
 
-                return utilities.SubmitRequest(isXmlDoc);
+                return utilities.SubmitRequest(requestDoc);
 
             }
             finally{
                 utilities = null;
-                isXmlDoc = null;
+                requestDoc = null;
                 node = null;
             }
         }
@@ -113,9 +113,9 @@ namespace MPSWS {
         bool sendCredentials) {
 
             Utilities utilities = new Utilities();
-            XmlDocument isXmlDoc = utilities.BuildBaseRequest("Windows-based Hosting",
+            XmlDocument requestDoc = utilities.BuildBaseRequest("Windows-based Hosting",
               "CreateCustomerOrganization");
-            XmlNode node = isXmlDoc.SelectSingleNode("request/data");
+            XmlNode node = requestDoc.SelectSingleNode("request/data");
             //Used to load up props.
             XmlDocument xmlDoc = new XmlDocument();
             xmlDoc.XmlResolver = null;
@@ -131,7 +131,7 @@ namespace MPSWS {
                 if(propertiesXmlString.Length > 0) {
                     xmlDoc.Load(new System.IO.StringReader(propertiesXmlString));
                     XmlNode properties = xmlDoc.SelectSingleNode("properties");
-                    XmlNode importNode = isXmlDoc.ImportNode(properties, true);
+                    XmlNode importNode = requestDoc.ImportNode(properties, true);
                     node.AppendChild(importNode);
                 }
 
@@ -140,15 +140,15 @@ namespace MPSWS {
                 }
                 
                 if(sendCredentials) {
-                    utilities.AddBasicAuth(isXmlDoc);
+                    utilities.AddBasicAuth(requestDoc);
                 }
 
-                return utilities.SubmitRequest(isXmlDoc);
+                return utilities.SubmitRequest(requestDoc);
 
             }
             finally{
                 utilities = null;
-                isXmlDoc = null;
+                requestDoc = null;
                 node = null;
             }
         }
@@ -163,9 +163,9 @@ namespace MPSWS {
         bool sendCredentials)
         {
             Utilities utilities = new Utilities();
-            XmlDocument isXmlDoc = utilities.BuildBaseRequest("Windows-based Hosting",
+            XmlDocument requestDoc = utilities.BuildBaseRequest("Windows-based Hosting",
               "CreateUser");
-            XmlNode node = isXmlDoc.SelectSingleNode("request/data");
+            XmlNode node = requestDoc.SelectSingleNode("request/data");
             //Used to load up props.
             XmlDocument xmlDoc = new XmlDocument();
             xmlDoc.XmlResolver = null;
@@ -188,19 +188,19 @@ namespace MPSWS {
                 if(propertiesXMLString.Length > 0) {
                     xmlDoc.Load(new System.IO.StringReader(propertiesXMLString));
                     XmlNode properties = xmlDoc.SelectSingleNode("properties");
-                    XmlNode importNode = isXmlDoc.ImportNode(properties, true);
+                    XmlNode importNode = requestDoc.ImportNode(properties, true);
                     node.AppendChild(importNode);
                 }
 
                 if(sendCredentials) {
-                    utilities.AddBasicAuth(isXmlDoc);
+                    utilities.AddBasicAuth(requestDoc);
                 }
 
-                return utilities.SubmitRequest(isXmlDoc);
+                return utilities.SubmitRequest(requestDoc);
             }
             finally {
                 utilities = null;
-                isXmlDoc = null;
+                requestDoc = null;
                 node = null;
             }
         }
@@ -212,24 +212,24 @@ namespace MPSWS {
         public string DeleteUser(string path, string preferredDomainController,
         bool sendCredentials) {
             Utilities utilities = new Utilities();
-            XmlDocument isXmlDoc = utilities.BuildBaseRequest("Windows-based Hosting",
+            XmlDocument requestDoc = utilities.BuildBaseRequest("Windows-based Hosting",
               "DeleteUser");
-            XmlNode node = isXmlDoc.SelectSingleNode("request/data");
+            XmlNode node = requestDoc.SelectSingleNode("request/data");
 
             try {
                 utilities.AddNode(node, "path", path);
                 utilities.AddNode(node, "preferredDomainController", preferredDomainController);
 
                 if(sendCredentials) {
-                    utilities.AddBasicAuth(isXmlDoc);
+                    utilities.AddBasicAuth(requestDoc);
                 }
 
-                return utilities.SubmitRequest(isXmlDoc);
+                return utilities.SubmitRequest(requestDoc);
 
             }
             finally{
                 utilities = null;
-                isXmlDoc = null;
+                requestDoc = null;
                 node = null;
             }
         }
@@ -243,9 +243,9 @@ namespace MPSWS {
         public string AddPlansToCustomer(string orgLdapPath, string plansXmlString,
         string preferredDomainController, bool sendCredentials) {
             Utilities utilities = new Utilities();
-            XmlDocument isXmlDoc = utilities.BuildBaseRequest("Windows-based Hosting",
+            XmlDocument requestDoc = utilities.BuildBaseRequest("Windows-based Hosting",
               "AddPlansToCustomer");
-            XmlNode node = isXmlDoc.SelectSingleNode("request/data");
+            XmlNode node = requestDoc.SelectSingleNode("request/data");
             //Used to load up props.
             XmlDocument xmlDoc = new XmlDocument();
             xmlDoc.XmlResolver = null;
@@ -258,19 +258,19 @@ namespace MPSWS {
                 if(plansXmlString.Length > 0) {
                     xmlDoc.Load(new System.IO.StringReader(plansXmlString));
                     XmlNode plans = xmlDoc.SelectSingleNode("plans");
-                    XmlNode importNode = isXmlDoc.ImportNode(plans, true);
+                    XmlNode importNode = requestDoc.ImportNode(plans, true);
                     node.AppendChild(importNode);
                 }
 
                 if(sendCredentials) {
-                    utilities.AddBasicAuth(isXmlDoc);
+                    utilities.AddBasicAuth(requestDoc);
                 }
 
-                return utilities.SubmitRequest(isXmlDoc);
+                return utilities.SubmitRequest(requestDoc);
             }
             finally {
                 utilities = null;
-                isXmlDoc = null;
+                requestDoc = null;
                 node = null;
             }
         }
@@ -283,9 +283,9 @@ namespace MPSWS {
         string planTypeName, string planDescription, string planCategoriesXmlString,
         string planFeaturesXmlString, bool sendCredentials) {
             Utilities utilities = new Utilities();
-            XmlDocument isXmlDoc = utilities.BuildBaseRequest("Windows-based Hosting",
+            XmlDocument requestDoc = utilities.BuildBaseRequest("Windows-based Hosting",
               "CreatePlan");
-            XmlNode node = isXmlDoc.SelectSingleNode("request/data");
+            XmlNode node = requestDoc.SelectSingleNode("request/data");
 
             try {
                 utilities.AddNode(node, "preferredDomainController", preferredDomainController);
@@ -299,7 +299,7 @@ namespace MPSWS {
                     categoriesXmlDoc.XmlResolver = null;
                     categoriesXmlDoc.Load(new System.IO.StringReader(planCategoriesXmlString));
                     XmlNode newNode = categoriesXmlDoc.SelectSingleNode("planCategories");
-                    XmlNode importNode = isXmlDoc.ImportNode(newNode, true);
+                    XmlNode importNode = requestDoc.ImportNode(newNode, true);
                     node.AppendChild(importNode);
                 }
 
@@ -309,19 +309,19 @@ namespace MPSWS {
                     featuresXmlDoc.XmlResolver = null;
                     featuresXmlDoc.Load(new System.IO.StringReader(planFeaturesXmlString));
                     XmlNode features = featuresXmlDoc.SelectSingleNode("planFeatures");
-                    XmlNode importFeaturesNode = isXmlDoc.ImportNode(features, true);
+                    XmlNode importFeaturesNode = requestDoc.ImportNode(features, true);
                     node.AppendChild(importFeaturesNode);
                 }
 
                 if(sendCredentials) {
-                    utilities.AddBasicAuth(isXmlDoc);
+                    utilities.AddBasicAuth(requestDoc);
                 }
 
-                return utilities.SubmitRequest(isXmlDoc);
+                return utilities.SubmitRequest(requestDoc);
             }
             finally{
                 utilities = null;
-                isXmlDoc = null;
+                requestDoc = null;
                 node = null;
             }
         }
@@ -332,23 +332,23 @@ namespace MPSWS {
         )]
         public string DisablePlan(string preferredDomainController, string planName, bool sendCredentials) {
             Utilities utilities = new Utilities();
-            XmlDocument isXmlDoc = utilities.BuildBaseRequest("Windows-based Hosting",
+            XmlDocument requestDoc = utilities.BuildBaseRequest("Windows-based Hosting",
               "DisablePlan");
-            XmlNode node = isXmlDoc.SelectSingleNode("request/data");
+            XmlNode node = requestDoc.SelectSingleNode("request/data");
 
             try {
                 utilities.AddNode(node, "preferredDomainController", preferredDomainController);
                 utilities.AddNode(node, "planName", planName);
 
                 if(sendCredentials) {
-                    utilities.AddBasicAuth(isXmlDoc);
+                    utilities.AddBasicAuth(requestDoc);
                 }
 
-                return utilities.SubmitRequest(isXmlDoc);
+                return utilities.SubmitRequest(requestDoc);
             }
             finally{
                 utilities = null;
-                isXmlDoc = null;
+                requestDoc = null;
                 node = null;
             }
         }
@@ -358,24 +358,24 @@ namespace MPSWS {
         )]
         public string EnablePlan(string preferredDomainController, string planName, bool sendCredentials) {
             Utilities utilities = new Utilities();
-            XmlDocument isXmlDoc = utilities.BuildBaseRequest("Windows-based Hosting",
+            XmlDocument requestDoc = utilities.BuildBaseRequest("Windows-based Hosting",
               "EnablePlan");
-            XmlNode node = isXmlDoc.SelectSingleNode("request/data");
+            XmlNode node = requestDoc.SelectSingleNode("request/data");
 
             try {
                 utilities.AddNode(node, "preferredDomainController", preferredDomainController);
                 utilities.AddNode(node, "planName", planName);
 
                 if(sendCredentials) {
-                    utilities.AddBasicAuth(isXmlDoc);
+                    utilities.AddBasicAuth(requestDoc);
                 }
 
-                return utilities.SubmitRequest(isXmlDoc);
+                return utilities.SubmitRequest(requestDoc);
 
             }
             finally{
                 utilities = null;
-                isXmlDoc = null;
+                requestDoc = null;
                 node = null;
             }
         }
@@ -388,9 +388,9 @@ namespace MPSWS {
         public string RemovePlansFromCustomer(string orgLdapPath,
         string plansXmlString, string preferredDomainController, bool sendCredentials) {
             Utilities utilities = new Utilities();
-            XmlDocument isXmlDoc = utilities.BuildBaseRequest("Windows-based Hosting",
+            XmlDocument requestDoc = utilities.BuildBaseRequest("Windows-based Hosting",
               "RemovePlansFromCustomer");
-            XmlNode node = isXmlDoc.SelectSingleNode("request/data");
+            XmlNode node = requestDoc.SelectSingleNode("request/data");
             try {
                 utilities.AddNode(node, "org", orgLdapPath);
                 utilities.AddNode(node, "preferredDomainController", preferredDomainController);
@@ -401,20 +401,20 @@ namespace MPSWS {
                     xmlDoc.XmlResolver = null;
                     xmlDoc.Load(new System.IO.StringReader(plansXmlString));
                     XmlNode plans = xmlDoc.SelectSingleNode("plans");
-                    XmlNode importNode = isXmlDoc.ImportNode(plans, true);
+                    XmlNode importNode = requestDoc.ImportNode(plans, true);
                     node.AppendChild(importNode);
                 }
 
                 if(sendCredentials) {
-                    utilities.AddBasicAuth(isXmlDoc);
+                    utilities.AddBasicAuth(requestDoc);
                 }
 
-                return utilities.SubmitRequest(isXmlDoc);
+                return utilities.SubmitRequest(requestDoc);
 
             }
             finally{
                 utilities = null;
-                isXmlDoc = null;
+                requestDoc = null;
                 node = null;
             }
         }
@@ -426,24 +426,24 @@ namespace MPSWS {
         public string QueryCustomerPlans(string orgLdapPath,
         string preferredDomainController, bool sendCredentials) {
             Utilities utilities = new Utilities();
-            XmlDocument isXmlDoc = utilities.BuildBaseRequest("Windows-based Hosting",
+            XmlDocument requestDoc = utilities.BuildBaseRequest("Windows-based Hosting",
               "QueryCustomerPlans");
-            XmlNode node = isXmlDoc.SelectSingleNode("request/data");
+            XmlNode node = requestDoc.SelectSingleNode("request/data");
 
             try {
                 utilities.AddNode(node, "org", orgLdapPath);
                 utilities.AddNode(node, "preferredDomainController", preferredDomainController);
 
                 if(sendCredentials) {
-                    utilities.AddBasicAuth(isXmlDoc);
+                    utilities.AddBasicAuth(requestDoc);
                 }
 
-                return utilities.SubmitRequest(isXmlDoc);
+                return utilities.SubmitRequest(requestDoc);
 
             }
             finally{
                 utilities = null;
-                isXmlDoc = null;
+                requestDoc = null;
                 node = null;
             }
         }
@@ -455,9 +455,9 @@ namespace MPSWS {
         public string QueryPlans(string planTypeName, string statusTypeName,
         string categoryName, string preferredDomainController, bool sendCredentials) {
             Utilities utilities = new Utilities();
-            XmlDocument isXmlDoc = utilities.BuildBaseRequest("Windows-based Hosting",
+            XmlDocument requestDoc = utilities.BuildBaseRequest("Windows-based Hosting",
               "QueryPlans");
-            XmlNode node = isXmlDoc.SelectSingleNode("request/data");
+            XmlNode node = requestDoc.SelectSingleNode("request/data");
 
             try {
                 utilities.AddNode(node, "preferredDomainController", preferredDomainController);
@@ -467,14 +467,14 @@ namespace MPSWS {
                 if(categoryName.Length > 0) utilities.AddNode(node, "categoryName", categoryName);
 
                 if(sendCredentials) {
-                    utilities.AddBasicAuth(isXmlDoc);
+                    utilities.AddBasicAuth(requestDoc);
                 }
 
-                return utilities.SubmitRequest(isXmlDoc);
+                return utilities.SubmitRequest(requestDoc);
             }
             finally {
                 utilities = null;
-                isXmlDoc = null;
+                requestDoc = null;
                 node = null;
             }
         }
@@ -486,9 +486,9 @@ namespace MPSWS {
         public string QueryServicesByCustomer(string orgLdapPath, string preferredDomainController,
         bool sendCredentials) {
             Utilities utilities = new Utilities();
-            XmlDocument isXmlDoc = utilities.BuildBaseRequest("Windows-based Hosting",
+            XmlDocument requestDoc = utilities.BuildBaseRequest("Windows-based Hosting",
               "QueryServicesByCustomer");
-            XmlNode node = isXmlDoc.SelectSingleNode("request/data");
+            XmlNode node = requestDoc.SelectSingleNode("request/data");
 
             try {
                 if(orgLdapPath.Length == 0) throw new Exception("You must pass an orgLdapPath!");
@@ -497,15 +497,15 @@ namespace MPSWS {
                 utilities.AddNode(node, "preferredDomainController", preferredDomainController);
 
                 if(sendCredentials) {
-                    utilities.AddBasicAuth(isXmlDoc);
+                    utilities.AddBasicAuth(requestDoc);
                 }
 
-                return utilities.SubmitRequest(isXmlDoc);
+                return utilities.SubmitRequest(requestDoc);
 
             }
             finally{
                 utilities = null;
-                isXmlDoc = null;
+                requestDoc = null;
                 node = null;
             }
         }
@@ -518,9 +518,9 @@ namespace MPSWS {
         string oldPlanName, string preferredDomainController,
         bool sendCredentials) {
             Utilities utilities = new Utilities();
-            XmlDocument isXmlDoc = utilities.BuildBaseRequest("Windows-based Hosting",
+            XmlDocument requestDoc = utilities.BuildBaseRequest("Windows-based Hosting",
               "ChangeCustomerPlan");
-            XmlNode node = isXmlDoc.SelectSingleNode("request/data");
+            XmlNode node = requestDoc.SelectSingleNode("request/data");
 
             try {
                 if(orgLdapPath.Length == 0) throw new Exception("You must pass an orgLdapPath!");
@@ -531,15 +531,15 @@ namespace MPSWS {
                 utilities.AddNode(node, "preferredDomainController", preferredDomainController);
 
                 if(sendCredentials) {
-                    utilities.AddBasicAuth(isXmlDoc);
+                    utilities.AddBasicAuth(requestDoc);
                 }
 
-                return utilities.SubmitRequest(isXmlDoc);
+                return utilities.SubmitRequest(requestDoc);
 
             }
             finally{
                 utilities = null;
-                isXmlDoc = null;
+                requestDoc = null;
                 node = null;
             }
         }
@@ -557,13 +557,13 @@ namespace MPSWS {
         string uncUserPass, string propertiesXmlString, string serverComment, string algorithm,
         string alternate, string ftpSiteName, string megabytes, bool sendCredentials) {
             Utilities utilities = new Utilities();
-            XmlDocument isXmlDoc = utilities.BuildBaseRequest("Windows-based Hosting",
+            XmlDocument requestDoc = utilities.BuildBaseRequest("Windows-based Hosting",
               "CreateCustomerWebSite");
             XmlDocument serverBindingsXmlDoc = new XmlDocument();
             serverBindingsXmlDoc.XmlResolver = null;
             XmlDocument propertiesXmlDoc = new XmlDocument();
             propertiesXmlDoc.XmlResolver = null;
-            XmlNode node = isXmlDoc.SelectSingleNode("request/data");
+            XmlNode node = requestDoc.SelectSingleNode("request/data");
 
             try {
                 utilities.AddNode(node, "org", orgLdapPath);
@@ -574,7 +574,7 @@ namespace MPSWS {
                 // Get server bindings node, so we can append it to the request.
                 serverBindingsXmlDoc.Load(new System.IO.StringReader(serverBindingsXmlString));
                 XmlNode serverBindings = serverBindingsXmlDoc.SelectSingleNode("serverBindings");
-                XmlNode serverBindingsImportNode = isXmlDoc.ImportNode(serverBindings, true);
+                XmlNode serverBindingsImportNode = requestDoc.ImportNode(serverBindings, true);
                 node.AppendChild(serverBindingsImportNode);
 
                 utilities.AddNode(node, "webSiteName", webSiteName);
@@ -587,7 +587,7 @@ namespace MPSWS {
 
                 // Create algorith node with alternate set.
                 if(alternate.Length > 0) {
-                    XmlElement algorithmNode = isXmlDoc.CreateElement("algorithm");
+                    XmlElement algorithmNode = requestDoc.CreateElement("algorithm");
                     algorithmNode.SetAttribute("alternate", alternate);
                     algorithmNode.InnerText = algorithm;
                     node.AppendChild(algorithmNode);
@@ -606,20 +606,20 @@ namespace MPSWS {
                 if(propertiesXmlString.Length > 0) {
                     propertiesXmlDoc.Load(new System.IO.StringReader(propertiesXmlString));
                     XmlNode properties = propertiesXmlDoc.SelectSingleNode("properties");
-                    XmlNode importNode = isXmlDoc.ImportNode(properties, true);
+                    XmlNode importNode = requestDoc.ImportNode(properties, true);
                     node.AppendChild(importNode);
                 }
 
                 if(sendCredentials) {
-                    utilities.AddBasicAuth(isXmlDoc);
+                    utilities.AddBasicAuth(requestDoc);
                 }
 
-                return utilities.SubmitRequest(isXmlDoc);
+                return utilities.SubmitRequest(requestDoc);
 
             }
             finally{
                 utilities = null;
-                isXmlDoc = null;
+                requestDoc = null;
                 node = null;
             }
         }
@@ -630,9 +630,9 @@ namespace MPSWS {
         public string ControlCustomerWebSite(string orgLdapPath, string webSiteName, string location,
         string serverState, string preferredDomainController, bool sendCredentials) {
             Utilities utilities = new Utilities();
-            XmlDocument isXmlDoc = utilities.BuildBaseRequest("Windows-based Hosting",
+            XmlDocument requestDoc = utilities.BuildBaseRequest("Windows-based Hosting",
               "ControlCustomerWebSite");
-            XmlNode node = isXmlDoc.SelectSingleNode("request/data");
+            XmlNode node = requestDoc.SelectSingleNode("request/data");
 
             try {
                 utilities.AddNode(node, "org", orgLdapPath);
@@ -650,14 +650,14 @@ namespace MPSWS {
                 utilities.AddNode(node, "serverState", serverState);
 
                  if(sendCredentials) {
-                    utilities.AddBasicAuth(isXmlDoc);
+                    utilities.AddBasicAuth(requestDoc);
                 }
 
-                return utilities.SubmitRequest(isXmlDoc);
+                return utilities.SubmitRequest(requestDoc);
             }
             finally{
                 utilities = null;
-                isXmlDoc = null;
+                requestDoc = null;
                 node = null;
             }
         }
@@ -669,9 +669,9 @@ namespace MPSWS {
         public string DeleteCustomerWebSite(string orgLdapPath, string webSiteName, string location,
         string preferredDomainController, string archiveShare, bool sendCredentials) {
             Utilities utilities = new Utilities();
-            XmlDocument isXmlDoc = utilities.BuildBaseRequest("Windows-based Hosting",
+            XmlDocument requestDoc = utilities.BuildBaseRequest("Windows-based Hosting",
               "DeleteCustomerWebSite");
-            XmlNode node = isXmlDoc.SelectSingleNode("request/data");
+            XmlNode node = requestDoc.SelectSingleNode("request/data");
 
             try {
 
@@ -688,15 +688,15 @@ namespace MPSWS {
                 if(archiveShare.Length > 0) utilities.AddNode(node, "archiveShare", archiveShare);
 
                 if(sendCredentials) {
-                    utilities.AddBasicAuth(isXmlDoc);
+                    utilities.AddBasicAuth(requestDoc);
                 }
 
-                return utilities.SubmitRequest(isXmlDoc);
+                return utilities.SubmitRequest(requestDoc);
 
             }
             finally{
                 utilities = null;
-                isXmlDoc = null;
+                requestDoc = null;
                 node = null;
             }
         }
@@ -710,13 +710,13 @@ namespace MPSWS {
         string anonymousUserPass, string uncUserPass, string serverBindingsXmlString,
         string propertiesXmlString, string keys, string megabytes, bool sendCredentials) {
             Utilities utilities = new Utilities();
-            XmlDocument isXmlDoc = utilities.BuildBaseRequest("Windows-based Hosting",
+            XmlDocument requestDoc = utilities.BuildBaseRequest("Windows-based Hosting",
               "ModifyCustomerWebSite");
             XmlDocument serverBindingsXmlDoc = new XmlDocument();
             serverBindingsXmlDoc.XmlResolver = null;
             XmlDocument propertiesXmlDoc = new XmlDocument();
             propertiesXmlDoc.XmlResolver = null;
-            XmlNode node = isXmlDoc.SelectSingleNode("request/data");
+            XmlNode node = requestDoc.SelectSingleNode("request/data");
 
             try {
                 utilities.AddNode(node, "org", orgLdapPath);
@@ -738,7 +738,7 @@ namespace MPSWS {
                 if(serverBindingsXmlString.Length > 0) {
                     serverBindingsXmlDoc.Load(new System.IO.StringReader(serverBindingsXmlString));
                     XmlNode serverBindings = serverBindingsXmlDoc.SelectSingleNode("serverBindings");
-                    XmlNode serverBindingsImportNode = isXmlDoc.ImportNode(serverBindings, true);
+                    XmlNode serverBindingsImportNode = requestDoc.ImportNode(serverBindings, true);
                     node.AppendChild(serverBindingsImportNode);
                 }
 
@@ -746,22 +746,22 @@ namespace MPSWS {
                 if(propertiesXmlString.Length > 0) {
                     propertiesXmlDoc.Load(new System.IO.StringReader(propertiesXmlString));
                     XmlNode properties = propertiesXmlDoc.SelectSingleNode("properties");
-                    XmlNode importNode = isXmlDoc.ImportNode(properties, true);
+                    XmlNode importNode = requestDoc.ImportNode(properties, true);
                     node.AppendChild(importNode);
                 }
 
                 if(keys.Length > 0) utilities.AddNode(node, "keys", keys);
 
                 if(sendCredentials) {
-                    utilities.AddBasicAuth(isXmlDoc);
+                    utilities.AddBasicAuth(requestDoc);
                 }
 
-                return utilities.SubmitRequest(isXmlDoc);
+                return utilities.SubmitRequest(requestDoc);
 
             }
             finally{
                 utilities = null;
-                isXmlDoc = null;
+                requestDoc = null;
                 node = null;
             }
         }
@@ -775,11 +775,11 @@ namespace MPSWS {
             string siteName, string target, string roleName, string usersXmlString,
             string preferredDomainController, bool sendCredentials) {
             Utilities utilities = new Utilities();
-            XmlDocument isXmlDoc = utilities.BuildBaseRequest("Windows-based Hosting",
+            XmlDocument requestDoc = utilities.BuildBaseRequest("Windows-based Hosting",
                 "AddUsersToSharepointSiteRole");
             XmlDocument usersXmlDoc = new XmlDocument();
             usersXmlDoc.XmlResolver = null;
-            XmlNode node = isXmlDoc.SelectSingleNode("request/data");
+            XmlNode node = requestDoc.SelectSingleNode("request/data");
 
             try {
                 utilities.AddNode(node, "org", orgLdapPath);
@@ -796,19 +796,19 @@ namespace MPSWS {
 
                 usersXmlDoc.Load(new System.IO.StringReader(usersXmlString));
                 XmlNode usersXmlNode = usersXmlDoc.SelectSingleNode("users");
-                XmlNode usersXmlNodeImport = isXmlDoc.ImportNode(usersXmlNode, true);
+                XmlNode usersXmlNodeImport = requestDoc.ImportNode(usersXmlNode, true);
                 node.AppendChild(usersXmlNodeImport);
 
                 if(sendCredentials) {
-                    utilities.AddBasicAuth(isXmlDoc);
+                    utilities.AddBasicAuth(requestDoc);
                 }
 
-                return utilities.SubmitRequest(isXmlDoc);
+                return utilities.SubmitRequest(requestDoc);
 
             }
             finally{
                 utilities = null;
-                isXmlDoc = null;
+                requestDoc = null;
                 node = null;
             }
         }
@@ -822,9 +822,9 @@ namespace MPSWS {
             bool sendCredentials) {
 
             Utilities utilities = new Utilities();
-            XmlDocument isXmlDoc = utilities.BuildBaseRequest("Windows-based Hosting",
+            XmlDocument requestDoc = utilities.BuildBaseRequest("Windows-based Hosting",
               "CreateCustomerSharepointSite");
-            XmlNode node = isXmlDoc.SelectSingleNode("request/data");
+            XmlNode node = requestDoc.SelectSingleNode("request/data");
 
             try {
                 utilities.AddNode(node, "org", orgLdapPath);
@@ -838,22 +838,22 @@ namespace MPSWS {
                 utilities.AddNode(node, "webTemplate", webTemplate);
 
                 utilities.AddNode(node, "owner");
-                XmlNode ownerXmlNode = isXmlDoc.SelectSingleNode("request/data/owner");
+                XmlNode ownerXmlNode = requestDoc.SelectSingleNode("request/data/owner");
 
                 utilities.AddNode(ownerXmlNode, "userPrincipalName", userPrincipalName);
                 utilities.AddNode(ownerXmlNode, "email", ownerEmail);
                 utilities.AddNode(ownerXmlNode, "name", ownerName);
 
                 if(sendCredentials) {
-                    utilities.AddBasicAuth(isXmlDoc);
+                    utilities.AddBasicAuth(requestDoc);
                 }
 
-                return utilities.SubmitRequest(isXmlDoc);
+                return utilities.SubmitRequest(requestDoc);
 
             }
             finally{
                 utilities = null;
-                isXmlDoc = null;
+                requestDoc = null;
                 node = null;
             }
         }
@@ -865,9 +865,9 @@ namespace MPSWS {
         public string DeleteCustomerSharepointSite(string orgLdapPath, string siteName,
             string site, string preferredDomainController, bool sendCredentials) {
             Utilities utilities = new Utilities();
-            XmlDocument isXmlDoc = utilities.BuildBaseRequest("Windows-based Hosting",
+            XmlDocument requestDoc = utilities.BuildBaseRequest("Windows-based Hosting",
               "DeleteCustomerSharepointSite");
-            XmlNode node = isXmlDoc.SelectSingleNode("request/data");
+            XmlNode node = requestDoc.SelectSingleNode("request/data");
 
             try {
                 utilities.AddNode(node, "org", orgLdapPath);
@@ -881,15 +881,15 @@ namespace MPSWS {
                 utilities.AddNode(node, "preferredDomainController", preferredDomainController);
 
                 if(sendCredentials) {
-                    utilities.AddBasicAuth(isXmlDoc);
+                    utilities.AddBasicAuth(requestDoc);
                 }
 
-                return utilities.SubmitRequest(isXmlDoc);
+                return utilities.SubmitRequest(requestDoc);
 
             }
             finally{
                 utilities = null;
-                isXmlDoc = null;
+                requestDoc = null;
                 node = null;
             }
         }
@@ -902,11 +902,11 @@ namespace MPSWS {
             string siteName, string target, string roleName, string usersXmlString,
             string preferredDomainController, bool sendCredentials) {
             Utilities utilities = new Utilities();
-            XmlDocument isXmlDoc = utilities.BuildBaseRequest("Windows-based Hosting",
+            XmlDocument requestDoc = utilities.BuildBaseRequest("Windows-based Hosting",
                 "RemoveUsersFromSharepointSiteRole");
             XmlDocument usersXmlDoc = new XmlDocument();
             usersXmlDoc.XmlResolver = null;
-            XmlNode node = isXmlDoc.SelectSingleNode("request/data");
+            XmlNode node = requestDoc.SelectSingleNode("request/data");
 
             try {
                 utilities.AddNode(node, "org", orgLdapPath);
@@ -923,19 +923,19 @@ namespace MPSWS {
 
                 usersXmlDoc.Load(new System.IO.StringReader(usersXmlString));
                 XmlNode usersXmlNode = usersXmlDoc.SelectSingleNode("users");
-                XmlNode usersXmlNodeImport = isXmlDoc.ImportNode(usersXmlNode, true);
+                XmlNode usersXmlNodeImport = requestDoc.ImportNode(usersXmlNode, true);
                 node.AppendChild(usersXmlNodeImport);
 
                 if(sendCredentials) {
-                    utilities.AddBasicAuth(isXmlDoc);
+                    utilities.AddBasicAuth(requestDoc);
                 }
 
-                return utilities.SubmitRequest(isXmlDoc);
+                return utilities.SubmitRequest(requestDoc);
 
             }
             finally{
                 utilities = null;
-                isXmlDoc = null;
+                requestDoc = null;
                 node = null;
             }
         }
@@ -952,9 +952,9 @@ namespace MPSWS {
                 string dataRootPath, string dataFileXmlString, string logFileXmlString,
                 string algorithm, string alternate, string megabytes, bool sendCredentials) {
             Utilities utilities = new Utilities();
-            XmlDocument isXmlDoc = utilities.BuildBaseRequest("Windows-based Hosting",
+            XmlDocument requestDoc = utilities.BuildBaseRequest("Windows-based Hosting",
               "CreateCustomerDatabase");
-            XmlNode node = isXmlDoc.SelectSingleNode("request/data");
+            XmlNode node = requestDoc.SelectSingleNode("request/data");
             Hashtable htPairs = new Hashtable();
             XmlDocument dataFileXmlDoc = new XmlDocument();
             dataFileXmlDoc.XmlResolver = null;
@@ -977,7 +977,7 @@ namespace MPSWS {
 
                 // Create algorith node with alternate set.
                 if(alternate.Length > 0) {
-                    XmlElement algorithmNode = isXmlDoc.CreateElement("algorithm");
+                    XmlElement algorithmNode = requestDoc.CreateElement("algorithm");
                     algorithmNode.SetAttribute("alternate", alternate);
                     algorithmNode.InnerText = algorithm;
                     node.AppendChild(algorithmNode);
@@ -998,27 +998,27 @@ namespace MPSWS {
                 if(dataFileXmlString.Length > 0) {
                     dataFileXmlDoc.Load(new System.IO.StringReader(dataFileXmlString));
                     XmlNode fileNode = dataFileXmlDoc.SelectSingleNode("dataFile");
-                    XmlNode dataFileNode = isXmlDoc.ImportNode(fileNode, true);
+                    XmlNode dataFileNode = requestDoc.ImportNode(fileNode, true);
                     node.AppendChild(dataFileNode);
                 }
 
                 if(logFileXmlString.Length > 0) {
                     logFileXmlDoc.Load(new System.IO.StringReader(logFileXmlString));
                     XmlNode logFile = logFileXmlDoc.SelectSingleNode("logFile");
-                    XmlNode logFileNode = isXmlDoc.ImportNode(logFile, true);
+                    XmlNode logFileNode = requestDoc.ImportNode(logFile, true);
                     node.AppendChild(logFileNode);
                 }
 
                 if(sendCredentials) {
-                    utilities.AddBasicAuth(isXmlDoc);
+                    utilities.AddBasicAuth(requestDoc);
                 }
 
-                return utilities.SubmitRequest(isXmlDoc);
+                return utilities.SubmitRequest(requestDoc);
 
             }
             finally{
                 utilities = null;
-                isXmlDoc = null;
+                requestDoc = null;
                 node = null;
             }
         }
@@ -1031,9 +1031,9 @@ namespace MPSWS {
                 string preferredDomainController, string sqlUserName,
                 string sqlUserPass, bool sendCredentials) {
             Utilities utilities = new Utilities();
-            XmlDocument isXmlDoc = utilities.BuildBaseRequest("Windows-based Hosting",
+            XmlDocument requestDoc = utilities.BuildBaseRequest("Windows-based Hosting",
               "DeleteCustomerDatabase");
-            XmlNode node = isXmlDoc.SelectSingleNode("request/data");
+            XmlNode node = requestDoc.SelectSingleNode("request/data");
 
             try {
                 utilities.AddNode(node, "org", orgLdapPath);
@@ -1050,15 +1050,15 @@ namespace MPSWS {
                 }
 
                 if(sendCredentials) {
-                    utilities.AddBasicAuth(isXmlDoc);
+                    utilities.AddBasicAuth(requestDoc);
                 }
 
-                return utilities.SubmitRequest(isXmlDoc);
+                return utilities.SubmitRequest(requestDoc);
 
             }
             finally{
                 utilities = null;
-                isXmlDoc = null;
+                requestDoc = null;
                 node = null;
             }
         }
@@ -1072,9 +1072,9 @@ namespace MPSWS {
             string sqlUserName, string sqlUserPass, string megabytes,
             bool sendCredentials) {
             Utilities utilities = new Utilities();
-            XmlDocument isXmlDoc = utilities.BuildBaseRequest("Windows-based Hosting",
+            XmlDocument requestDoc = utilities.BuildBaseRequest("Windows-based Hosting",
                 "ModifyCustomerDatabaseFile");
-            XmlNode node = isXmlDoc.SelectSingleNode("request/data");
+            XmlNode node = requestDoc.SelectSingleNode("request/data");
 
             try {
                 utilities.AddNode(node, "org", orgLdapPath);
@@ -1092,14 +1092,14 @@ namespace MPSWS {
                 }
 
                 if(sendCredentials) {
-                    utilities.AddBasicAuth(isXmlDoc);
+                    utilities.AddBasicAuth(requestDoc);
                 }
 
-                return utilities.SubmitRequest(isXmlDoc);
+                return utilities.SubmitRequest(requestDoc);
             }
             finally {
                 utilities = null;
-                isXmlDoc = null;
+                requestDoc = null;
                 node = null;
             }
         }
@@ -1113,9 +1113,9 @@ namespace MPSWS {
             string zoneType, string adminEmail, string commitFlag, string debugLogLevel,
             string debugCheck, string propertiesXmlString, bool sendCredentials) {
             Utilities utilities = new Utilities();
-            XmlDocument isXmlDoc = utilities.BuildBaseRequest("Windows-based Hosting",
+            XmlDocument requestDoc = utilities.BuildBaseRequest("Windows-based Hosting",
               "CreateDNSZone");
-            XmlNode node = isXmlDoc.SelectSingleNode("request/data");
+            XmlNode node = requestDoc.SelectSingleNode("request/data");
 
             try {
                 utilities.AddNode(node, "org", orgLdapPath);
@@ -1132,7 +1132,7 @@ namespace MPSWS {
                 // Create debugLogLevel & Check nodes.
                 if(debugCheck.Length > 0 || debugLogLevel.Length > 0) {
                     //Create XmlNode out of debugLevel.
-                    XmlElement debugLevel = isXmlDoc.CreateElement("debugLevel");
+                    XmlElement debugLevel = requestDoc.CreateElement("debugLevel");
                     if(debugLogLevel.Length > 0) debugLevel.SetAttribute("logging", debugLogLevel);
                     if(debugCheck.Length > 0) debugLevel.SetAttribute("check-only", debugCheck);
                     node.AppendChild(debugLevel);
@@ -1143,20 +1143,20 @@ namespace MPSWS {
                 xmlDoc.XmlResolver = null;
                 xmlDoc.Load(new System.IO.StringReader(propertiesXmlString));
                 XmlNode propertiesNode = xmlDoc.SelectSingleNode("properties");
-                XmlNode propertiesNodeImport = isXmlDoc.ImportNode(propertiesNode, true);
+                XmlNode propertiesNodeImport = requestDoc.ImportNode(propertiesNode, true);
                 node.AppendChild(propertiesNodeImport);
 
 
                 if(sendCredentials) {
-                    utilities.AddBasicAuth(isXmlDoc);
+                    utilities.AddBasicAuth(requestDoc);
                 }
 
-                return utilities.SubmitRequest(isXmlDoc);
+                return utilities.SubmitRequest(requestDoc);
 
             }
             finally{
                 utilities = null;
-                isXmlDoc = null;
+                requestDoc = null;
                 node = null;
             }
         }
@@ -1169,9 +1169,9 @@ namespace MPSWS {
             string serverIdentifier, string userName, string password, string zoneName,
             string debugLogLevel, string debugCheck, bool sendCredentials) {
             Utilities utilities = new Utilities();
-        XmlDocument isXmlDoc = utilities.BuildBaseRequest("Windows-based Hosting",
+        XmlDocument requestDoc = utilities.BuildBaseRequest("Windows-based Hosting",
           "DeleteDNSZone");
-            XmlNode node = isXmlDoc.SelectSingleNode("request/data");
+            XmlNode node = requestDoc.SelectSingleNode("request/data");
 
             try {
                 utilities.AddNode(node, "org", orgLdapPath);
@@ -1185,7 +1185,7 @@ namespace MPSWS {
                 // Create debugLogLevel & Check nodes.
                 if(debugCheck.Length > 0 || debugLogLevel.Length > 0) {
                     //Create XmlNode out of debugLevel.
-                    XmlElement debugLevel = isXmlDoc.CreateElement("debugLevel");
+                    XmlElement debugLevel = requestDoc.CreateElement("debugLevel");
                     if(debugLogLevel.Length > 0) debugLevel.SetAttribute("logging", debugLogLevel);
                     if(debugCheck.Length > 0) debugLevel.SetAttribute("check-only", debugCheck);
                     node.AppendChild(debugLevel);
@@ -1193,15 +1193,15 @@ namespace MPSWS {
 
 
                 if(sendCredentials) {
-                    utilities.AddBasicAuth(isXmlDoc);
+                    utilities.AddBasicAuth(requestDoc);
                 }
 
-                return utilities.SubmitRequest(isXmlDoc);
+                return utilities.SubmitRequest(requestDoc);
 
             }
             finally{
                 utilities = null;
-                isXmlDoc = null;
+                requestDoc = null;
                 node = null;
             }
         }
@@ -1215,9 +1215,9 @@ namespace MPSWS {
             string rrType, string commitFlag, string debugLogLevel,
             string debugCheck, string propertiesXmlString, bool sendCredentials) {
             Utilities utilities = new Utilities();
-            XmlDocument isXmlDoc = utilities.BuildBaseRequest("Windows-based Hosting",
+            XmlDocument requestDoc = utilities.BuildBaseRequest("Windows-based Hosting",
               "CreateResourceRecord");
-            XmlNode node = isXmlDoc.SelectSingleNode("request/data");
+            XmlNode node = requestDoc.SelectSingleNode("request/data");
 
             try {
                 utilities.AddNode(node, "org", orgLdapPath);
@@ -1233,7 +1233,7 @@ namespace MPSWS {
                 // Create debugLogLevel & Check nodes.
                 if(debugCheck.Length > 0 || debugLogLevel.Length > 0) {
                     //Create XmlNode out of debugLevel.
-                    XmlElement debugLevel = isXmlDoc.CreateElement("debugLevel");
+                    XmlElement debugLevel = requestDoc.CreateElement("debugLevel");
                     if(debugLogLevel.Length > 0) debugLevel.SetAttribute("logging", debugLogLevel);
                     if(debugCheck.Length > 0) debugLevel.SetAttribute("check-only", debugCheck);
                     node.AppendChild(debugLevel);
@@ -1245,19 +1245,19 @@ namespace MPSWS {
 
                 xmlDoc.Load(new System.IO.StringReader(propertiesXmlString));
                 XmlNode propertiesNode = xmlDoc.SelectSingleNode("properties");
-                XmlNode propertiesNodeImport = isXmlDoc.ImportNode(propertiesNode, true);
+                XmlNode propertiesNodeImport = requestDoc.ImportNode(propertiesNode, true);
                 node.AppendChild(propertiesNodeImport);
 
 
                 if(sendCredentials) {
-                    utilities.AddBasicAuth(isXmlDoc);
+                    utilities.AddBasicAuth(requestDoc);
                 }
 
-                return utilities.SubmitRequest(isXmlDoc);
+                return utilities.SubmitRequest(requestDoc);
             }
             finally {
                 utilities = null;
-                isXmlDoc = null;
+                requestDoc = null;
                 node = null;
             }
         }
@@ -1270,9 +1270,9 @@ namespace MPSWS {
             string rrType, string rrName, string commitFlag, string debugLogLevel,
             string debugCheck, string propertiesXmlString, bool sendCredentials) {
             Utilities utilities = new Utilities();
-            XmlDocument isXmlDoc = utilities.BuildBaseRequest("Windows-based Hosting",
+            XmlDocument requestDoc = utilities.BuildBaseRequest("Windows-based Hosting",
                 "DeleteResourceRecord");
-            XmlNode node = isXmlDoc.SelectSingleNode("request/data");
+            XmlNode node = requestDoc.SelectSingleNode("request/data");
             try {
                 utilities.AddNode(node, "org", orgLdapPath);
                 utilities.AddNode(node, "preferredDomainController", preferredDomainController);
@@ -1288,7 +1288,7 @@ namespace MPSWS {
                 // Create debugLogLevel & Check nodes.
                 if(debugCheck.Length > 0 || debugLogLevel.Length > 0) {
                     //Create XmlNode out of debugLevel.
-                    XmlElement debugLevel = isXmlDoc.CreateElement("debugLevel");
+                    XmlElement debugLevel = requestDoc.CreateElement("debugLevel");
                     if(debugLogLevel.Length > 0) debugLevel.SetAttribute("logging", debugLogLevel);
                     if(debugCheck.Length > 0) debugLevel.SetAttribute("check-only", debugCheck);
                     node.AppendChild(debugLevel);
@@ -1299,19 +1299,19 @@ namespace MPSWS {
                 xmlDoc.XmlResolver = null;
                 xmlDoc.Load(new System.IO.StringReader(propertiesXmlString));
                 XmlNode propertiesNode = xmlDoc.SelectSingleNode("properties");
-                XmlNode propertiesNodeImport = isXmlDoc.ImportNode(propertiesNode, true);
+                XmlNode propertiesNodeImport = requestDoc.ImportNode(propertiesNode, true);
                 node.AppendChild(propertiesNodeImport);
 
 
                 if(sendCredentials) {
-                    utilities.AddBasicAuth(isXmlDoc);
+                    utilities.AddBasicAuth(requestDoc);
                 }
 
-                return utilities.SubmitRequest(isXmlDoc);
+                return utilities.SubmitRequest(requestDoc);
             }
             finally {
                 utilities = null;
-                isXmlDoc = null;
+                requestDoc = null;
                 node = null;
             }
         }
