@@ -6,13 +6,13 @@ namespace Microsoft.Provisioning.DeploymentTool
 {
 	public class RequirementTree : TreeView
 	{
-		private TreeNode tnRBD;
+		private TreeNode rightButtonDownNode;
 
 		private bool deploying;
 		public RequirementTree() : base()
 		{
 			deploying = false;
-			tnRBD = null;
+			rightButtonDownNode = null;
 		}
 
 		public bool Deploying
@@ -22,7 +22,7 @@ namespace Microsoft.Provisioning.DeploymentTool
 			{
 				deploying = value;
 				// Changing deployment state forgets the remembered right-clicked node.
-				tnRBD = null;
+				rightButtonDownNode = null;
 			}
 		}
 
@@ -34,16 +34,16 @@ namespace Microsoft.Provisioning.DeploymentTool
 
 		public bool AtRightButtonDownNode(int x, int y)
 		{
-			return tnRBD != null && this.GetNodeAt(x, y) == tnRBD;
+			return rightButtonDownNode != null && this.GetNodeAt(x, y) == rightButtonDownNode;
 		}
 
 		protected override void OnMouseDown(MouseEventArgs e) {
 			// Reset on every press so an earlier right-click never matches; while deploying, the
 			// base handler is skipped and the click is ignored.
-			this.tnRBD = null;
+			this.rightButtonDownNode = null;
 			if (!deploying) {
 				if (e.Button == MouseButtons.Right) {
-					this.tnRBD = this.GetNodeAt(e.X, e.Y);
+					this.rightButtonDownNode = this.GetNodeAt(e.X, e.Y);
 				}
 				base.OnMouseDown(e);
 			}
