@@ -105,9 +105,9 @@ namespace Microsoft.Provisioning.DeploymentTool
 			
 			caption = Strings.EntityDependenciesCaption( action, entity ) ;
 			
-			EntityReadOnlyArrayList relatedRequirements = ( type == DependencyType.DependsOn ) ? entity.AffectedDependsOn 
-																							    : entity.AffectedDependents ;
-			foreach ( Entity dependent in relatedRequirements )
+			EntityReadOnlyArrayList relatedEntities = ( type == DependencyType.DependsOn ) ? entity.AffectedDependsOn 
+																						    : entity.AffectedDependents ;
+			foreach ( Entity dependent in relatedEntities )
 			{
 				// If an Dependent (or subordinant), is also being acted upon, then the action is implied in that action
 				// Example: user is deploying something that depends on something else, and you are warned about 
