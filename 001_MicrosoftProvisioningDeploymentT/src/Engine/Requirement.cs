@@ -89,22 +89,22 @@ namespace Microsoft.Provisioning.DeploymentTool.Engine
 			foreach ( string line in File.ReadAllLines( Path.Combine( AppDomain.CurrentDomain.BaseDirectory, "catalog.txt" ) ) )
 			{
 				// name | kind | target type | account | depends on (comma-separated)
-				string[] f = line.Split( '|' ) ;
-				if ( line.TrimStart().StartsWith( "#" ) || f.Length < 5 )
+				string[] fields = line.Split( '|' ) ;
+				if ( line.TrimStart().StartsWith( "#" ) || fields.Length < 5 )
 				{
 					continue ;
 				}
-				string kind = f[1].Trim() ;
-				TargetType type = (TargetType)Enum.Parse( typeof(TargetType), f[2].Trim(), true ) ;
-				bool account = f[3].Trim() == "yes" ;
-				Requirement r = ( kind == "namespace" ) ? new MpfNamespaceRequirement( f[0].Trim(), type, account )
-														: new Requirement( f[0].Trim(), kind, type, account ) ;
+				string kind = fields[1].Trim() ;
+				TargetType type = (TargetType)Enum.Parse( typeof(TargetType), fields[2].Trim(), true ) ;
+				bool account = fields[3].Trim() == "yes" ;
+				Requirement r = ( kind == "namespace" ) ? new MpfNamespaceRequirement( fields[0].Trim(), type, account )
+														: new Requirement( fields[0].Trim(), kind, type, account ) ;
 				if ( kind == "core" )
 				{
 					MpfCore.CoreRequirements.Add( r ) ;
 				}
 				catalog.requirements.Add( r ) ;
-				depends.Add( f[4] ) ;
+				depends.Add( fields[4] ) ;
 			}
 			for ( int i = 0 ; i < catalog.requirements.Count ; i++ )
 			{
