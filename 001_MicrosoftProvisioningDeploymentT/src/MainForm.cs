@@ -45,15 +45,15 @@ namespace Microsoft.Provisioning.DeploymentTool
 			this.tree.HideSelection = false;
 			this.tree.AfterSelect += new TreeViewEventHandler(this.tree_AfterSelect);
 			this.tree.MouseUp += new MouseEventHandler(this.tree_MouseUp);
-			this.lstTarget = List("lstTarget", TargetType.FileServer, "Component's servers", 320, 336);
+			this.lstTarget = AddList("lstTarget", TargetType.FileServer, "Component's servers", 320, 336);
 			this.lstTarget.AllowDrop = true;
 			this.lstTarget.DragDrop += new DragEventHandler(this.lstTarget_DragDrop);
-			this.lstFile = List("lstFile", TargetType.FileServer, "File servers", 480, 130);
-			this.lstSql = List("lstSql", TargetType.SQlServer, "SQL servers", 480, 130);
+			this.lstFile = AddList("lstFile", TargetType.FileServer, "File servers", 480, 130);
+			this.lstSql = AddList("lstSql", TargetType.SQlServer, "SQL servers", 480, 130);
 			this.lstSql.Top = 216;
-			this.btnAddFile = Button("btnAddFile", "Add File Server...", 480, 160, new EventHandler(this.btnAddServer_Click));
-			this.btnAddSql = Button("btnAddSql", "Add SQL Server...", 480, 352, new EventHandler(this.btnAddServer_Click));
-			this.btnDeploy = Button("btnDeploy", "Deploy", 8, 400, new EventHandler(this.btnDeploy_Click));
+			this.btnAddFile = AddButton("btnAddFile", "Add File Server...", 480, 160, new EventHandler(this.btnAddServer_Click));
+			this.btnAddSql = AddButton("btnAddSql", "Add SQL Server...", 480, 352, new EventHandler(this.btnAddServer_Click));
+			this.btnDeploy = AddButton("btnDeploy", "Deploy", 8, 400, new EventHandler(this.btnDeploy_Click));
 			this.Controls.Add(this.tree);
 			this.ClientSize = new Size(640, 432);
 			this.FormBorderStyle = FormBorderStyle.FixedSingle;
@@ -62,7 +62,7 @@ namespace Microsoft.Provisioning.DeploymentTool
 			this.Text = "Deployment Tool";
 		}
 
-		private ServerListBox List( string name, TargetType targetType, string caption, int x, int height )
+		private ServerListBox AddList( string name, TargetType targetType, string caption, int x, int height )
 		{
 			Label label = new Label() ;
 			label.Text = caption ;
@@ -77,7 +77,7 @@ namespace Microsoft.Provisioning.DeploymentTool
 			return list ;
 		}
 
-		private Button Button( string name, string text, int x, int y, EventHandler click )
+		private Button AddButton( string name, string text, int x, int y, EventHandler click )
 		{
 			Button button = new Button() ;
 			button.Name = name ;
