@@ -14,7 +14,7 @@ namespace Microsoft.Provisioning.DeploymentTool
 	/// </summary>
 	public class DlgActionVerify : System.Windows.Forms.Form
 	{
-		private Label label1;
+		private Label lblVerifying;
 	
 	
 		private Entity entity ;
@@ -61,24 +61,24 @@ namespace Microsoft.Provisioning.DeploymentTool
 
 		private void InitializeComponent()
 		{
-			this.label1 = new System.Windows.Forms.Label();
+			this.lblVerifying = new System.Windows.Forms.Label();
 			this.SuspendLayout();
 			// 
-			// label1
+			// lblVerifying
 			// 
-			this.label1.Location = new System.Drawing.Point(9, 56);
-			this.label1.Name = "label1";
-			this.label1.Size = new System.Drawing.Size(360, 16);
-			this.label1.TabIndex = 0;
-			this.label1.Text = "Verifying...";
-			this.label1.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+			this.lblVerifying.Location = new System.Drawing.Point(9, 56);
+			this.lblVerifying.Name = "lblVerifying";
+			this.lblVerifying.Size = new System.Drawing.Size(360, 16);
+			this.lblVerifying.TabIndex = 0;
+			this.lblVerifying.Text = "Verifying...";
+			this.lblVerifying.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
 			// 
 			// DlgActionVerify
 			// 
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
 			this.ClientSize = new System.Drawing.Size(378, 122);
 			this.ControlBox = false;
-			this.Controls.Add(this.label1);
+			this.Controls.Add(this.lblVerifying);
 			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
 			this.MaximizeBox = false;
 			this.MinimizeBox = false;

@@ -48,7 +48,7 @@ namespace Microsoft.Provisioning.DeploymentTool
 			base.Dispose( disposing );
 		}
 
-		private System.Windows.Forms.Label label1;
+		private System.Windows.Forms.Label lblConfirm;
 		#region Windows Form Designer generated code
 		/// <summary>
 		/// Required method for Designer support - do not modify
@@ -58,7 +58,7 @@ namespace Microsoft.Provisioning.DeploymentTool
 		{
 			this.btnYes = new System.Windows.Forms.Button();
 			this.btnNo = new System.Windows.Forms.Button();
-			this.label1 = new System.Windows.Forms.Label();
+			this.lblConfirm = new System.Windows.Forms.Label();
 			this.SuspendLayout();
 			// 
 			// btnYes
@@ -80,14 +80,14 @@ namespace Microsoft.Provisioning.DeploymentTool
 			this.btnNo.Text = "&Continue";
 			this.btnNo.Click += new System.EventHandler(this.btnNo_Click);
 			// 
-			// label1
+			// lblConfirm
 			// 
-			this.label1.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
-			this.label1.Location = new System.Drawing.Point(17, 8);
-			this.label1.Name = "label1";
-			this.label1.Size = new System.Drawing.Size(296, 112);
-			this.label1.TabIndex = 2;
-			this.label1.Text = "Are you sure you want to cancel deployment?\r\n\r\nCancelling will leave your system" +
+			this.lblConfirm.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
+			this.lblConfirm.Location = new System.Drawing.Point(17, 8);
+			this.lblConfirm.Name = "lblConfirm";
+			this.lblConfirm.Size = new System.Drawing.Size(296, 112);
+			this.lblConfirm.TabIndex = 2;
+			this.lblConfirm.Text = "Are you sure you want to cancel deployment?\r\n\r\nCancelling will leave your system" +
 				" partially installed and you will have to run the Deployment Tool at a later tim" +
 				"e to complete the installation.\r\n\r\nTo complete the deployment now click \"Cont" +
 				"inue\". If you are sure you want to cancel deployment after the completion of the" +
@@ -99,7 +99,7 @@ namespace Microsoft.Provisioning.DeploymentTool
 			this.CancelButton = this.btnNo;
 			this.ClientSize = new System.Drawing.Size(330, 199);
 			this.ControlBox = false;
-			this.Controls.Add(this.label1);
+			this.Controls.Add(this.lblConfirm);
 			this.Controls.Add(this.btnNo);
 			this.Controls.Add(this.btnYes);
 			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
