@@ -183,9 +183,9 @@ namespace MpfDbView
             {
                 if (xmlNode != null)
                 {
-                    XmlNode x = xmlNode.SelectSingleNode(strXPath);
-                    if (x != null)
-                        return x.InnerText;
+                    XmlNode xmlValue = xmlNode.SelectSingleNode(strXPath);
+                    if (xmlValue != null)
+                        return xmlValue.InnerText;
                 }
                 return "";
             }

@@ -2124,24 +2124,24 @@ namespace MpfDbView
 
 			if (itemSelected.Count == 1)
 			{
-				XmlNode xmlActtion = (XmlNode) itemSelected[0].Tag;
+				XmlNode xmlAction = (XmlNode) itemSelected[0].Tag;
 				// The request and response columns go to their own text boxes as formatted XML.
 				// Every other column, visible or not, becomes a title/value row.
 				for (int i = 0; i < columnDefinition.Length; i++)
 					if (columnDefinition[i].Code == "response")
 					{
-						textBoxResponse.Text = Store.FormatXml(Store.nodeString(xmlActtion, columnDefinition[i].Code, ""));
+						textBoxResponse.Text = Store.FormatXml(Store.nodeString(xmlAction, columnDefinition[i].Code, ""));
 					}
 					else if (columnDefinition[i].Code == "request")
 					{
-						textBoxRequest.Text = Store.FormatXml(Store.nodeString(xmlActtion, columnDefinition[i].Code, ""));
+						textBoxRequest.Text = Store.FormatXml(Store.nodeString(xmlAction, columnDefinition[i].Code, ""));
 					}
 					else
 					{
 						string[] subItems = new string[2]
 							{
 								columnDefinition[i].Title, 
-								Store.nodeString(xmlActtion, columnDefinition[i].Code, "")
+								Store.nodeString(xmlAction, columnDefinition[i].Code, "")
 							};
 						ListViewItem listViewItem = new ListViewItem(subItems);
 						listViewDetail.Items.Add(listViewItem);
@@ -2169,24 +2169,24 @@ namespace MpfDbView
 			this.buttonBMPrevAction.Enabled = iActionSelected == 1 && iActionIndex > 0;
 			this.buttonBMNextAction.Enabled = iActionSelected == 1 && iActionIndex < iActionCount - 1;
 
-			string str;
+			string strCounter;
 			switch(iBatchSelected)
 			{
-				case 0: str = @"Batches: " + iBatchCount; break;
+				case 0: strCounter = @"Batches: " + iBatchCount; break;
 				// With the second of five batches selected this shows "Batch: 2/5". With three
 				// selected it shows "Batches: 3/5".
-				case 1: str = @"Batch: " + (iBatchIndex + 1) + "/" + iBatchCount; break;
-				default: str = @"Batches: " + iBatchSelected + "/" + iBatchCount; break;
+				case 1: strCounter = @"Batch: " + (iBatchIndex + 1) + "/" + iBatchCount; break;
+				default: strCounter = @"Batches: " + iBatchSelected + "/" + iBatchCount; break;
 			}
-			this.statusBarPanelBMBatch.Text = str;
+			this.statusBarPanelBMBatch.Text = strCounter;
 
 			switch(iActionSelected)
 			{
-				case 0: str = @"Actions: " + iActionCount; break;
-				case 1: str = @"Action: " + (iActionIndex + 1) + "/" + iActionCount; break;
-				default: str = @"Actions: " + iActionSelected + "/" + iActionCount; break;
+				case 0: strCounter = @"Actions: " + iActionCount; break;
+				case 1: strCounter = @"Action: " + (iActionIndex + 1) + "/" + iActionCount; break;
+				default: strCounter = @"Actions: " + iActionSelected + "/" + iActionCount; break;
 			}
-			this.statusBarPanelBMAction.Text = str;
+			this.statusBarPanelBMAction.Text = strCounter;
 		}
 
 		private string selectedBatchIdList()
@@ -2213,8 +2213,8 @@ namespace MpfDbView
 			string strActionIdList = "";
 			for (int i = 0; i < itemSelected.Count; i++)
 			{
-				XmlNode xmlBatch = (XmlNode) itemSelected[i].Tag;
-				string strActionId = Store.nodeString(xmlBatch, "action_id", "");
+				XmlNode xmlAction = (XmlNode) itemSelected[i].Tag;
+				string strActionId = Store.nodeString(xmlAction, "action_id", "");
 				if (strActionId != "")
 				{
 					strActionIdList += (strActionIdList != "" ? "," : "") + "'" + strActionId.Replace("'", "''") + "'";
@@ -2244,8 +2244,8 @@ namespace MpfDbView
 				if (dialogResult == DialogResult.Yes)
 				{
 					loader.CancelExecution();
-					bool b = loader.StartCommand(strCommand, strServer, strDatabase, strUser, strPassword);
-					if (b == false)
+					bool bStarted = loader.StartCommand(strCommand, strServer, strDatabase, strUser, strPassword);
+					if (bStarted == false)
 					{
 						MessageBox.Show(
 							this,
@@ -2282,8 +2282,8 @@ namespace MpfDbView
 				if (dialogResult == DialogResult.Yes)
 				{
 					loader.CancelExecution();
-					bool b = loader.StartQuery(strQuery, strServer, strDatabase, strUser, strPassword);
-					if (b == true)
+					bool bStarted = loader.StartQuery(strQuery, strServer, strDatabase, strUser, strPassword);
+					if (bStarted == true)
 					{
 						this.ShowStatus("Query started");
 					}

@@ -35,17 +35,17 @@ namespace MpfDbView
         {
             get
             {
-                XmlDocument xmlFilter = new XmlDocument();
+                XmlDocument xmlColumns = new XmlDocument();
                 try
                 {
-                    xmlFilter.Load(Settings.BMColumnsPath);
+                    xmlColumns.Load(Settings.BMColumnsPath);
                 }
                 catch (Exception e)
                 {
                     MessageBox.Show(e.ToString());
                     throw e;
                 }
-                return xmlFilter;
+                return xmlColumns;
             }
         }
         #endregion

@@ -134,12 +134,12 @@ namespace MpfDbView
 
 			if (regProvKey != null)
 			{
-				object obj = regProvKey.GetValue(strRegValue);
+				object objSettings = regProvKey.GetValue(strRegValue);
 				regProvKey.Close();
 
-				if (obj != null)
+				if (objSettings != null)
 				{
-					string strSettings = obj.ToString();
+					string strSettings = objSettings.ToString();
 			
 					if (strSettings != null && strSettings != "")
 					{

@@ -163,7 +163,7 @@ namespace MpfDbView
 		public XmlDocument ExecuteQuery(string strQuery, string strServer, string strDatabase, string strUser, string strPassword)
 		{
 		    SqlXmlReader reader = null;
-			XmlDocument xmlFilter = null;
+			XmlDocument xmlResult = null;
 			try
 			{
                 reader = _reader = new SqlXmlReader(strQuery, connectionString(strServer, strDatabase, strUser, strPassword));
@@ -171,8 +171,8 @@ namespace MpfDbView
 				reader.Open();
                 _handler.ShowStatus("Retrieving records from database");
 
-				xmlFilter = new XmlDocument();
-				xmlFilter.Load(reader);
+				xmlResult = new XmlDocument();
+				xmlResult.Load(reader);
                 _handler.ShowStatus("Command Complete. Closing Connection.");
 			}
 			finally
@@ -183,8 +183,8 @@ namespace MpfDbView
                     reader = null;
 				}
 			}
-            _handler.ShowStatus("Query done. Retrieved " + xmlFilter.DocumentElement.ChildNodes.Count.ToString() + " records");
-            return xmlFilter;
+            _handler.ShowStatus("Query done. Retrieved " + xmlResult.DocumentElement.ChildNodes.Count.ToString() + " records");
+            return xmlResult;
 		}
         #endregion
         #region Simultaneous execution control
