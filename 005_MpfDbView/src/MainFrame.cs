@@ -2316,8 +2316,7 @@ namespace MpfDbView
 			Match match = regex.Match(strServerDatabase);
 			if (match.Success == true && match.Groups.Count > 0)
 			{
-				string strServer = match.Groups[1].ToString();
-				return strServer;
+				return match.Groups[1].ToString();
 			}			
 			return null;
 		}
@@ -2330,8 +2329,7 @@ namespace MpfDbView
 			Match match = regex.Match(strServerDatabase);
 			if (match.Success == true && match.Groups.Count > 1)
 			{
-				string strDatabase = match.Groups[1].ToString();
-				return strDatabase;
+				return match.Groups[1].ToString();
 			}			
 			return null;
 		}
