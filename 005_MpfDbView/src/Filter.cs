@@ -223,7 +223,7 @@ namespace MpfDbView
                 }
                 comboBoxRelation.MaxDropDownItems = Math.Min(comboBoxRelation.Items.Count, iMaxComboHeight);
                 comboBoxRelation.SelectedItem = (defaultRelation != null)
-                    ? (object) defaultRelation
+                    ? defaultRelation
                     : comboBoxRelation.Items[0];
                 
                 comboBoxValue.Items.Clear();
@@ -248,7 +248,7 @@ namespace MpfDbView
                     }
                     comboBoxValue.MaxDropDownItems = Math.Min(comboBoxValue.Items.Count, iMaxComboHeight);
                     comboBoxValue.SelectedItem = (defaultValue != null)
-                        ? (object) defaultValue
+                        ? defaultValue
                         : comboBoxValue.Items[0];
                 }
                 else
