@@ -871,14 +871,14 @@ namespace TraceView
 	{
 		public MRUListHelper(ComboBox box)
 		{
-			m_obj = box.Items;
+			m_list = box.Items;
 		}
 		public MRUListHelper(StringCollection list)
 		{
-			m_obj = list;
+			m_list = list;
 		}
 
-		public object m_obj;
+		public object m_list;
 		public int m_iMaxItems = 10;
 
 		public void UseItem(string item)
@@ -886,20 +886,20 @@ namespace TraceView
 			// The comparison ignores case. An entry already at the front is left as it is, and any
 			// other match is moved to the front, keeping the newly supplied spelling.
 			string itemUp = item.ToUpper();
-			for (int i = 0; i < ((IList)m_obj).Count; i++)
-				if (itemUp == ((string)((IList)m_obj)[i]).ToUpper())
+			for (int i = 0; i < ((IList)m_list).Count; i++)
+				if (itemUp == ((string)((IList)m_list)[i]).ToUpper())
 				{
 					if (i == 0)
 						return;
-					((IList)m_obj).RemoveAt(i);
+					((IList)m_list).RemoveAt(i);
 					break;
 				}
 
-			((IList)m_obj).Insert(0, item);
+			((IList)m_list).Insert(0, item);
 			// After an insert into a full list, Count is m_iMaxItems + 1, so removing index
 			// m_iMaxItems drops the oldest entry. With 10 items, index 10 is removed.
-			if (((IList)m_obj).Count > m_iMaxItems)
-				((IList)m_obj).RemoveAt(m_iMaxItems);
+			if (((IList)m_list).Count > m_iMaxItems)
+				((IList)m_list).RemoveAt(m_iMaxItems);
 		}
 
 		public void LoadFromRegistry (string key)
@@ -917,7 +917,7 @@ namespace TraceView
 				if (val == null)
 					break;
 
-				((IList)m_obj).Add (val);
+				((IList)m_list).Add (val);
 			}
 			regKey.Close();
 		}
@@ -940,9 +940,9 @@ namespace TraceView
 			//
 			RegistryKey regKey = Registry.CurrentUser.CreateSubKey(key);
 
-			for (int i = 0; i < ((IList)m_obj).Count; i++)
+			for (int i = 0; i < ((IList)m_list).Count; i++)
 			{
-				string val = (string) ((IList)m_obj)[i];
+				string val = (string) ((IList)m_list)[i];
 
 				regKey.SetValue("I" + i.ToString(), val);
 			}
