@@ -163,7 +163,7 @@ namespace TraceView
 				m_info = null;
 			else
 			{
-				m_info = new TraceWatch[(uint)nl.Count];
+				m_info = new TraceWatch[nl.Count];
 				for	(int i=0; i<nl.Count; i++)
 				{
 					XmlElement infoNode = (XmlElement) (nl[i]);
