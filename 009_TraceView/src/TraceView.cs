@@ -90,15 +90,13 @@ namespace TraceView
 				return (info.Description);
 			else
 			{
-				string xml = info.Xml;
 				XmlDocument doc = new XmlDocument();
-				doc.LoadXml(xml);
+				doc.LoadXml(info.Xml);
 				// The frame's own XML is transformed, and the text content of the first output
 				// element becomes the node text.
 				XmlReader r = m_xslDisplay.Transform(doc, null);
 				r.MoveToContent();
-				string res = r.ReadString();
-				return (res);
+				return (r.ReadString());
 			}
 		}
 		/// <summary>
@@ -241,8 +239,7 @@ namespace TraceView
 				for	(int i=0; i<m_info.Length; i++)
 				{
 					// The first matching info element wins, in document order.
-					bool mo = m_info[i].ProcInfoMatches(info);
-					if	(mo)
+					if	(m_info[i].ProcInfoMatches(info))
 						return (m_info[i]);
 				}
 			return (null);
@@ -500,8 +497,6 @@ namespace TraceView
 			// The target file is overwritten, not appended to.
 			StreamWriter writer = new StreamWriter(file, false, System.Text.Encoding.UTF8);
 
-			string result;
-
 			//
 			// Take all of the stack frame info and build up the html. First take
 			// all the begin stuff, then all the extrainfo, then all the end stuff.
@@ -532,9 +527,7 @@ namespace TraceView
 			// (after replacing the {0} with the value) and then that's what we write
 			// out to the html browser. do it.
 			//
-			result = m_displayFormat.Replace("{0}", sb.ToString());
-
-			writer.Write(result);
+			writer.Write(m_displayFormat.Replace("{0}", sb.ToString()));
 			writer.Close();
 		}
 
