@@ -968,7 +968,7 @@ namespace TraceView
 		{
 			switch (msg)
 			{
-				case WM_KEYFIRST:
+				case WM_KEYDOWN:
 				case WM_KEYUP:
 				case WM_CHAR:
 				{
