@@ -81,20 +81,20 @@ public string Xml
 {
 	get
 	{
-XmlDocument x=new XmlDocument();
-x.LoadXml("<values/>");
-XmlElement e=x.DocumentElement;
-XmlElement ee;
+XmlDocument doc=new XmlDocument();
+doc.LoadXml("<values/>");
+XmlElement values=doc.DocumentElement;
+XmlElement value;
 foreach(ItemInfo kv in Items)
 {
-	ee = x.CreateElement("value");
-	ee.SetAttribute("name",kv.m_name);
+	value = doc.CreateElement("value");
+	value.SetAttribute("name",kv.m_name);
 	// Values are inserted as markup; a value that is not well-formed XML is kept as text.
-	try { ee.InnerXml = kv.m_value; }
-	catch( XmlException ) { ee.InnerText = kv.m_value; }
-	e.AppendChild(ee);
+	try { value.InnerXml = kv.m_value; }
+	catch( XmlException ) { value.InnerText = kv.m_value; }
+	values.AppendChild(value);
 }
-return x.OuterXml;
+return doc.OuterXml;
 	}
 }
 
