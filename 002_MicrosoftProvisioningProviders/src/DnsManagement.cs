@@ -185,10 +185,10 @@ namespace Microsoft.Provisioning.Providers
         /// <summary>
         /// Converts a given zone type string to the DNSZONETYPE Enum
         /// </summary>
-        /// <param name="xi_IPListNameType">The given zone type string</param>
+        /// <param name="xi_DNSZoneType">The given zone type string</param>
         /// <returns>A DNSZONETYPE Enum for the given string or DNSZONETYPE.UNKNOWN if there is no corresponding DNSZONETYPE</returns>
         /// <remarks></remarks>
-        public static DNSZONETYPE StringToDNSZoneType(string xi_IPListNameType)
+        public static DNSZONETYPE StringToDNSZoneType(string xi_DNSZoneType)
         {
             DNSZONETYPE result = DNSZONETYPE.UNKNOWN;
             // The scan covers PRIMARY..FORWARD by incrementing the value, so those members must
@@ -201,7 +201,7 @@ namespace Microsoft.Provisioning.Providers
                     (DescriptionAttribute[])fieldInfo.GetCustomAttributes(typeof(DescriptionAttribute), false);
                 // Descriptions are lowercase and the input is lowered before comparing, so
                 // "Primary" matches PRIMARY. A null input throws here.
-                if (attrs[0].Description.Equals(xi_IPListNameType.ToLower()))
+                if (attrs[0].Description.Equals(xi_DNSZoneType.ToLower()))
                 {
                     return cl;
                 }
@@ -212,10 +212,10 @@ namespace Microsoft.Provisioning.Providers
         /// <summary>
         /// Converts a given debug level type string to the DEBUGLEVEL Enum
         /// </summary>
-        /// <param name="xi_IPListNameType">The given debug level type string</param>
+        /// <param name="xi_DebugLevelType">The given debug level type string</param>
         /// <returns>A DEBUGLEVEL Enum for the given string or DEBUGLEVEL.NONE if there is no corresponding DEBUGLEVEL</returns>
         /// <remarks></remarks>
-        public static DEBUGLEVEL StringToDebugLevel(string xi_IPListNameType)
+        public static DEBUGLEVEL StringToDebugLevel(string xi_DebugLevelType)
         {
             DEBUGLEVEL result = DEBUGLEVEL.NONE;
             // NONE..HIGH are contiguous, 0 through 3. Any unmatched text falls back to NONE, which
@@ -226,7 +226,7 @@ namespace Microsoft.Provisioning.Providers
                 FieldInfo fieldInfo = type.GetField(cl.ToString());
                 DescriptionAttribute[] attrs =
                     (DescriptionAttribute[])fieldInfo.GetCustomAttributes(typeof(DescriptionAttribute), false);
-                if (attrs[0].Description.Equals(xi_IPListNameType.ToLower()))
+                if (attrs[0].Description.Equals(xi_DebugLevelType.ToLower()))
                 {
                     return cl;
                 }
