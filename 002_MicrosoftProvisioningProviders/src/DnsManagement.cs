@@ -458,7 +458,7 @@ namespace Microsoft.Provisioning.Providers
                 string sDsIntegrated = distProperty.GetValue("DSIntegrated");
                 if ( sDsIntegrated.Length > 0 )
                 {
-                    DsIntegrated=(bool)System.Boolean.Parse( sDsIntegrated );
+                    DsIntegrated=System.Boolean.Parse( sDsIntegrated );
                 }
             }
             catch
