@@ -1305,10 +1305,7 @@ namespace Microsoft.Provisioning.Providers
             string selectQuery = FormatZoneSelectQuery(DNSServer, ZoneName, null);
 
             // Get the management object
-            ManagementObject rr = null;
-            rr = GetManagementObject(DNSServer, UserName, Password, selectQuery);
-
-            return rr;
+            return GetManagementObject(DNSServer, UserName, Password, selectQuery);
         }
 
         /// <summary>
@@ -1317,8 +1314,6 @@ namespace Microsoft.Provisioning.Providers
         /// <remarks></remarks>
         private string GetPropertyTree(ManagementObject managementObject)
         {
-            string myPropertyTree = string.Empty;
-
             // The tree is an instance field shared by every call on this object, so it is cleared
             // first to stop properties from a previous zone leaking into this result.
             _DnsPropertyTree.Clear();			
@@ -1349,9 +1344,7 @@ namespace Microsoft.Provisioning.Providers
                 }
             }
             
-            myPropertyTree = _DnsPropertyTree.ToString();
-
-            return myPropertyTree;
+            return _DnsPropertyTree.ToString();
         }
 
         /// <summary>
