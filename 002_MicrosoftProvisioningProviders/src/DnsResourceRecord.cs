@@ -165,8 +165,7 @@ namespace Microsoft.Provisioning.Providers
 
 			try
 			{
-				ManagementBaseObject inParams = null;
-				inParams = DNSRRComputerManagementObject.GetMethodParameters("CreateInstanceFromPropertyData");
+				ManagementBaseObject inParams = DNSRRComputerManagementObject.GetMethodParameters("CreateInstanceFromPropertyData");
 
 				DnsPropertyTree dnsPropertyTree = new DnsPropertyTree(PropertyTree) ;
 				// Every property in the tree becomes an input parameter. A name the method does
@@ -243,8 +242,7 @@ namespace Microsoft.Provisioning.Providers
 
 			try		// Update the record
 			{
-				ManagementClass DNSCreateRecordObject = null ;
-				DNSCreateRecordObject = GetRRClassInstance(xi_strServerIdentifier, xi_strUserName, xi_strPassword);
+				ManagementClass DNSCreateRecordObject = GetRRClassInstance(xi_strServerIdentifier, xi_strUserName, xi_strPassword);
 				if (DNSCreateRecordObject == null)
 				{
 					_strLastError = "Couldn't get object";
@@ -392,8 +390,7 @@ namespace Microsoft.Provisioning.Providers
 			{
 				// Type.GetType needs an assembly-qualified name unless the type is in this
 				// assembly or mscorlib. Every failure is reported with the same message.
-				DnsResourceRecord RR = (DnsResourceRecord) Activator.CreateInstance( Type.GetType( name ) );
-				return RR ;
+				return (DnsResourceRecord) Activator.CreateInstance( Type.GetType( name ) );
 			}
 			catch
 			{
@@ -540,8 +537,7 @@ namespace Microsoft.Provisioning.Providers
 			// The path is only the class name, resolved inside the root\MicrosoftDNS scope.
 			ManagementPath path=new ManagementPath(ClassName());
 
-			ManagementClass NetWorkClass = new ManagementClass(scope,path,null);
-			return NetWorkClass ;
+			return new ManagementClass(scope,path,null);
 
 		}
 
