@@ -920,8 +920,7 @@ namespace Microsoft.Provisioning.Providers
 			{
 				// Nodes is read again on every access, so changing RecordDirection mid-loop
 				// switches which section is indexed.
-				XmlNode ReturnNode = _dnsPropertyTree.Nodes[CurrentNode];
-				return ReturnNode;
+				return _dnsPropertyTree.Nodes[CurrentNode];
 			}
 		}
 
@@ -979,8 +978,7 @@ namespace Microsoft.Provisioning.Providers
 		{
 			get
 			{
-				XmlNode ReturnNode = _dnsModifyPropertyTree.Nodes[CurrentNode];
-				return ReturnNode;
+				return _dnsModifyPropertyTree.Nodes[CurrentNode];
 			}
 		}
 
