@@ -571,16 +571,16 @@ namespace Microsoft.Provisioning.Providers
             // When the lookup fails, _strLastError already holds the reason ("Unable to locate
             // object" or "Unable to get unique object"), and that reason is both returned and
             // thrown.
-            ManagementObject rr = GetZoneObject(xi_strServerIdentifier, xi_strUserName, xi_strPassword, xi_strZoneName);
-            if( rr == null )
+            ManagementObject zoneObject = GetZoneObject(xi_strServerIdentifier, xi_strUserName, xi_strPassword, xi_strZoneName);
+            if( zoneObject == null )
             {
                 xo_strOperationStatus = _strLastError;
                 throw new System.Exception(_strLastError);
             }
 
             // The zone is deleted on the server before the local wrapper is disposed.
-            rr.Delete();
-            rr.Dispose();
+            zoneObject.Delete();
+            zoneObject.Dispose();
 
             Trace.WriteLineIf(generalSwitch.TraceInfo, "DeleteDNSZone exited");
             TerminateTracing();
@@ -620,8 +620,8 @@ namespace Microsoft.Provisioning.Providers
                 Trace.WriteLine(GetParameterInfo("GetDNSZone",arblst));
             }
 
-            ManagementObject rr = GetZoneObject(xi_strServerIdentifier, xi_strUserName, xi_strPassword, xi_strZoneName);
-            if( rr == null )
+            ManagementObject zoneObject = GetZoneObject(xi_strServerIdentifier, xi_strUserName, xi_strPassword, xi_strZoneName);
+            if( zoneObject == null )
             {
                 xo_strOperationStatus = _strLastError;
                 throw new System.Exception(_strLastError);
@@ -629,8 +629,8 @@ namespace Microsoft.Provisioning.Providers
 
             // The output is the serialised tree of every property of the zone, not only the ones
             // named in the input tree.
-            xo_strPropertyTreeXML = GetPropertyTree(rr);
-            rr.Dispose();
+            xo_strPropertyTreeXML = GetPropertyTree(zoneObject);
+            zoneObject.Dispose();
 
             Trace.WriteLineIf(generalSwitch.TraceInfo, "GetDNSZone exited");
             TerminateTracing();
@@ -668,8 +668,8 @@ namespace Microsoft.Provisioning.Providers
                 Trace.WriteLine(GetParameterInfo("ResetSecondaries",arblst));
             }
 
-            ManagementObject rr = GetZoneObject(xi_strServerIdentifier, xi_strUserName, xi_strPassword, xi_strZoneName);
-            if( rr == null )
+            ManagementObject zoneObject = GetZoneObject(xi_strServerIdentifier, xi_strUserName, xi_strPassword, xi_strZoneName);
+            if( zoneObject == null )
             {
                 xo_strOperationStatus = _strLastError;
                 throw new System.Exception(_strLastError);
@@ -680,7 +680,7 @@ namespace Microsoft.Provisioning.Providers
             // xi_strDebugLevel argument.
             DEBUGLEVEL debugLevel = DnsManagement.StringToDebugLevel( myDnsPropertyTree.GetValue("debugLevel") );
 
-            ManagementBaseObject methodObj = rr.GetMethodParameters("ResetSecondaries");
+            ManagementBaseObject methodObj = zoneObject.GetMethodParameters("ResetSecondaries");
             // SecureSecondaries and Notify must be present as integers. A missing or non-numeric
             // value throws before the method is invoked.
             methodObj["SecureSecondaries"] = int.Parse(myDnsPropertyTree.GetValue("SecureSecondaries"));
@@ -689,8 +689,8 @@ namespace Microsoft.Provisioning.Providers
             // the zone's current secondary and notify settings.
             methodObj["SecondaryServers"] =	myDnsPropertyTree.GetArrayValue("SecondaryServers");
             methodObj["NotifyServers"] = myDnsPropertyTree.GetArrayValue("NotifyServers");
-            rr.InvokeMethod("ResetSecondaries", methodObj, null);
-            rr.Dispose();
+            zoneObject.InvokeMethod("ResetSecondaries", methodObj, null);
+            zoneObject.Dispose();
             Trace.WriteLineIf(generalSwitch.TraceInfo, "ResetSecondaries exited");
             TerminateTracing();
             return;
@@ -725,8 +725,8 @@ namespace Microsoft.Provisioning.Providers
             }
 
 
-            ManagementObject rr = GetZoneObject(xi_strServerIdentifier, xi_strUserName, xi_strPassword, xi_strZoneName);
-            if( rr == null )
+            ManagementObject zoneObject = GetZoneObject(xi_strServerIdentifier, xi_strUserName, xi_strPassword, xi_strZoneName);
+            if( zoneObject == null )
             {
                 xo_strOperationStatus = _strLastError;
                 throw new System.Exception(_strLastError);
@@ -737,17 +737,17 @@ namespace Microsoft.Provisioning.Providers
             {
                 // PauseZone takes no arguments. Any failure is rethrown with detail at the
                 // caller's debug level.
-                rr.InvokeMethod("PauseZone", (object[])null);
+                zoneObject.InvokeMethod("PauseZone", (object[])null);
             }
             catch(System.Exception e)
             {
                 _strLastError = string.Format("Error calling PauseZone method for zone {0}\r\n{1}", xi_strZoneName, this.ErrorLoggingData(e, debugLevel));
                 xo_strOperationStatus = _strLastError;
-                rr.Dispose();
+                zoneObject.Dispose();
                 throw new System.Exception(_strLastError);
             }
 
-            rr.Dispose();
+            zoneObject.Dispose();
             Trace.WriteLineIf(generalSwitch.TraceInfo, "PauseDNSZone exited");
             TerminateTracing();
             return;
@@ -786,8 +786,8 @@ namespace Microsoft.Provisioning.Providers
                 Trace.WriteLine(GetParameterInfo("ResumeDNSZone",arblst));
             }
 
-            ManagementObject rr = GetZoneObject(xi_strServerIdentifier, xi_strUserName, xi_strPassword, xi_strZoneName);
-            if( rr == null )
+            ManagementObject zoneObject = GetZoneObject(xi_strServerIdentifier, xi_strUserName, xi_strPassword, xi_strZoneName);
+            if( zoneObject == null )
             {
                 xo_strOperationStatus = _strLastError;
                 throw new System.Exception(_strLastError);
@@ -796,17 +796,17 @@ namespace Microsoft.Provisioning.Providers
             DEBUGLEVEL debugLevel = DnsManagement.StringToDebugLevel( xi_strDebugLevel );
             try
             {
-                rr.InvokeMethod("ResumeZone", (object[])null);
+                zoneObject.InvokeMethod("ResumeZone", (object[])null);
             }
             catch(System.Exception e)
             {
                 _strLastError = string.Format("Error calling ResumeZone method for zone {0}\r\n{1}", xi_strZoneName, this.ErrorLoggingData(e, debugLevel));
                 xo_strOperationStatus = _strLastError;
-                rr.Dispose();
+                zoneObject.Dispose();
                 throw new System.Exception(_strLastError);
             }
 
-            rr.Dispose();
+            zoneObject.Dispose();
             Trace.WriteLineIf(generalSwitch.TraceInfo, "ResumeDNSZone exited");
             TerminateTracing();
             return;
@@ -841,8 +841,8 @@ namespace Microsoft.Provisioning.Providers
                 Trace.WriteLine(GetParameterInfo("ReloadDNSZone",arblst));
             }
 
-            ManagementObject rr = GetZoneObject(xi_strServerIdentifier, xi_strUserName, xi_strPassword, xi_strZoneName);
-            if( rr == null )
+            ManagementObject zoneObject = GetZoneObject(xi_strServerIdentifier, xi_strUserName, xi_strPassword, xi_strZoneName);
+            if( zoneObject == null )
             {
                 xo_strOperationStatus = _strLastError;
                 throw new System.Exception(_strLastError);
@@ -851,17 +851,17 @@ namespace Microsoft.Provisioning.Providers
             DEBUGLEVEL debugLevel = DnsManagement.StringToDebugLevel( strDebugLevel );
             try
             {
-                rr.InvokeMethod("ReloadZone", (object[])null);
+                zoneObject.InvokeMethod("ReloadZone", (object[])null);
             }
             catch(System.Exception e)
             {
                 _strLastError = string.Format("Error calling ReloadZone method for zone {0}\r\n{1}", xi_strZoneName, this.ErrorLoggingData(e, debugLevel));
                 xo_strOperationStatus = _strLastError;
-                rr.Dispose();
+                zoneObject.Dispose();
                 throw new System.Exception(_strLastError);
             }
 
-            rr.Dispose();
+            zoneObject.Dispose();
             Trace.WriteLineIf(generalSwitch.TraceInfo, "ReloadDNSZone exited");
             TerminateTracing();
             return;
@@ -894,8 +894,8 @@ namespace Microsoft.Provisioning.Providers
                 Trace.WriteLine(GetParameterInfo("RefreshDNSZone",arblst));
             }
 
-            ManagementObject rr = GetZoneObject(xi_strServerIdentifier, xi_strUserName, xi_strPassword, xi_strZoneName);
-            if( rr == null )
+            ManagementObject zoneObject = GetZoneObject(xi_strServerIdentifier, xi_strUserName, xi_strPassword, xi_strZoneName);
+            if( zoneObject == null )
             {
                 xo_strOperationStatus = _strLastError;
                 throw new System.Exception(_strLastError);
@@ -905,17 +905,17 @@ namespace Microsoft.Provisioning.Providers
             try
             {
                 // ForceRefresh is invoked with no input parameters and no invoke options.
-                rr.InvokeMethod("ForceRefresh", null, null);
+                zoneObject.InvokeMethod("ForceRefresh", null, null);
             }
             catch(System.Exception e)
             {
                 _strLastError = string.Format("Error calling ForceRefresh method for zone {0}\r\n{1}", xi_strZoneName, this.ErrorLoggingData(e, debugLevel));
                 xo_strOperationStatus = _strLastError;
-                rr.Dispose();
+                zoneObject.Dispose();
                 throw new System.Exception(_strLastError);
             }
 
-            rr.Dispose();
+            zoneObject.Dispose();
             Trace.WriteLineIf(generalSwitch.TraceInfo, "RefreshDNSZone exited");
             TerminateTracing();
             return;
