@@ -448,14 +448,14 @@ namespace Microsoft.Provisioning.Providers
             ManagementScope mscope = new ManagementScope(@"\\" + xi_strServerIdentifier + @"\"+ DNSWMINAMESPACE,connOptions);
             ManagementPath mpath = new ManagementPath ("MicrosoftDNS_Zone");
             ManagementClass DnsZoneClass = new ManagementClass (mscope,mpath,null);
-            DnsPropertyTree distProperty = new DnsPropertyTree(PropertyTree);
+            DnsPropertyTree zonePropertyTree = new DnsPropertyTree(PropertyTree);
 
             bool DsIntegrated = false;
             try 
             {
                 // DSIntegrated is optional. If it is missing, empty or not a valid boolean, the
                 // zone is created as file-backed (false) and the problem is only traced.
-                string sDsIntegrated = distProperty.GetValue("DSIntegrated");
+                string sDsIntegrated = zonePropertyTree.GetValue("DSIntegrated");
                 if ( sDsIntegrated.Length > 0 )
                 {
                     DsIntegrated=System.Boolean.Parse( sDsIntegrated );
@@ -488,7 +488,7 @@ namespace Microsoft.Provisioning.Providers
                         // Only a secondary zone is given a master address. The single IpAddr value
                         // is wrapped in a one-element array because the parameter is an array, and
                         // it is left unset when empty.
-                        string ipAddr = distProperty.GetValue("IpAddr");
+                        string ipAddr = zonePropertyTree.GetValue("IpAddr");
                         if ( !ipAddr.Equals(string.Empty) )
                         {
                             DnsZoneMethodObj["IpAddr"] = new string[] { ipAddr };
