@@ -242,15 +242,15 @@ namespace Microsoft.Provisioning.Providers
 
 			try		// Update the record
 			{
-				ManagementClass DNSCreateRecordObject = GetRRClassInstance(xi_strServerIdentifier, xi_strUserName, xi_strPassword);
-				if (DNSCreateRecordObject == null)
+				ManagementClass DNSRecordClass = GetRRClassInstance(xi_strServerIdentifier, xi_strUserName, xi_strPassword);
+				if (DNSRecordClass == null)
 				{
 					_strLastError = "Couldn't get object";
 					throw new Exception(_strLastError);
 				}
 
-				ManagementBaseObject inParams = DNSCreateRecordObject.GetMethodParameters("Modify");
-				DNSCreateRecordObject.Dispose();
+				ManagementBaseObject inParams = DNSRecordClass.GetMethodParameters("Modify");
+				DNSRecordClass.Dispose();
 
 				// The switch to the update section must come after GetRRObject, because the lookup
 				// enumerates whichever section is selected.
@@ -481,7 +481,7 @@ namespace Microsoft.Provisioning.Providers
 			ManagementObjectCollection queryCollection = searcher.Get();
 			ManagementObjectCollection.ManagementObjectEnumerator moe = queryCollection.GetEnumerator();
 		
-			ManagementObject OBJECT = null;
+			ManagementObject recordObject = null;
 			try
 			{
 				// Exactly one match is required. Zero or several matches throw, and the catch
@@ -494,7 +494,7 @@ namespace Microsoft.Provisioning.Providers
 					case 1: /* Success; */
 						if (moe.MoveNext())
 						{
-							OBJECT = (ManagementObject) moe.Current;
+							recordObject = (ManagementObject) moe.Current;
 						}
 						break;
 						/* It is not expected a query will provide multiple hits.
@@ -522,7 +522,7 @@ namespace Microsoft.Provisioning.Providers
 					queryCollection.Dispose();
 				}
 			}
-			return OBJECT;
+			return recordObject;
 		}
 
 		private ManagementClass GetRRClassInstance(string DNSServer, string UserName, string Password)
