@@ -400,15 +400,15 @@ namespace Microsoft.Provisioning.Providers
                 reader = new XmlValidatingReader(propertyTreeReader);
                 reader.XmlResolver = null;
                 reader.ValidationType = ValidationType.None;
-                XmlDocument d = new XmlDocument();
+                XmlDocument document = new XmlDocument();
 
                 lock (typeof(bool))
                 {
                     Cleared = true;
                 }
 
-                d.Load(reader);
-                _xmlRootNode.InnerXml = d.DocumentElement.InnerXml;
+                document.Load(reader);
+                _xmlRootNode.InnerXml = document.DocumentElement.InnerXml;
             }
             finally
             {
