@@ -49,14 +49,14 @@ namespace Microsoft.Provisioning.Providers
             IXMLDOMDocument doc = dest.ownerDocument;
             IXMLDOMNode child = src.firstChild;
             
-            IXMLDOMNamedNodeMap destAttributes = src.attributes;
-            int destLen = destAttributes.length;
-            for ( int i = 0; i < destLen; i++ )
+            IXMLDOMNamedNodeMap srcAttributes = src.attributes;
+            int srcLen = srcAttributes.length;
+            for ( int i = 0; i < srcLen; i++ )
             {
-                IXMLDOMNode destAttr = destAttributes.get_item( i );
+                IXMLDOMNode srcAttr = srcAttributes.get_item( i );
                 // Namespace declarations are skipped; all other attributes are copied by name.
-                if ( destAttr.nodeName != "xmlns" )
-                    dest.setAttribute( destAttr.nodeName, destAttr.nodeValue );
+                if ( srcAttr.nodeName != "xmlns" )
+                    dest.setAttribute( srcAttr.nodeName, srcAttr.nodeValue );
             }
 
 
