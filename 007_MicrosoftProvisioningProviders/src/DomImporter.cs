@@ -38,7 +38,7 @@ namespace Microsoft.Provisioning.Providers
                 child = parent.firstChild;
             }
 
-            CopyElementContents( (IXMLDOMElement)refDocEl, parent );
+            CopyElementContents( refDocEl, parent );
 		}
 
         // copies the attributes and contents of a source element into a destination element
@@ -78,7 +78,7 @@ namespace Microsoft.Provisioning.Providers
                         // copied recursively.
                         IXMLDOMElement newChild = doc.createElement( childElem.nodeName );
                         dest.appendChild( newChild );
-                        CopyElementContents( (IXMLDOMElement) childElem, newChild );
+                        CopyElementContents( childElem, newChild );
                         break;
 
 

@@ -1530,7 +1530,7 @@ namespace Microsoft.Provisioning.Providers.SharePoint
             // makes procedureAttrib null, and reading its Value throws.
             XmlElement executeDataNode = element.SelectSingleNode("executeData") as XmlElement;
             XmlAttribute procedureAttrib = element.SelectSingleNode("context/executeContext/@procedure") as XmlAttribute;
-            String procedureName = procedureAttrib.Value.ToString();
+            String procedureName = procedureAttrib.Value;
 
 
             switch (procedureName)
@@ -1807,7 +1807,7 @@ namespace Microsoft.Provisioning.Providers.SharePoint
             XmlElement element = doc.DocumentElement;
             XmlElement executeDataNode = element.SelectSingleNode("executeData") as XmlElement;
             XmlAttribute procedureAttrib = element.SelectSingleNode("context/executeContext/@procedure") as XmlAttribute;
-            String procedureName = procedureAttrib.Value.ToString();
+            String procedureName = procedureAttrib.Value;
 
             // No procedure supports a prepare phase; this always throws after reading the
             // procedure name.
@@ -1823,7 +1823,7 @@ namespace Microsoft.Provisioning.Providers.SharePoint
             XmlElement element = doc.DocumentElement;
             XmlElement executeDataNode = element.SelectSingleNode("executeData") as XmlElement;
             XmlAttribute procedureAttrib = element.SelectSingleNode("context/executeContext/@procedure") as XmlAttribute;
-            String procedureName = procedureAttrib.Value.ToString();
+            String procedureName = procedureAttrib.Value;
 
             // No procedure supports a commit phase; this always throws after reading the procedure
             // name.
@@ -1839,7 +1839,7 @@ namespace Microsoft.Provisioning.Providers.SharePoint
             XmlElement element = doc.DocumentElement;
             XmlElement executeDataNode = element.SelectSingleNode("executeData") as XmlElement;
             XmlAttribute procedureAttrib = element.SelectSingleNode("context/executeContext/@procedure") as XmlAttribute;
-            String procedureName = procedureAttrib.Value.ToString();
+            String procedureName = procedureAttrib.Value;
 
 
             // Only procedures that change state are listed. Read-only procedures reach the default
