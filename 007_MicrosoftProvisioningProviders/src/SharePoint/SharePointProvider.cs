@@ -99,19 +99,19 @@ namespace Microsoft.Provisioning.Providers.SharePoint {
 				[System.CLSCompliantAttribute(false)]
 				public void ProcessRequest(MSXML2.IXMLDOMNode node) {
 						// Check for read flag.
-						IXMLDOMNode D = node.selectSingleNode("context/executeContext/@type");
-						CallType fc = CallType.Process;
+						IXMLDOMNode typeNode = node.selectSingleNode("context/executeContext/@type");
+						CallType callType = CallType.Process;
 						// Throws a null reference exception if the request has no executeContext
 						// type attribute.
-						if (D.text == "read") fc = CallType.ProcessRead;
+						if (typeNode.text == "read") callType = CallType.ProcessRead;
 						#region Get arguments.
 						// Find @target node.
-						IXMLDOMNode T = node.selectSingleNode("executeData/target");
+						IXMLDOMNode targetNode = node.selectSingleNode("executeData/target");
 						// Must exist.
-						if (T == null) {
+						if (targetNode == null) {
 								throw new Exception("Missing required 'target' node");
 						}
-						string target = T.text;
+						string target = targetNode.text;
 						if (target == string.Empty) {
 								throw new Exception("Required 'target' node is empty");
 						}
@@ -130,7 +130,7 @@ namespace Microsoft.Provisioning.Providers.SharePoint {
 								this.Rethrow(ex);
 						}
 						// Test if processRequest is called from read or process context
-						if (fc == CallType.Process) {
+						if (callType == CallType.Process) {
 								// Only a real process call stores the target and rollback data; a
 								// read call leaves any existing rollback state untouched.
 								activeProviderHelper.SetRollbackData("s", target);
