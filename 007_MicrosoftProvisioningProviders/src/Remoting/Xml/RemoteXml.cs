@@ -21,29 +21,29 @@ namespace Microsoft.Provisioning.Providers.Remoting.Xml
             get 
             {
                 AppDomain domain = AppDomain.CurrentDomain;
-                Assembly[] assembly = domain.GetAssemblies();
+                Assembly[] assemblies = domain.GetAssemblies();
 
-                Type staticClass = null;
+                Type dataClass = null;
 
                 // The trailing comma lets each assembly's display name be appended, giving an
                 // assembly-qualified name that Type.GetType can resolve.
                 string typeName = "Microsoft.Provisioning.Providers.Remoting.Xml." + key.ToString() + ",";
-                foreach ( Assembly a in assembly )
+                foreach ( Assembly a in assemblies )
                 {
                     string fullName = typeName + a.GetName();
-                    staticClass = Type.GetType( fullName );
+                    dataClass = Type.GetType( fullName );
                     // The first assembly that resolves the name wins; any others are not tried.
-                    if ( staticClass != null ) break;
+                    if ( dataClass != null ) break;
                 }
 
-                if ( staticClass == null ) return null;
+                if ( dataClass == null ) return null;
 
                 // The type needs a public parameterless constructor and must derive from
                 // XmlDataTypeBase, or this line throws.
-                XmlDataTypeBase achieve = (XmlDataTypeBase)System.Activator.CreateInstance( staticClass );
-                if ( achieve != null )
+                XmlDataTypeBase dataType = (XmlDataTypeBase)System.Activator.CreateInstance( dataClass );
+                if ( dataType != null )
                 {
-                    return achieve.ToSchema();
+                    return dataType.ToSchema();
                 }
                 else
                 {
