@@ -85,8 +85,7 @@ namespace Microsoft.Provisioning.Providers.SharePoint {
 				#region Utility methods.
 				protected void Rethrow(System.Web.Services.Protocols.SoapException exIn) {
 						// Throws a null reference exception if the fault has no Detail element.
-						Exception exOut = new Exception(exIn.Detail.InnerText);
-						throw exOut;
+						throw new Exception(exIn.Detail.InnerText);
 				}
 				#endregion
 				#region IProvProvider Members

@@ -489,8 +489,7 @@ namespace Microsoft.Provisioning.Providers.Remoting.Xml
             StringCollection attrDups = new StringCollection();
             foreach ( FieldInfo f in fields )
             {
-                object obj = f.GetValue( this );
-                XmlDataItem dataItem = (XmlDataItem)obj;
+                XmlDataItem dataItem = (XmlDataItem)f.GetValue( this );
                 if ( dataItem != null ) 
                 {
                     if ( dataItem.IsElement ) 
@@ -508,8 +507,7 @@ namespace Microsoft.Provisioning.Providers.Remoting.Xml
             b.Append( "            <ElementType name=\"executeData\" model=\"closed\" content=\"eltOnly\" order=\"many\">\r\n" );
             foreach ( FieldInfo f in fields )
             {
-                object obj = f.GetValue( this );
-                XmlDataItem dataItem = (XmlDataItem)obj;
+                XmlDataItem dataItem = (XmlDataItem)f.GetValue( this );
                 if ( dataItem != null  &&  dataItem.IsElement ) 
                 {
                     b.Append( "                <element type=\"" );
