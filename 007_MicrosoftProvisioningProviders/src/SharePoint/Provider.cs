@@ -368,15 +368,15 @@ namespace Microsoft.Provisioning.Providers.SharePoint
             // appended, so the output shape is the same either way.
             if (urls != null)
             {
-                foreach (_sFPUrl var in urls)
+                foreach (_sFPUrl url in urls)
                 {
                     XmlElement urlNode = xdoc.CreateElement("url");
                     urlNodes.AppendChild(urlNode);
                     // Booleans are written as "1"/"0" here and throughout the output, not as
                     // "True"/"False".
-                    urlNode.SetAttribute("isFolder", (var.IsFolder) ? "1" : "0");
-                    urlNode.SetAttribute("lastModified", Time(var.LastModified));
-                    urlNode.SetAttribute("url", var.Url);
+                    urlNode.SetAttribute("isFolder", (url.IsFolder) ? "1" : "0");
+                    urlNode.SetAttribute("lastModified", Time(url.LastModified));
+                    urlNode.SetAttribute("url", url.Url);
                 }
             }
         }
@@ -400,11 +400,11 @@ namespace Microsoft.Provisioning.Providers.SharePoint
             // A null result leaves an empty "attachments" element.
             if (urls != null)
             {
-                foreach (string var in urls)
+                foreach (string url in urls)
                 {
                     XmlElement urlNode = xdoc.CreateElement("attachment");
                     urlNodes.AppendChild(urlNode);
-                    urlNode.SetAttribute("url", var);
+                    urlNode.SetAttribute("url", url);
                 }
             }
         }
@@ -452,13 +452,13 @@ namespace Microsoft.Provisioning.Providers.SharePoint
             //add fields metadata
             if (fields != null)
             {
-                foreach (_sProperty var in fields)
+                foreach (_sProperty field in fields)
                 {
                     XmlElement fieldNode = xdoc.CreateElement("Field");
                     fieldsNode.AppendChild(fieldNode);
-                    fieldNode.SetAttribute("name", var.Name);
-                    fieldNode.SetAttribute("title", var.Title);
-                    fieldNode.SetAttribute("type", var.Type);
+                    fieldNode.SetAttribute("name", field.Name);
+                    fieldNode.SetAttribute("title", field.Title);
+                    fieldNode.SetAttribute("type", field.Type);
                 }
             }
         }
@@ -481,23 +481,23 @@ namespace Microsoft.Provisioning.Providers.SharePoint
 
             if (lists != null)
             {
-                foreach (_sList var in lists)
+                foreach (_sList list in lists)
                 {
                     XmlElement listNode = xdoc.CreateElement(Provider.List);
                     listsNode.AppendChild(listNode);
-                    listNode.SetAttribute("guid", var.InternalName);
-                    listNode.SetAttribute("title", var.Title);
-                    listNode.SetAttribute("description", var.Description);
-                    listNode.SetAttribute("baseType", var.BaseType);
-                    listNode.SetAttribute("baseTemplate", var.BaseTemplate);
-                    listNode.SetAttribute("defaultViewUrl", var.DefaultViewUrl);
+                    listNode.SetAttribute("guid", list.InternalName);
+                    listNode.SetAttribute("title", list.Title);
+                    listNode.SetAttribute("description", list.Description);
+                    listNode.SetAttribute("baseType", list.BaseType);
+                    listNode.SetAttribute("baseTemplate", list.BaseTemplate);
+                    listNode.SetAttribute("defaultViewUrl", list.DefaultViewUrl);
                     // LastModified is copied as the server returns it, without the UTC "u"
                     // formatting that Time applies elsewhere.
-                    listNode.SetAttribute("lastModified", var.LastModified);
-                    listNode.SetAttribute("permID", var.PermId);
-                    listNode.SetAttribute("inheritedSecurity", (var.InheritedSecurity) ? "1" : "0");
-                    listNode.SetAttribute("allowAnonymousAccess", (var.AllowAnonymousAccess) ? "1" : "0");
-                    listNode.SetAttribute("anonymousViewListItems", (var.AnonymousViewListItems) ? "1" : "0");
+                    listNode.SetAttribute("lastModified", list.LastModified);
+                    listNode.SetAttribute("permID", list.PermId);
+                    listNode.SetAttribute("inheritedSecurity", (list.InheritedSecurity) ? "1" : "0");
+                    listNode.SetAttribute("allowAnonymousAccess", (list.AllowAnonymousAccess) ? "1" : "0");
+                    listNode.SetAttribute("anonymousViewListItems", (list.AnonymousViewListItems) ? "1" : "0");
 				}
             }
         }
@@ -536,12 +536,12 @@ namespace Microsoft.Provisioning.Providers.SharePoint
 
             if (webs != null)
             {
-                foreach (_sWebWithTime var in webs)
+                foreach (_sWebWithTime web in webs)
                 {
                     XmlElement wNode = xdoc.CreateElement("SiteWithTime");
                     websNode.AppendChild(wNode);
-                    wNode.SetAttribute("timeZ", Time(var.LastModified));
-                    wNode.SetAttribute("url", var.Url);
+                    wNode.SetAttribute("timeZ", Time(web.LastModified));
+                    wNode.SetAttribute("url", web.Url);
                 }
             }
 
@@ -557,9 +557,9 @@ namespace Microsoft.Provisioning.Providers.SharePoint
             // there are Group elements.
             XmlNodeList WebRoleNodes = WebRoles.SelectNodes("Group");
             int i = 0;
-            foreach (XmlNode var in WebRoleNodes) //foreach Role
+            foreach (XmlNode node in WebRoleNodes) //foreach Role
             {
-                XmlElement WebRole = (XmlElement)var;
+                XmlElement WebRole = (XmlElement)node;
                 xmlFrag.InnerXml = groups[i];
                 WebRole.AppendChild(xmlFrag.FirstChild);
 
@@ -643,12 +643,12 @@ namespace Microsoft.Provisioning.Providers.SharePoint
 
             if (webs != null)
             {
-                foreach (_sWebWithTime var in webs)
+                foreach (_sWebWithTime web in webs)
                 {
                     XmlElement wNode = xdoc.CreateElement("WebWithTime");
                     websNode.AppendChild(wNode);
-                    wNode.SetAttribute("timeZ", Time(var.LastModified));
-                    wNode.SetAttribute("url", var.Url);
+                    wNode.SetAttribute("timeZ", Time(web.LastModified));
+                    wNode.SetAttribute("url", web.Url);
                 }
             }
 
@@ -658,13 +658,13 @@ namespace Microsoft.Provisioning.Providers.SharePoint
 
             if (lists != null)
             {
-                foreach (_sListWithTime var in lists)
+                foreach (_sListWithTime list in lists)
                 {
                     XmlElement listNode = xdoc.CreateElement("ListWithTime");
                     listsNodeTime.AppendChild(listNode);
-                    listNode.SetAttribute("timeZ", Time(var.LastModified));
-                    listNode.SetAttribute("isEmpty", (var.IsEmpty) ? "1" : "0");
-                    listNode.SetAttribute("internalName", var.InternalName);
+                    listNode.SetAttribute("timeZ", Time(list.LastModified));
+                    listNode.SetAttribute("isEmpty", (list.IsEmpty) ? "1" : "0");
+                    listNode.SetAttribute("internalName", list.InternalName);
 				}
             }
 
@@ -678,9 +678,9 @@ namespace Microsoft.Provisioning.Providers.SharePoint
             XmlNodeList WebRoleNodes = WebRoles.SelectNodes("Role");
 
             int i = 0;
-            foreach (XmlNode var in WebRoleNodes) //foreach Role
+            foreach (XmlNode node in WebRoleNodes) //foreach Role
             {
-                XmlElement WebRole = (XmlElement)var;
+                XmlElement WebRole = (XmlElement)node;
 
                 xmlFrag.InnerXml = roles[i];
                 WebRole.AppendChild(xmlFrag.FirstChild);
