@@ -62,13 +62,13 @@ namespace Microsoft.Provisioning.Providers.SharePoint
             // the response's namespace. Without the prefix, SelectSingleNode would not match
             // namespaced response elements.
             Xmlns xmlns = new Xmlns(rtnNode);
-            XmlNode groups = rtnNode.SelectSingleNode("ns:" + name , xmlns);
+            XmlNode element = rtnNode.SelectSingleNode("ns:" + name , xmlns);
             // The response node belongs to another document and must be imported (deep copy)
             // before it can be appended to executeData. If the response has no element of this
-            // name, groups is null and the import throws.
-            XmlNode newGroups = executeData.OwnerDocument.ImportNode(groups,true);
+            // name, element is null and the import throws.
+            XmlNode newElement = executeData.OwnerDocument.ImportNode(element,true);
 
-            executeData.AppendChild(newGroups);
+            executeData.AppendChild(newElement);
         }
 
 
@@ -188,13 +188,13 @@ namespace Microsoft.Provisioning.Providers.SharePoint
             // no permissions of that kind. Callers can therefore rely on Users, Groups and Roles
             // existing.
             XmlElement rtnNode = doc.CreateElement("Permissions");
-            XmlElement User = doc.CreateElement("Users");
-            XmlElement Group = doc.CreateElement("Groups");
-            XmlElement Role = doc.CreateElement("Roles");
+            XmlElement users = doc.CreateElement("Users");
+            XmlElement groups = doc.CreateElement("Groups");
+            XmlElement roles = doc.CreateElement("Roles");
 
-            rtnNode.AppendChild(User);
-            rtnNode.AppendChild(Group);
-            rtnNode.AppendChild(Role);
+            rtnNode.AppendChild(users);
+            rtnNode.AppendChild(groups);
+            rtnNode.AppendChild(roles);
 
             XmlNodeList p = permColl.SelectNodes("ns:Permissions/ns:Permission", xmlNamespaceManager);
 
@@ -209,7 +209,7 @@ namespace Microsoft.Provisioning.Providers.SharePoint
                 if (isUser == "True")
                 {
                     XmlElement Elm = doc.CreateElement("User");
-                    User.AppendChild(Elm);
+                    users.AppendChild(Elm);
                     string uid = e.GetAttribute("UserLogin");
                     Elm.SetAttribute("LoginName", uid);
 
@@ -222,7 +222,7 @@ namespace Microsoft.Provisioning.Providers.SharePoint
                     if (global == "True")
                     {
                         XmlElement Elm = doc.CreateElement("Group");
-                        Group.AppendChild(Elm);
+                        groups.AppendChild(Elm);
                         string uid = e.GetAttribute("GroupName");
                         Elm.SetAttribute("GroupName", uid);
 
@@ -232,7 +232,7 @@ namespace Microsoft.Provisioning.Providers.SharePoint
                     else
                     {
                         XmlElement Elm = doc.CreateElement("Role");
-                        Role.AppendChild(Elm);
+                        roles.AppendChild(Elm);
                         string uid = e.GetAttribute("RoleName");
                         Elm.SetAttribute("RoleName", uid);
 
@@ -1073,10 +1073,10 @@ namespace Microsoft.Provisioning.Providers.SharePoint
             // then the input Users node is removed.
             XmlNode rtnNode = svr.GetUserLoginFromEmail(user);
 
-            XmlElement ub = executeData.OwnerDocument.CreateElement("Users");
-            executeData.AppendChild(ub);
+            XmlElement usersNode = executeData.OwnerDocument.CreateElement("Users");
+            executeData.AppendChild(usersNode);
 
-            ub.InnerXml = rtnNode.InnerXml;
+            usersNode.InnerXml = rtnNode.InnerXml;
 
             executeData.RemoveChild(user);
         }
@@ -1281,7 +1281,7 @@ namespace Microsoft.Provisioning.Providers.SharePoint
             rollbackData[0] = data.groupName.Value;
             rollbackData[1] = data.newGroupName.Value;
 
-            string onwerId = "";
+            string ownerId = "";
             bool ownerIsUser = false;
 
             WebRefs.UserGroup svr = new WebRefs.UserGroup(target);
@@ -1296,7 +1296,7 @@ namespace Microsoft.Provisioning.Providers.SharePoint
                 ownerIsUser = userGroupInfo.SelectSingleNode("@OwnerIsUser").InnerXml == "True";
                 rollbackData[4] = userGroupInfo.SelectSingleNode("@Description").InnerXml;
 
-                onwerId = userGroupInfo.SelectSingleNode("@OwnerID").InnerXml;
+                ownerId = userGroupInfo.SelectSingleNode("@OwnerID").InnerXml;
 
             }
             catch (Exception ex)
@@ -1314,11 +1314,11 @@ namespace Microsoft.Provisioning.Providers.SharePoint
 
                 try
                 {
-                    XmlNode userGroupInfo = svr.GetUserCollectionFromSite();
-                    Xmlns p = new Xmlns(userGroupInfo);
-                    string path = string.Format("ns:Users/ns:User[@ID='{0}']/@LoginName", onwerId);
-                    userGroupInfo = userGroupInfo.SelectSingleNode(path, p);
-                    rollbackData[2] = userGroupInfo.InnerXml;
+                    XmlNode siteUsers = svr.GetUserCollectionFromSite();
+                    Xmlns p = new Xmlns(siteUsers);
+                    string path = string.Format("ns:Users/ns:User[@ID='{0}']/@LoginName", ownerId);
+                    siteUsers = siteUsers.SelectSingleNode(path, p);
+                    rollbackData[2] = siteUsers.InnerXml;
                 }
                 catch (Exception ex)
                 {
@@ -1332,12 +1332,12 @@ namespace Microsoft.Provisioning.Providers.SharePoint
                 rollbackData[3] = "group";
                 try
                 {
-                    XmlNode rolesColl = svr.GetGroupCollectionFromSite();
-                    Xmlns p = new Xmlns(rolesColl);
+                    XmlNode siteGroups = svr.GetGroupCollectionFromSite();
+                    Xmlns p = new Xmlns(siteGroups);
                     // A group owner is looked up by ID among all site groups.
-                    string path = string.Format("ns:Groups/ns:Group[@ID='{0}']/@Name", onwerId);
-                    rolesColl = rolesColl.SelectSingleNode(path, p);
-                    rollbackData[2] = rolesColl.InnerXml;
+                    string path = string.Format("ns:Groups/ns:Group[@ID='{0}']/@Name", ownerId);
+                    siteGroups = siteGroups.SelectSingleNode(path, p);
+                    rollbackData[2] = siteGroups.InnerXml;
                 }
                 catch (Exception ex)
                 {
@@ -1440,14 +1440,14 @@ namespace Microsoft.Provisioning.Providers.SharePoint
             rollbackData[0] = data.loginName.Value;
 
             WebRefs.UserGroup svr = new WebRefs.UserGroup(target);
-            XmlElement xb = (XmlElement)svr.GetUserInfo(rollbackData[0]);
+            XmlElement userInfoXml = (XmlElement)svr.GetUserInfo(rollbackData[0]);
 
-            Xmlns p = new Xmlns(xb);
+            Xmlns p = new Xmlns(userInfoXml);
             // Old values are captured before the update. If any attribute is missing, this throws
             // and the user is left unchanged.
             try
             {
-                XmlNode userInfo = xb.SelectSingleNode("ns:User", p);
+                XmlNode userInfo = userInfoXml.SelectSingleNode("ns:User", p);
                 rollbackData[1] = userInfo.SelectSingleNode("@Name", p).InnerText;
                 rollbackData[2] = userInfo.SelectSingleNode("@Email", p).InnerText;
                 rollbackData[3] = userInfo.SelectSingleNode("@Notes", p).InnerText;
