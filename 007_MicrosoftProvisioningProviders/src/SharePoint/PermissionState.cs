@@ -91,7 +91,7 @@ namespace Microsoft.Provisioning.Providers.SharePoint
         /// <para><b>This constructor does not belong in version 2.x.</b></para>
         /// Constructor to assemble state on process.
         /// </summary>
-        /// <param name="obj"><para>obj</para>
+        /// <param name="service"><para>service</para>
         /// <para>SharePoint web service.</para>
         /// </param>
         /// <param name="nodeIn">
@@ -108,7 +108,7 @@ namespace Microsoft.Provisioning.Providers.SharePoint
         /// <param name="type"><para>type</para>
         /// <para>Type of the object that permission is set on.</para>
         /// </param>
-        public PermissionState(Permissions obj, XmlNode nodeIn, string name,
+        public PermissionState(Permissions service, XmlNode nodeIn, string name,
                                string type)
         {
             Name = name;
@@ -128,7 +128,7 @@ namespace Microsoft.Provisioning.Providers.SharePoint
                              removeUserOnRollback);
 
             // remove current permissions that are not in input
-            permissions = Provider.GetPermissions(obj, nodeIn.OwnerDocument,
+            permissions = Provider.GetPermissions(service, nodeIn.OwnerDocument,
                                                   name, type);
             // Each XPath reselects from the fetched permissions document, not from nodeIn. The
             // names are then read through the matching attribute XPath.

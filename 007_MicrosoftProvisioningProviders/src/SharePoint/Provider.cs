@@ -175,12 +175,12 @@ namespace Microsoft.Provisioning.Providers.SharePoint
             executeData.AppendChild(rtnNode);
         }
 
-        public static XmlElement GetPermissions(Permissions obj, XmlDocument doc, string name, string type)
+        public static XmlElement GetPermissions(Permissions service, XmlDocument doc, string name, string type)
         {
             // The response is reshaped into Permissions/Users, Permissions/Groups and
             // Permissions/Roles. Each entry keeps the server's Mask attribute as a string under
             // the name PermissionMask.
-            XmlNode permColl = obj.GetPermissionCollection(name, type);
+            XmlNode permColl = service.GetPermissionCollection(name, type);
 
             Xmlns xmlNamespaceManager = new Xmlns(permColl);
 

@@ -76,10 +76,10 @@ namespace Microsoft.Provisioning.Providers.SharePoint.WebRefs {
     }
     
     public class PrepareSoap {
-        public static void Prepare(System.Web.Services.Protocols.SoapHttpClientProtocol obj) {
-            obj.Credentials = System.Net.CredentialCache.DefaultCredentials;
+        public static void Prepare(System.Web.Services.Protocols.SoapHttpClientProtocol client) {
+            client.Credentials = System.Net.CredentialCache.DefaultCredentials;
             // The timeout is in milliseconds, so 30000 is 30 seconds.
-            obj.Timeout = 30000;
+            client.Timeout = 30000;
         }
     }
     public class TemplateToXml {
