@@ -549,19 +549,19 @@ namespace Microsoft.Provisioning.Providers.SharePoint
 
             // webPerms must parse to a single element, because the cast to XmlElement fails for
             // any other node type.
-            XmlElement WebRoles = (XmlElement)xmlFrag.FirstChild;
-            webNode.AppendChild(WebRoles);
+            XmlElement WebGroups = (XmlElement)xmlFrag.FirstChild;
+            webNode.AppendChild(WebGroups);
 
             // Each Group element in webPerms is paired by position with groups[i]. The arrays must
             // therefore be in the same order and groups must have at least as many entries as
             // there are Group elements.
-            XmlNodeList WebRoleNodes = WebRoles.SelectNodes("Group");
+            XmlNodeList WebGroupNodes = WebGroups.SelectNodes("Group");
             int i = 0;
-            foreach (XmlNode node in WebRoleNodes) //foreach Role
+            foreach (XmlNode node in WebGroupNodes) //foreach Group
             {
-                XmlElement WebRole = (XmlElement)node;
+                XmlElement WebGroup = (XmlElement)node;
                 xmlFrag.InnerXml = groups[i];
-                WebRole.AppendChild(xmlFrag.FirstChild);
+                WebGroup.AppendChild(xmlFrag.FirstChild);
 
                 i++;
             }
