@@ -21,7 +21,7 @@ namespace Microsoft.Provisioning.Providers.SharePoint {
 				public int IndexOfCI(string target) {
 						// The count is read once, so the collection must not change during the
 						// search.
-						for (int index = this.Count, i = 0; i < index; i++) {
+						for (int count = this.Count, i = 0; i < count; i++) {
 								// Comparison is case-insensitive under the comparer's culture; a
 								// null target matches only a null entry.
 								if (comparer.Compare(target, this[i]) == 0) {
